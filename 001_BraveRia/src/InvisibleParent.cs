@@ -1,0 +1,20 @@
+using System;
+
+namespace BraveRia
+{
+    /// <summary>
+    /// Node used as a container that has no tag of its own. Reading Tag throws.
+    /// </summary>
+    public class InvisibleParent : Base
+    {
+        public InvisibleParent(Base parent)
+            : base(parent)
+        {
+        }
+
+        public override string Tag
+        {
+            get { throw new NotImplementedException(); }
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Windows.Forms;
+using ProfileEditor;
+using ProfileEditor.ViewData;
+using BraveRia;
+using BraveRia.Schema.SD;
+using Zalvazo.LogFile;
+
+namespace ProfileEditor
+{
+	static class Program
+	{
+		[STAThread]
+		private static void Main(string[] args)
+		{
+			// Visual styles and text rendering must be configured before the first form is
+			// created.
+			Application.EnableVisualStyles();
+			Application.SetCompatibleTextRenderingDefault(false);
+				
+			Application.Run(new MainForm(args));
+		}
+	}
+}
