@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Reflection;
 using BraveRia.StrictTreebuilder;
-using BraveRia.ReadPr0;
 using BraveRia.Schema.VD;
 
 namespace BraveRia.Validator {
