@@ -285,7 +285,7 @@ namespace Zalvazo.Hid
 			
 			[DllImport("hid.dll")]
 			[return: MarshalAs(UnmanagedType.U1)]
-			internal static extern Boolean HidD_FreePreparsedData(ref IntPtr PreparsedData);
+			internal static extern Boolean HidD_FreePreparsedData(IntPtr PreparsedData);
 			
 			/// <summary>
 			/// Gives the largest usage count one report can return for the page. Use it to size the

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Zalvazo.Exceptions;
 using Zalvazo.Interfaces;
 using System.IO;
@@ -13,7 +14,16 @@ namespace Zalvazo.Views
         /// not cast, or a type-load or view failure is caught.
         /// </summary>
         [CLSCompliant(false)]
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static IProfileView GetInitializedView(string dllName, string resources, string newName, string newIcon)
+        {
+            return GetInitializedView(Assembly.GetCallingAssembly(), dllName, resources, newName, newIcon);
+        }
+
+        /// <summary>
+        /// caller is the plug-in whose skin and icon the view gets.
+        /// </summary>
+        internal static IProfileView GetInitializedView(Assembly caller, string dllName, string resources, string newName, string newIcon)
         {
             try
             {
@@ -30,9 +40,8 @@ namespace Zalvazo.Views
 
                 if (vType != null)
                 {
-                    // GetCallingAssembly here and below resolves to the assembly that called this
-                    // method, so resources and the icon come from the caller.
-                    ViewInterface vi = new ViewInterface(Assembly.GetCallingAssembly(), resources);
+                    // Resources and the icon come from the calling plug-in.
+                    ViewInterface vi = new ViewInterface(caller, resources);
                     
                     IDeviceView customView = Activator.CreateInstance(vType) as IDeviceView;
 
@@ -49,7 +58,7 @@ namespace Zalvazo.Views
 
                         if (newIcon != null)
                         {
-                            Assembly asmBytes = Assembly.GetCallingAssembly();
+                            Assembly asmBytes = caller;
                             Stream icoStream = asmBytes.GetManifestResourceStream(newIcon);
                             if (icoStream != null)
                             {

@@ -1,7 +1,7 @@
 using System.Reflection;
 using System.IO;
 
-namespace Zalvazo.Helpers.General
+namespace Zalvazo.Helpers
 {
     public static class GeneralHelpers
     {

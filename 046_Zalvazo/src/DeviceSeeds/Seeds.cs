@@ -1,0 +1,242 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using BraveRia;
+using BraveRia.Schema;
+using BraveRia.Schema.SD;
+using Zalvazo.CustomArgs;
+using Zalvazo.Hid;
+using Zalvazo.Interfaces;
+
+namespace Zalvazo.DeviceSeeds
+{
+    /// <summary>
+    /// The installed device types (seeds) and the current one. Setting the current seed
+    /// broadcasts SeedChanged.
+    /// </summary>
+    [CLSCompliant(false)]
+    public class Seeds : IEnumerable<Seed>
+    {
+        private static readonly Seeds s_instance = new Seeds();
+
+        private readonly List<Seed> m_seeds = new List<Seed>();
+        private readonly SaiDevice.DeviceList m_deviceList = new SaiDevice.DeviceList();
+        private IProfileEvents m_events;
+        private int m_curIndex = -1;
+
+        private Seeds() { }
+
+        public static Seeds Instance { get { return s_instance; } }
+
+        public SaiDevice.DeviceList DeviceList { get { return m_deviceList; } }
+
+        public void InitEvents(IProfileEvents events)
+        {
+            m_events = events;
+        }
+
+        /// <summary>
+        /// Reads the seed files (*.seed) of the local seed folder, then of the common one; a
+        /// device type found in both is taken from the local folder. Files that are no seed are
+        /// skipped. Seeds are ordered by name.
+        /// </summary>
+        public void LoadSeeds()
+        {
+            m_seeds.Clear();
+            m_curIndex = -1;
+            foreach (string folder in new string[] { SDFolders.Folders.LocalSeed, SDFolders.Folders.CommonSeed })
+            {
+                if (!Directory.Exists(folder)) continue;
+                string[] files = Directory.GetFiles(folder, "*.seed");
+                Array.Sort(files, StringComparer.Ordinal);
+                foreach (string file in files)
+                {
+                    GenericSchemaReader reader = new GenericSchemaReader(BraveRia.Schema.SD.Schema.Instance);
+                    DeviceSeed node = null;
+                    try
+                    {
+                        if (reader.Open(file)) node = reader.Root as DeviceSeed;
+                    }
+                    catch (Exception e)
+                    {
+                        if (!(e is IOException || e is ArgumentException || e is FormatException || e is UnauthorizedAccessException)) throw;
+                    }
+                    if (node != null && !m_seeds.Exists(s => s.Guid == node.Guid))
+                    {
+                        m_seeds.Add(new Seed(node));
+                    }
+                }
+            }
+            m_seeds.Sort((a, b) => string.Compare(a.ToString(), b.ToString(), StringComparison.CurrentCulture));
+        }
+
+        /// <summary>
+        /// Makes current the seed of a plugged-in device, else the first seed.
+        /// </summary>
+        public void SetInitialSeed()
+        {
+            int index = m_seeds.Count > 0 ? 0 : -1;
+            foreach (SaiDevice.Device device in m_deviceList.Devices)
+            {
+                int found = m_seeds.FindIndex(s => s.Guid == HidHandle.GetBalias(device.LinkName));
+                if (found >= 0)
+                {
+                    index = found;
+                    break;
+                }
+            }
+            CurIndex = index;
+        }
+
+        /// <summary>
+        /// Index of the current seed, -1 for none.
+        /// </summary>
+        public int CurIndex
+        {
+            get { return m_curIndex; }
+            set
+            {
+                if (value < -1 || value >= m_seeds.Count) throw new ArgumentOutOfRangeException("value");
+                m_curIndex = value;
+                if (m_events != null)
+                {
+                    m_events.SeedChanged.Broadcast(new SeedChangedArgs(CurSeed));
+                }
+            }
+        }
+
+        public Seed CurSeed
+        {
+            get { return m_curIndex >= 0 ? m_seeds[m_curIndex] : null; }
+        }
+
+        /// <summary>
+        /// A plugged-in device of the current seed's type, or null.
+        /// </summary>
+        public SaiDevice.Device PluggedInSeed
+        {
+            get
+            {
+                Seed seed = CurSeed;
+                if (seed == null) return null;
+                foreach (SaiDevice.Device device in m_deviceList.Devices)
+                {
+                    if (HidHandle.GetBalias(device.LinkName) == seed.Guid) return device;
+                }
+                return null;
+            }
+        }
+
+        public bool CurSeedPluggedIn
+        {
+            get { return PluggedInSeed != null; }
+        }
+
+        /// <summary>
+        /// Makes the profile file active on every plugged-in device of the current seed's type;
+        /// true when at least one took it.
+        /// </summary>
+        public bool Profile(string path)
+        {
+            bool activated = false;
+            Seed seed = CurSeed;
+            if (seed == null) return false;
+            foreach (SaiDevice.Device device in m_deviceList.Devices)
+            {
+                if (HidHandle.GetBalias(device.LinkName) != seed.Guid) continue;
+                HidHandle.SetActiveProfile(device.LinkName, path);
+                activated |= HidHandle.GetActiveProfile(device.LinkName).TrimEnd('\0') == path;
+            }
+            return activated;
+        }
+
+        /// <summary>
+        /// Marks the current seed's controller in the profile for saving, with its controls and
+        /// its shifts, so the saved file describes the device it programs.
+        /// </summary>
+        public void EnsureControllerMarkedAsSave(Base root)
+        {
+            Controller controller = FindController(root);
+            if (controller == null) return;
+            controller.UpSaveFlag(true);
+            Base controls = controller.FindChild(ControlList.StaticTag);
+            if (controls != null) controls.DownSaveFlag(true);
+            ShiftList shifts = controller.FindChild(ShiftList.StaticTag) as ShiftList;
+            if (shifts == null) return;
+            shifts.Save = true;
+            foreach (Base child in shifts)
+            {
+                Shift shift = child as Shift;
+                if (shift != null) shift.Save = true;
+            }
+        }
+
+        /// <summary>
+        /// Copies into the profile's command list, marked for saving, each built-in command of the
+        /// current seed that the profile's assignments use, and marks the used commands of the
+        /// profile for saving.
+        /// </summary>
+        public void EnsureAssignedSeedCommandsAreSavedToCommandList(Base root)
+        {
+            Seed seed = CurSeed;
+            if (root == null || seed == null) return;
+            List<Guid> used = new List<Guid>();
+            Base controllers = root.FindChild(Controllers.StaticTag);
+            if (controllers != null) CollectCommands(controllers, used);
+            CommandList commands = root.FindChild(CommandList.StaticTag) as CommandList;
+            if (commands == null)
+            {
+                commands = CommandList.CreateNode(root);
+            }
+            foreach (Guid guid in used)
+            {
+                Command command = commands.GetCommand(guid);
+                if (command == null && seed.CommandList != null)
+                {
+                    Command builtIn = seed.CommandList.GetCommand(guid);
+                    if (builtIn != null) command = (Command)builtIn.CloneEnsureSave(commands);
+                }
+                if (command != null) command.UpSaveFlag(true);
+            }
+        }
+
+        private static void CollectCommands(Base node, List<Guid> used)
+        {
+            if (!node.Save) return;
+            Band band = node as Band;
+            Directional directional = node as Directional;
+            ShiftCommand shiftCommand = node as ShiftCommand;
+            if (band != null) used.Add(band.Command);
+            if (directional != null) { used.Add(directional.Up); used.Add(directional.Down); }
+            if (shiftCommand != null) used.Add(shiftCommand.Command);
+            foreach (Base child in node) CollectCommands(child, used);
+        }
+
+        private Controller FindController(Base root)
+        {
+            if (root == null || CurSeed == null) return null;
+            Base controllers = root.FindChild(Controllers.StaticTag);
+            if (controllers == null) return null;
+            return controllers.FindChild(delegate (Base b) { Controller c = b as Controller; return c != null && c.Guid == CurSeed.Guid; }) as Controller;
+        }
+
+        /// <summary>
+        /// The current seed's name, or an empty string.
+        /// </summary>
+        public override string ToString()
+        {
+            return CurSeed == null ? string.Empty : CurSeed.ToString();
+        }
+
+        public IEnumerator<Seed> GetEnumerator()
+        {
+            return m_seeds.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+}
