@@ -15,15 +15,12 @@ using System.ComponentModel;
 
 
 
-using TorvavoDevice;
 
 using MutantRegistry;
 
-using Zalvazo.DisplayControls;
 
 using Zalvazo.CustomArgs;
 
-using Zalvazo.XmlConnector;
 
 using Zalvazo.Hid;
 
@@ -37,7 +34,6 @@ using BraveRia.Schema.SD;
 
 using Zalvazo.DeviceSeeds;
 
-using TorvavoPrint;
 
 using TorvavoPaint;
 

@@ -23,15 +23,11 @@ using System.IO;
 
 
 
-using TorvavoDevice;
+using SaiDevice;
 
 using MutantRegistry;
 
-using Zalvazo.DisplayControls;
-
 using Zalvazo.CustomArgs;
-
-using Zalvazo.XmlConnector;
 
 using Zalvazo.Hid;
 
@@ -44,8 +40,6 @@ using BraveRia;
 using BraveRia.Schema.SD;
 
 using Zalvazo.DeviceSeeds;
-
-using TorvavoPrint;
 
 using TorvavoPaint;
 
@@ -966,6 +960,7 @@ namespace ProfileEditor
 			string path = Path.GetTempFileName();
 
 			string saveName = docProfile.Doc.Title.Path;
+			string saveProfileName = profileSDData.Name;
 
 			bool isDirty = docProfile.IsDirty;
 
@@ -1065,6 +1060,7 @@ namespace ProfileEditor
 					// is restored here. Without this, a later Save would overwrite the temporary
 					// file.
 					docProfile.Doc.Title.Path = saveName; // reset the filename
+					profileSDData.Name = saveProfileName; // and the profile name the save took from the temporary file
 
 					if (isDirty)
 

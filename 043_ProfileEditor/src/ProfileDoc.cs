@@ -5,10 +5,8 @@ using System.IO;
 using System.Windows.Forms;
 
 using SaiDoc;
-using Zalvazo.File;
 using RalroRo;
 using BraveRia;
-using BraveRia.Comparer;
 using BraveRia.Schema.SD;
 using Zalvazo.Interfaces;
 using Zalvazo.ViewData;
@@ -42,7 +40,7 @@ namespace ProfileEditor
 	[CLSCompliant (false)]
 	public class ProfileDoc : IDocFileOpsParams, IFileDialogSettings
 	{
-		private SDFile m_profile;
+		private Pr0file m_profile;
 		private Controller m_curController;
 		private Doc m_doc;
 
@@ -91,7 +89,7 @@ namespace ProfileEditor
 
 		public ProfileDoc (Zalvazo.Interfaces.IProfileEvents events)
 		{
-			m_profile = new SDFile ();
+			m_profile = new Pr0file ();
 			m_doc = new Doc (m_profile);
 
 			m_lastFolder = SDFolders.Folders.Profile;

@@ -1,6 +1,5 @@
 namespace ProfileEditor
 {
-    using SaiPaint;
     using System;
     using System.Drawing;
     using System.Drawing.Drawing2D;
@@ -56,7 +55,7 @@ namespace ProfileEditor
                 // A fresh gradient brush is built on each paint to fit the current client size,
                 // then disposed, and the field is restored so it keeps holding the window brush
                 // for connected areas.
-                this.backgroundBrush = new LinearGradientBrush(e.ToolStrip.ClientRectangle, SaiPaint.UIColors.ToolStripLight, SaiPaint.UIColors.ToolStripDark, 270f, true);
+                this.backgroundBrush = new LinearGradientBrush(e.ToolStrip.ClientRectangle, TorvavoPaint.UIColors.ToolStripLight, TorvavoPaint.UIColors.ToolStripDark, 270f, true);
                 e.Graphics.FillRectangle(this.backgroundBrush, e.AffectedBounds);
                 this.backgroundBrush.Dispose();
                 this.backgroundBrush = backgroundBrush;

@@ -1,10 +1,8 @@
 using System;
 using System.Windows.Forms;
 using ProfileEditor;
-using ProfileEditor.ViewData;
 using BraveRia;
 using BraveRia.Schema.SD;
-using Zalvazo.LogFile;
 
 namespace ProfileEditor
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Zalvazo.DeviceSeeds;
 using BraveRia.Schema.SD;
 using BraveRia;
-using SaiEdit;
 
 namespace Zalvazo.ViewData
 {
