@@ -75,19 +75,10 @@ namespace ProfileEditor.Tests
                 reader.Save(path);
                 GenericSchemaReader again = new GenericSchemaReader(BraveRia.Schema.MD.Schema.Instance);
                 Assert.True(again.Open(path));
-                Assert.Equal(Dump(reader.Root), Dump(again.Root));
+                Assert.Equal(SdSchemaTests.Dump(reader.Root), SdSchemaTests.Dump(again.Root));
                 Assert.Equal("it's here.png", ((Part)again.Root.GetChild(0).GetChild(0)).Res);
             }
             finally { File.Delete(path); }
-        }
-
-        static string Dump(Base node)
-        {
-            StringBuilder sb = new StringBuilder("[" + node.Tag);
-            foreach (var kv in node.GetAttributes(PersistAttributes.Flag.WriteDefaults, false))
-                sb.Append(" " + kv.Key + "=" + kv.Value);
-            foreach (Base child in node) sb.Append(Dump(child));
-            return sb.Append("]").ToString();
         }
     }
 }

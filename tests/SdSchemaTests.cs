@@ -46,7 +46,7 @@ namespace ProfileEditor.Tests
         static ControlList Templates(Base profile) { return (ControlList)profile.FindChildRecursive(ControlList.StaticTag); }
         static Shift ShiftAt(Base profile, int i) { return (Shift)Shifts(profile).GetChild(i); }
 
-        static string Dump(Base node)
+        internal static string Dump(Base node)
         {
             StringBuilder sb = new StringBuilder("[" + node.Tag);
             foreach (var kv in node.GetAttributes(PersistAttributes.Flag.WriteDefaults, false))

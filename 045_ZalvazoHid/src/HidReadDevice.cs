@@ -156,7 +156,7 @@ namespace Zalvazo.Hid
             CheckStatus(HidApiDeclarations.NativeMethods.HidP_GetCaps(preparsedData, ref caps), "HidP_GetCaps");
             inputReportLength = caps.InputReportByteLength;
 
-            foreach (HidApiDeclarations.HIDP_BUTTON_CAPS buttonCaps in ReadButtonCaps(caps.NumberInputButtonCaps))
+            foreach (HidApiDeclarations.HIDP_BUTTON_CAPS buttonCaps in ReadCaps<HidApiDeclarations.HIDP_BUTTON_CAPS>(caps.NumberInputButtonCaps, HidApiDeclarations.sizeOfHidPButtonCaps(), HidApiDeclarations.NativeMethods.HidP_GetSpecificButtonCaps, "HidP_GetSpecificButtonCaps"))
             {
                 ushort first = buttonCaps.IsRange != 0 ? buttonCaps.Union.Range.UsageMin : buttonCaps.Union.NotRange.Usage;
                 ushort last = buttonCaps.IsRange != 0 ? buttonCaps.Union.Range.UsageMax : buttonCaps.Union.NotRange.Usage;
@@ -179,7 +179,7 @@ namespace Zalvazo.Hid
                 }
             }
 
-            foreach (HidApiDeclarations.HIDP_VALUE_CAPS valueCaps in ReadValueCaps(caps.NumberInputValueCaps))
+            foreach (HidApiDeclarations.HIDP_VALUE_CAPS valueCaps in ReadCaps<HidApiDeclarations.HIDP_VALUE_CAPS>(caps.NumberInputValueCaps, HidApiDeclarations.sizeOfHidPValueCaps(), HidApiDeclarations.NativeMethods.HidP_GetSpecificValueCaps, "HidP_GetSpecificValueCaps"))
             {
                 ushort first = valueCaps.IsRange != 0 ? valueCaps.Union.Range.UsageMin : valueCaps.Union.NotRange.Usage;
                 ushort last = valueCaps.IsRange != 0 ? valueCaps.Union.Range.UsageMax : valueCaps.Union.NotRange.Usage;
@@ -199,41 +199,23 @@ namespace Zalvazo.Hid
             }
         }
 
-        private List<HidApiDeclarations.HIDP_BUTTON_CAPS> ReadButtonCaps(short count)
-        {
-            List<HidApiDeclarations.HIDP_BUTTON_CAPS> list = new List<HidApiDeclarations.HIDP_BUTTON_CAPS>();
-            if (count <= 0) return list;
-            int size = HidApiDeclarations.sizeOfHidPButtonCaps();
-            IntPtr buffer = Marshal.AllocHGlobal(size * count);
-            try
-            {
-                short length = count;
-                CheckStatus(HidApiDeclarations.NativeMethods.HidP_GetSpecificButtonCaps(HidApiDeclarations.HidP_Input, 0, 0, 0, buffer, ref length, preparsedData), "HidP_GetSpecificButtonCaps");
-                for (int i = 0; i < length; i++)
-                {
-                    list.Add((HidApiDeclarations.HIDP_BUTTON_CAPS)Marshal.PtrToStructure(IntPtr.Add(buffer, i * size), typeof(HidApiDeclarations.HIDP_BUTTON_CAPS)));
-                }
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(buffer);
-            }
-            return list;
-        }
+        private delegate int GetSpecificCaps(int reportType, short usagePage, short linkCollection, short usage, IntPtr caps, ref short length, IntPtr preparsed);
 
-        private List<HidApiDeclarations.HIDP_VALUE_CAPS> ReadValueCaps(short count)
+        /// <summary>
+        /// The input capabilities of one kind (button or value), size bytes each.
+        /// </summary>
+        private List<T> ReadCaps<T>(short count, int size, GetSpecificCaps getCaps, string name)
         {
-            List<HidApiDeclarations.HIDP_VALUE_CAPS> list = new List<HidApiDeclarations.HIDP_VALUE_CAPS>();
+            List<T> list = new List<T>();
             if (count <= 0) return list;
-            int size = HidApiDeclarations.sizeOfHidPValueCaps();
             IntPtr buffer = Marshal.AllocHGlobal(size * count);
             try
             {
                 short length = count;
-                CheckStatus(HidApiDeclarations.NativeMethods.HidP_GetSpecificValueCaps(HidApiDeclarations.HidP_Input, 0, 0, 0, buffer, ref length, preparsedData), "HidP_GetSpecificValueCaps");
+                CheckStatus(getCaps(HidApiDeclarations.HidP_Input, 0, 0, 0, buffer, ref length, preparsedData), name);
                 for (int i = 0; i < length; i++)
                 {
-                    list.Add((HidApiDeclarations.HIDP_VALUE_CAPS)Marshal.PtrToStructure(IntPtr.Add(buffer, i * size), typeof(HidApiDeclarations.HIDP_VALUE_CAPS)));
+                    list.Add((T)Marshal.PtrToStructure(IntPtr.Add(buffer, i * size), typeof(T)));
                 }
             }
             finally
