@@ -97,7 +97,6 @@ namespace Zalvazo.DeviceSeeds
             get { return m_curIndex; }
             set
             {
-                if (value < -1 || value >= m_seeds.Count) throw new ArgumentOutOfRangeException("value");
                 m_curIndex = value;
                 if (m_events != null)
                 {
