@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
@@ -58,17 +57,6 @@ namespace ProfileEditor.Tests
                 stream.Write(report, 0, report.Length);
         }
 
-        static bool PumpUntil(Func<bool> done)
-        {
-            Stopwatch clock = Stopwatch.StartNew();
-            while (!done() && clock.ElapsedMilliseconds < 5000)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-            return done();
-        }
-
         [Fact]
         public void FoldersGiveExistingWritableFoldersOfThisMachine()
         {
@@ -105,9 +93,9 @@ namespace ProfileEditor.Tests
                 {
                     Assert.Equal(new[] { before }, EnumerateLinks(list));
                     string stick = Plug("stick", Stick);
-                    Assert.True(PumpUntil(() => heard.Count == 1));
+                    Assert.True(EditorTests.PumpUntil(() => heard.Count == 1));
                     File.Delete(stick);
-                    Assert.True(PumpUntil(() => heard.Count == 2));
+                    Assert.True(EditorTests.PumpUntil(() => heard.Count == 2));
                     Assert.Equal(new[] { "True added " + stick, "True removed " + stick }, heard);
                     Assert.Equal(new[] { before }, EnumerateLinks(list));
                 }
@@ -144,11 +132,11 @@ namespace ProfileEditor.Tests
                 device.StartReadThread();
 
                 Send(stick, 0, 0x01, 100);   // button 1 down; X's first value only initializes it
-                Assert.True(PumpUntil(() => heardCount(1)));
+                Assert.True(EditorTests.PumpUntil(() => heardCount(1)));
                 Send(stick, 0, 0x00, 200);   // button 1 up, X moves
-                Assert.True(PumpUntil(() => heardCount(3)));
+                Assert.True(EditorTests.PumpUntil(() => heardCount(3)));
                 Send(stick, 0, 0x02, 200, 0, 0x00, 200, 0, 0x02, 200);   // latched button 2: press, release, press
-                Assert.True(PumpUntil(() => heardCount(5)));
+                Assert.True(EditorTests.PumpUntil(() => heardCount(5)));
                 Thread.Sleep(100);
                 Assert.Equal(new[] { "90001=1", "90001=0", "10030=200", "90002=1", "90002=0" }, heard);
             }

@@ -75,7 +75,7 @@ namespace ProfileEditor.Tests
             while (clock.ElapsedMilliseconds < milliseconds) { Application.DoEvents(); Thread.Sleep(10); }
         }
 
-        static bool PumpUntil(Func<bool> done, int milliseconds = 5000)
+        internal static bool PumpUntil(Func<bool> done, int milliseconds = 5000)
         {
             Stopwatch clock = Stopwatch.StartNew();
             while (!done() && clock.ElapsedMilliseconds < milliseconds) { Application.DoEvents(); Thread.Sleep(10); }

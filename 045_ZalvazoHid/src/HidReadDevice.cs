@@ -32,7 +32,6 @@ namespace Zalvazo.Hid
         private readonly Dictionary<ushort, ushort[]> usageLists = new Dictionary<ushort, ushort[]>();
 
         private Thread readThread;
-        private FileStream reportStream;
         private volatile bool closing;
         private readonly ManualResetEvent closeSignal = new ManualResetEvent(false);
 
@@ -245,7 +244,7 @@ namespace Zalvazo.Hid
             try
             {
                 // Not disposed here: the handle belongs to hidHandle, which closes it.
-                reportStream = new FileStream(hidHandle.Handle, FileAccess.Read, Math.Max(inputReportLength, 1), false);
+                FileStream reportStream = new FileStream(hidHandle.Handle, FileAccess.Read, Math.Max(inputReportLength, 1), false);
                 while (!closing && report.Length > 0)
                 {
                     int read = reportStream.Read(report, filled, report.Length - filled);

@@ -32,7 +32,8 @@ namespace SaiPrint
 		/// </summary>
 		public bool SetProfileData(Base root, Guid controllerGuid)
 		{
-			m_controller = root == null ? null : FindController(root, controllerGuid);
+			Controllers controllers = root == null ? null : root.FindChild(Controllers.StaticTag) as Controllers;
+			m_controller = controllers == null ? null : controllers.FindController(controllerGuid);
 			if (m_controller == null)
 				return false;
 
@@ -154,7 +155,7 @@ namespace SaiPrint
 				string name = control.Name;
 				if (string.IsNullOrEmpty(name) && templates != null)
 				{
-					NodeControl template = FindTemplate(control.Hid, templates);
+					NodeControl template = NodeControl.FindControl(control.Hid, templates);
 					if (template != null)
 						name = template.Name;
 				}
@@ -219,38 +220,6 @@ namespace SaiPrint
 					return;
 				}
 			}
-		}
-
-		private static Controller FindController(Base root, Guid guid)
-		{
-			Base controllers = root.FindChild(Controllers.StaticTag);
-			if (controllers == null)
-				return null;
-
-			foreach (Base b in controllers)
-			{
-				Controller controller = b as Controller;
-				if (controller != null && controller.Guid == guid)
-					return controller;
-			}
-			return null;
-		}
-
-		private static NodeControl FindTemplate(uint hid, Base parent)
-		{
-			foreach (Base b in parent)
-			{
-				NodeControl control = b as NodeControl;
-				if (control == null)
-					continue;
-				if (control.Hid == hid)
-					return control;
-
-				control = FindTemplate(hid, control);
-				if (control != null)
-					return control;
-			}
-			return null;
 		}
 	}
 }

@@ -43,28 +43,26 @@ namespace Zalvazo.DeviceSeeds
         /// </summary>
         public Controller AddTo(Profile profile)
         {
-            Base controllers = profile.FindChild(Controllers.StaticTag);
+            Controllers controllers = profile.FindChild(Controllers.StaticTag) as Controllers;
             if (controllers == null)
             {
                 controllers = Controllers.CreateNode(profile);
             }
-            foreach (Base child in controllers)
+            Controller template = Template;
+            Controller controller = controllers.FindController(Guid);
+            if (controller == null)
             {
-                Controller controller = child as Controller;
-                if (controller != null && controller.Guid == Guid)
+                return (Controller)template.CloneNoSave(controllers);
+            }
+            foreach (string tag in new string[] { ControlList.StaticTag, ShiftList.StaticTag })
+            {
+                Base part = template.FindChild(tag);
+                if (controller.FindChild(tag) == null && part != null)
                 {
-                    foreach (string tag in new string[] { ControlList.StaticTag, ShiftList.StaticTag })
-                    {
-                        Base part = Template.FindChild(tag);
-                        if (controller.FindChild(tag) == null && part != null)
-                        {
-                            part.CloneNoSave(controller);
-                        }
-                    }
-                    return controller;
+                    part.CloneNoSave(controller);
                 }
             }
-            return (Controller)Template.CloneNoSave(controllers);
+            return controller;
         }
 
         public override string ToString()

@@ -215,9 +215,8 @@ namespace Zalvazo.DeviceSeeds
         private Controller FindController(Base root)
         {
             if (root == null || CurSeed == null) return null;
-            Base controllers = root.FindChild(Controllers.StaticTag);
-            if (controllers == null) return null;
-            return controllers.FindChild(delegate (Base b) { Controller c = b as Controller; return c != null && c.Guid == CurSeed.Guid; }) as Controller;
+            Controllers controllers = root.FindChild(Controllers.StaticTag) as Controllers;
+            return controllers == null ? null : controllers.FindController(CurSeed.Guid);
         }
 
         /// <summary>

@@ -52,6 +52,23 @@ namespace BraveRia.Schema.SD
         public NodeControl Template { get { return m_template; } set { m_template = value; } }
         public int Index { get { return m_index; } set { m_index = value; } }
 
+        /// <summary>
+        /// The first control under parent with this Hid, children searched depth first; null if
+        /// none.
+        /// </summary>
+        public static NodeControl FindControl(uint hid, Base parent)
+        {
+            foreach (Base b in parent)
+            {
+                NodeControl c = b as NodeControl;
+                if (c == null) continue;
+                if (c.Hid == hid) return c;
+                c = FindControl(hid, c);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
         protected override void Persist(IPersistAttributes stream, IMsgSink msgSink)
         {
             stream.Persist(this, "hid", ref m_hid, 0);

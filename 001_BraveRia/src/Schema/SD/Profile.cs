@@ -43,6 +43,14 @@ namespace BraveRia.Schema.SD
         public static string StaticTag { get { return s_tag; } }
         public override string Tag { get { return s_tag; } }
         public override ISchema Schema { get { return SD.Schema.Instance; } }
+
+        /// <summary>
+        /// The controller of the device type with this Guid, or null.
+        /// </summary>
+        public Controller FindController(Guid guid)
+        {
+            return FindChild(delegate (Base b) { Controller c = b as Controller; return c != null && c.Guid == guid; }) as Controller;
+        }
     }
 
     /// <summary>

@@ -99,20 +99,7 @@ namespace BraveRia.Schema.SD
         public NodeControl FindControl(uint hid)
         {
             Base assignments = FindChild(AssignmentList.StaticTag);
-            return (assignments == null) ? null : FindControl(hid, assignments);
-        }
-
-        private static NodeControl FindControl(uint hid, Base parent)
-        {
-            foreach (Base b in parent)
-            {
-                NodeControl c = b as NodeControl;
-                if (c == null) continue;
-                if (c.Hid == hid) return c;
-                c = FindControl(hid, c);
-                if (c != null) return c;
-            }
-            return null;
+            return (assignments == null) ? null : NodeControl.FindControl(hid, assignments);
         }
 
         /// <summary>
