@@ -7,7 +7,7 @@ using SaiDevice;
 namespace ProfileEditor
 {
     // This is the implementation of the event interface
-    class Events : Zalvazo.Interfaces.IProfileEvents
+    public class Events : Zalvazo.Interfaces.IProfileEvents
     {
         /// <summary>
         /// Each event is a private Notifier exposed only through INotify, so outside code sees the

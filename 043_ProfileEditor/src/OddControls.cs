@@ -5,7 +5,7 @@ using Zalvazo.Hid;
 
 namespace ProfileEditor
 {
-    class OddControls
+    public class OddControls
     {
         List<IOddControl> m_oddControls = new List<IOddControl>();
 

@@ -288,7 +288,7 @@ namespace ProfileEditor
             return Index;
         }
 
-		internal void OnLoadForm (object sender, System.EventArgs e)
+		public void OnLoadForm (object sender, System.EventArgs e)
 		{
 			string file = null;
 

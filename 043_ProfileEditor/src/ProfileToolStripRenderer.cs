@@ -6,7 +6,7 @@ namespace ProfileEditor
     using System.Runtime.CompilerServices;
     using System.Windows.Forms;
 
-    internal class ProfileToolStripRenderer : ToolStripSystemRenderer, IDisposable
+    public class ProfileToolStripRenderer : ToolStripSystemRenderer, IDisposable
     {
         private bool disposed;
         private Brush backgroundBrush;

@@ -15,19 +15,18 @@ using Zalvazo.CustomArgs;
 using Zalvazo.DeviceSeeds;
 using Zalvazo.Hid;
 using Zalvazo.Interfaces;
-using Zalvazo.Branding;
+using ProfileEditor;
 using SDFolders;
-using DataViewManager;
+using ViewData;
 using SaiDevice;
 using SaiDoc;
 using SaiPrint;
-using SaiProfileCommon;
+using TorvavoDoc;
 using BraveRia;
 using BraveRia.Schema.SD;
 using Pr0fileEditorForms;
 using MutantRegistry;
 using Zalvazo.ViewData;
-using Zalvazo.WindowsHook;
 
 
 
@@ -1083,7 +1082,7 @@ namespace Zalvazo.ProfileEditor_Control
             {
                 case 0x001a: // user32.dll changed the colors
                     {
-                        SaiPaint.UIColors.instance.UpdateColors();
+                        TorvavoPaint.UIColors.instance.UpdateColors();
                         Invalidate(true);
                     }
                     break;

@@ -10,7 +10,7 @@ namespace ViewData
 	/// Knows which device buttons select shift states (the buttons of the shifts' selection
 	/// sets), kept up to date as the profile and its shifts change.
 	/// </summary>
-	class ShiftStateManager
+	public class ShiftStateManager
 	{
 		private ShiftList m_shiftList;
 		private List<uint> m_shiftButtons = new List<uint>();

@@ -17,7 +17,7 @@ namespace ViewData
 	/// views, docks them in the container and shows one; the Views button and the views' own
 	/// change-view buttons switch between them.
 	/// </summary>
-	class ViewManager
+	public class ViewManager
 	{
 		private const string RegistryKeyName = "Software\\Zalvazo\\ProfileEditor\\Views";
 
