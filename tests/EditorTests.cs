@@ -43,16 +43,23 @@ namespace ProfileEditor.Tests
         public void Dispose()
         {
             if (form != null && !form.IsDisposed) Answer(() => form.Close(), Click("No"));
-            // One program runs one window; the device list is shared, so the closed windows'
-            // handlers go with them.
-            foreach (string name in new[] { "OnDeviceAdded", "OnDeviceRemoved" })
-                typeof(SaiDevice.DeviceList).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Zalvazo.DeviceSeeds.Seeds.Instance.DeviceList, null);
+            ForgetDeviceHandlers();
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKey))
             {
                 if (savedTips == null) key.DeleteValue("ShowStartupPage", false); else key.SetValue("ShowStartupPage", savedTips);
             }
             foreach (var variable in savedEnvironment) Environment.SetEnvironmentVariable(variable.Key, variable.Value);
             Directory.Delete(folder, true);
+        }
+
+        /// <summary>
+        /// One program runs one window; the device list is shared, so the closed windows'
+        /// handlers go with them.
+        /// </summary>
+        internal static void ForgetDeviceHandlers()
+        {
+            foreach (string name in new[] { "OnDeviceAdded", "OnDeviceRemoved" })
+                typeof(SaiDevice.DeviceList).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Zalvazo.DeviceSeeds.Seeds.Instance.DeviceList, null);
         }
 
         void Start(params string[] args)
@@ -86,7 +93,7 @@ namespace ProfileEditor.Tests
         /// Runs act; each window that opens meanwhile gets the next answer. Returns the type and
         /// text of each window that opened.
         /// </summary>
-        static List<string> Answer(Action act, params Action<Form>[] answers)
+        internal static List<string> Answer(Action act, params Action<Form>[] answers)
         {
             List<string> opened = new List<string>();
             HashSet<Form> known = new HashSet<Form>(Application.OpenForms.Cast<Form>());
@@ -125,7 +132,7 @@ namespace ProfileEditor.Tests
                 .GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(window)));
         }
 
-        static Action<Form> Click(string button)
+        internal static Action<Form> Click(string button)
         {
             return window => All(window).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
         }
@@ -133,7 +140,7 @@ namespace ProfileEditor.Tests
         /// <summary>
         /// Types the path into a file dialog's name box and presses its Open or Save button.
         /// </summary>
-        static Action<Form> Choose(string path)
+        internal static Action<Form> Choose(string path)
         {
             return window =>
             {

@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using EditorControl = Zalvazo.ProfileEditor_Control.MainForm;
+
+namespace ProfileEditor.Tests
+{
+    /// <summary>
+    /// The editor control in a window, hosted as examples/ProfileEditorControl hosts it.
+    /// </summary>
+    public class ProfileEditorControlTests : IDisposable
+    {
+        readonly string folder = Path.Combine(Path.GetTempPath(), "controltests-" + Guid.NewGuid().ToString("N"));
+        readonly Form window = new Form();
+        readonly EditorControl editor = new EditorControl();
+
+        public ProfileEditorControlTests()
+        {
+            Directory.CreateDirectory(folder);
+            editor.Dock = DockStyle.Fill;
+            window.Controls.Add(editor);
+            window.FormClosing += delegate(object sender, FormClosingEventArgs e) { e.Cancel = !editor.AskForClose(); };
+        }
+
+        public void Dispose()
+        {
+            if (!window.IsDisposed) EditorTests.Answer(() => window.Close(), EditorTests.Click("No"));
+            EditorTests.ForgetDeviceHandlers();
+            Directory.Delete(folder, true);
+        }
+
+        T Field<T>(string name)
+        {
+            return (T)typeof(EditorControl).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+        }
+
+        [Fact]
+        public void SaveAsFromTheToolbarWritesTheProfileAndClosingAsksAboutChanges()
+        {
+            window.Show();
+            Assert.True(EditorTests.PumpUntil(() => Field<ProfileDoc>("docProfile") != null));
+            string path = Path.Combine(folder, "race.pr0");
+            EditorTests.Answer(() => Field<ToolStripMenuItem>("m_toolStripMenuItemSaveAs").PerformClick(), EditorTests.Choose(path));
+            Assert.Contains("[profile name=race", File.ReadAllText(path));
+
+            Field<ProfileDoc>("docProfile").SetDirty();
+            Assert.Contains("Do you want to save the changes to " + path + "?", Assert.Single(EditorTests.Answer(() => window.Close(), EditorTests.Click("Cancel"))));
+            Assert.True(window.Visible);
+            EditorTests.Answer(() => window.Close(), EditorTests.Click("No"));
+            Assert.True(window.IsDisposed);
+        }
+    }
+}
