@@ -1,5 +1,4 @@
 using Zalvazo.Interfaces;
-using Zalvazo.RegistryHelpers;
 using Zalvazo.Views;
 using System;
 using System.Collections.Generic;
