@@ -6,10 +6,7 @@ using System.Collections.ObjectModel;
 using System.CodeDom.Compiler;
 using Microsoft.Win32.SafeHandles;
 
-using Zalvazo.Handlers;
 using Zalvazo.Interfaces;
-using Zalvazo.Macros;
-using Zalvazo.Extenders;
 using Zalvazo.Views;
 
 namespace P3200
