@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using SDFolders;
 using Xunit;
 
 namespace ProfileEditor.Tests
@@ -28,11 +29,14 @@ namespace ProfileEditor.Tests
         public EditorTests()
         {
             Directory.CreateDirectory(Path.Combine(folder, "devices"));
-            foreach (var variable in new[] { new[] { "SIMULATED_DEVICES", "devices" }, new[] { "XDG_DOCUMENTS_DIR", "documents" } })
+            foreach (var variable in new[] { new[] { "SIMULATED_DEVICES", "devices" }, new[] { "XDG_DOCUMENTS_DIR", "documents" }, new[] { "XDG_DATA_HOME", "data" } })
             {
                 savedEnvironment[variable[0]] = Environment.GetEnvironmentVariable(variable[0]);
                 Environment.SetEnvironmentVariable(variable[0], Path.Combine(folder, variable[1]));
             }
+            // The Generic Controller alone, so that it is the device type the editor starts on.
+            Directory.CreateDirectory(Folders.LocalSeed);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "Default.seed"), Path.Combine(Folders.LocalSeed, "Default.seed"));
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKey))
             {
                 savedTips = key.GetValue("ShowStartupPage");
