@@ -47,23 +47,16 @@ namespace ProfileEditor.Tests
         public void Dispose()
         {
             if (form != null && !form.IsDisposed) Answer(() => form.Close(), Click("No"));
-            ForgetDeviceHandlers();
+            // One program runs one window; the device list is shared, so the closed windows'
+            // handlers go with them.
+            foreach (string name in new[] { "OnDeviceAdded", "OnDeviceRemoved" })
+                typeof(SaiDevice.DeviceList).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Zalvazo.DeviceSeeds.Seeds.Instance.DeviceList, null);
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKey))
             {
                 if (savedTips == null) key.DeleteValue("ShowStartupPage", false); else key.SetValue("ShowStartupPage", savedTips);
             }
             foreach (var variable in savedEnvironment) Environment.SetEnvironmentVariable(variable.Key, variable.Value);
             Directory.Delete(folder, true);
-        }
-
-        /// <summary>
-        /// One program runs one window; the device list is shared, so the closed windows'
-        /// handlers go with them.
-        /// </summary>
-        internal static void ForgetDeviceHandlers()
-        {
-            foreach (string name in new[] { "OnDeviceAdded", "OnDeviceRemoved" })
-                typeof(SaiDevice.DeviceList).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Zalvazo.DeviceSeeds.Seeds.Instance.DeviceList, null);
         }
 
         void Start(params string[] args)

@@ -12,6 +12,9 @@ namespace ProfileEditor.Tests
     /// </summary>
     public class ProfileEditorControlTests : IDisposable
     {
+        // The editor tests' surroundings: a seed folder with the Generic Controller alone, no
+        // device plugged in; their Dispose lets go of the closed control's device handlers.
+        readonly EditorTests surroundings = new EditorTests();
         readonly string folder = Path.Combine(Path.GetTempPath(), "controltests-" + Guid.NewGuid().ToString("N"));
         readonly Form window = new Form();
         readonly EditorControl editor = new EditorControl();
@@ -27,7 +30,7 @@ namespace ProfileEditor.Tests
         public void Dispose()
         {
             if (!window.IsDisposed) EditorTests.Answer(() => window.Close(), EditorTests.Click("No"));
-            EditorTests.ForgetDeviceHandlers();
+            surroundings.Dispose();
             Directory.Delete(folder, true);
         }
 
@@ -41,6 +44,7 @@ namespace ProfileEditor.Tests
         {
             window.Show();
             Assert.True(EditorTests.PumpUntil(() => Field<ProfileDoc>("docProfile") != null));
+            Assert.Equal("3cde3379-47bb-4002-83d6-702b20a5e680", Field<ProfileDoc>("docProfile").CurrentController.Guid.ToString());
             string path = Path.Combine(folder, "race.pr0");
             EditorTests.Answer(() => Field<ToolStripMenuItem>("m_toolStripMenuItemSaveAs").PerformClick(), EditorTests.Choose(path));
             Assert.Contains("[profile name=race", File.ReadAllText(path));
