@@ -9,7 +9,6 @@ namespace BmpView
   using Base = BraveRia.Base;
   using BraveRia.Schema;
   using BraveRia.Validator;
-  using BraveRia.Schema.Quicker;
 
   /// <summary>
   /// Holds the schema for the picture view. Each element tag is tied to the factory that builds its

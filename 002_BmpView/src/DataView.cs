@@ -8,7 +8,6 @@ using BraveRia.Schema.SD;
 using Zalvazo.Interfaces;
 using Zalvazo.CustomArgs;
 using Zalvazo.ViewData;
-using Zalvazo.CustomCheckBox;
 
 namespace BmpView
 {

@@ -93,7 +93,7 @@ namespace BmpView
 
 		private List <ActiveHighlight> lActiveHighlight            = new List <ActiveHighlight>();
 		private List <ActiveHighlight> lActiveHighlightGroupedControls = new List <ActiveHighlight>();
-		private Controller              cController                = null;
+		private BraveRia.Schema.SD.Controller              cController                = null;
 		private ControlList             clControlList              = null;
 		private IProfileEvents          ipProfileEvents            = null;
         private ActiveHighlight         ahMouseButtonPressedOn     = null;
@@ -379,7 +379,7 @@ namespace BmpView
 		/// CellDataControl must get the profile before NewProfileData runs, because that method
 		/// sets its displayed shift.
 		/// </summary>
-		public void InitData (Profile profile, Controller controller)
+		public void InitData (Profile profile, BraveRia.Schema.SD.Controller controller)
 		{
 			//prepare default data
 			CellDataControl.InitData (profile, controller);
@@ -457,17 +457,17 @@ namespace BmpView
 					{
 						switch (child.Tag)
 						{
-							case Id.StaticTag		: id			= child as Id;			
+							case "id"		: id			= child as Id;			
 								break;
-							case ActivePos.StaticTag			: pos			= child as ActivePos;		
+							case "pos"			: pos			= child as ActivePos;		
 								break;
-							case Default.StaticTag	: buttonDefault	= child as Default;		
+							case "default"	: buttonDefault	= child as Default;		
 								break;
-							case Over.StaticTag		: buttonOver	= child as Over;		
+							case "over"		: buttonOver	= child as Over;		
 								break;
-							case Pressed.StaticTag	: buttonPressed	= child as Pressed;		
+							case "pressed"	: buttonPressed	= child as Pressed;		
 								break;
-							case Anchor.StaticTag	: anchor		= child as Anchor;		
+							case "anchor"	: anchor		= child as Anchor;		
 								break;
 						}
 					}
