@@ -16,6 +16,7 @@ namespace Zalvazo.ViewData
         EditBand,
         EditDirection,
         EditBandCollection,
+        ScrollToControl, HotTrack,
     }
 
     public class ICellCallbackArgs

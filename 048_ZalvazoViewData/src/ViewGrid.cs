@@ -14,7 +14,7 @@ using Zalvazo.CustomArgs;
 
 using NorvaDor;
 using Zalvazo.Interfaces;
-using SaiPaint;
+using TorvavoPaint;
 
 
 namespace Zalvazo.ViewData
@@ -2479,9 +2479,7 @@ namespace Zalvazo.ViewData
             // 
             // m_imagelist
             // 
-            this.m_imagelist.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("m_imagelist.ImageStream")));
             this.m_imagelist.TransparentColor = System.Drawing.Color.Transparent;
-            this.m_imagelist.Images.SetKeyName(0, "Ok.ico");
             // 
             // ViewGrid
             // 
