@@ -6,7 +6,7 @@ using Zalvazo.CustomArgs;
 
 using BraveRia.Schema.SD;
 
-using IxraDex;
+using TorvavoProfileCommon;
 using Zalvazo.ViewData;
 
 namespace GridView

@@ -19,7 +19,7 @@ using TorvavoPaint;
 
 namespace Zalvazo.ViewData
 {
-    public class ViewGrid : UserControl, IDragColumns
+    public partial class ViewGrid : UserControl, IDragColumns
     {
         #region Support_Utility_Classes_and_Enumerations
 

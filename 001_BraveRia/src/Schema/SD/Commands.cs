@@ -93,7 +93,8 @@ namespace BraveRia.Schema.SD
     }
 
     /// <summary>
-    /// One block of an action command.
+    /// One block of an action command. Key is the key a key block sends, by its
+    /// System.Windows.Forms.Keys name (for example "A" or "ControlKey").
     /// </summary>
     public sealed class ActionBlock : Base
     {
@@ -103,6 +104,7 @@ namespace BraveRia.Schema.SD
         private const string s_tag = "block";
         private uint m_blockType = (uint)EnumBlockType.KeyBlock;
         private uint m_playbackType = (uint)EnumPlaybackType.Press;
+        private string m_key;
 
         public ActionBlock(Base parent) : base(parent) { }
 
@@ -114,11 +116,13 @@ namespace BraveRia.Schema.SD
 
         public EnumBlockType BlockType { get { return (EnumBlockType)m_blockType; } }
         public EnumPlaybackType PlaybackType { get { return (EnumPlaybackType)m_playbackType; } }
+        public string Key { get { return m_key; } set { m_key = value; } }
 
         protected override void Persist(IPersistAttributes stream, IMsgSink msgSink)
         {
             stream.Persist(this, "type", EnumNames<EnumBlockType>.Instance, ref m_blockType, (uint)EnumBlockType.KeyBlock);
             stream.Persist(this, "playback", EnumNames<EnumPlaybackType>.Instance, ref m_playbackType, (uint)EnumPlaybackType.Press);
+            stream.Persist(this, "key", ref m_key, null);
         }
     }
 }
