@@ -17,7 +17,7 @@ namespace Zalvazo.Menu
             this.Renderer = new ColouredMenuRenderer();
         }
 
-        private class ColouredMenuRenderer : ToolStripSystemRenderer
+        private class ColouredMenuRenderer : ToolStripProfessionalRenderer
         {
             protected override void OnRenderToolStripBackground(ToolStripRenderEventArgs e)
             {

@@ -26,8 +26,8 @@ namespace TorvavoPaint
             s_cellHeaderColor = Blend(SystemColors.Control, SystemColors.ControlDark, 0.25f);
             s_cellHeader = new SolidBrush(s_cellHeaderColor);
             s_cellBackground = new SolidBrush(SystemColors.Window);
-            s_windowBlendBrush = new SolidBrush(Blend(SystemColors.Window, SystemColors.Highlight, 0.3f));
-            s_windowBlendBrushLess = new SolidBrush(Blend(SystemColors.Window, SystemColors.Highlight, 0.15f));
+            s_windowBlendBrush = new SolidBrush(Color.FromArgb(160, SystemColors.Window));
+            s_windowBlendBrushLess = new SolidBrush(Color.FromArgb(80, SystemColors.Window));
         }
 
         /// <summary>
