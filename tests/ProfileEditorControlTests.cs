@@ -45,6 +45,8 @@ namespace ProfileEditor.Tests
             window.Show();
             Assert.True(EditorTests.PumpUntil(() => Field<ProfileDoc>("docProfile") != null));
             Assert.Equal("3cde3379-47bb-4002-83d6-702b20a5e680", Field<ProfileDoc>("docProfile").CurrentController.Guid.ToString());
+            // The seed's view asks for the toolbar.
+            Assert.True(EditorTests.PumpUntil(() => Field<ToolStrip>("m_toolStrip").Visible));
             string path = Path.Combine(folder, "race.pr0");
             EditorTests.Answer(() => Field<ToolStripMenuItem>("m_toolStripMenuItemSaveAs").PerformClick(), EditorTests.Choose(path));
             Assert.Contains("[profile name=race", File.ReadAllText(path));
