@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using BraveRia;
 using BraveRia.Schema.SD;
 using System.Drawing.Text;
-using SaiEdit;
+using TorvavoEdit;
 
 namespace Zalvazo.ViewData
 {
@@ -46,10 +46,10 @@ namespace Zalvazo.ViewData
             ListView.Clear();
             List<string> groups = new List<string>();
             groups.Add("Key Presses");
-            groups.Add("Macros");
             groups.Add("Advanced Commands");
-            groups.Add("Temporal Commands");
+            groups.Add("Macros");
             groups.Add("Cycle Commands");
+            groups.Add("Temporal Commands");
 
             foreach (string g in groups)
             {
@@ -81,8 +81,8 @@ namespace Zalvazo.ViewData
                             lvi.Tag = command;
                             lvi.Text = command.Name;
                             lvi.ImageIndex = CommandImageIndex(command);
-                            // Image index 0 to 4 also selects the group: key press, macro,
-                            // advanced, temporal, cycle.
+                            // Image index 0 to 4 also selects the group: key press,
+                            // advanced, macro, cycle, temporal.
                             lvi.Group = ListView.Groups[lvi.ImageIndex];
                             ListView.Items.Add(lvi);
                         }
@@ -213,7 +213,7 @@ namespace Zalvazo.ViewData
                     }
                 }
             }
-            else if (node is ControlMiniStick)
+            else if (node is ControlMiniStick || node is ControlSlider)
             {
                 foreach (Base b in node)
                 {

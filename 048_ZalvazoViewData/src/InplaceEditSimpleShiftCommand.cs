@@ -1,5 +1,5 @@
-using SaiEdit;
-using SaiEdit.Utils;
+using TorvavoEdit;
+using TorvavoEdit.Utils;
 using NorvaDor;
 using BraveRia;
 using BraveRia.Schema.SD;

@@ -55,7 +55,7 @@ namespace Zalvazo.ViewData
                 Shift clash = m_shiftList.ClashesWithSelectionSet(m_shift);
 
                 // draw the control lists and buttons
-                SaiEdit.SelectionSetEditor.DrawData(graphics, rectangle, buttons,
+                TorvavoEdit.SelectionSetEditor.DrawData(graphics, rectangle, buttons,
                     m_controlList,
                     clash == null ? SystemBrushes.Window : SystemBrushes.Control);
             }
@@ -72,7 +72,7 @@ namespace Zalvazo.ViewData
                 // the shift even if no button is then chosen.
                 buttons = SelectionSet.CreateNode(m_shift);
             }
-            SaiEdit.SelectionSetEditor.ShowMenu(Cursor.Position, buttons, m_controlList, ShiftButtonChangeHandler);
+            TorvavoEdit.SelectionSetEditor.ShowMenu(Cursor.Position, buttons, m_controlList, ShiftButtonChangeHandler);
         }
         #region Properties
 
