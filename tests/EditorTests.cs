@@ -24,7 +24,7 @@ namespace ProfileEditor.Tests
         readonly string folder = Path.Combine(Path.GetTempPath(), "editortests-" + Guid.NewGuid().ToString("N"));
         readonly Dictionary<string, string> savedEnvironment = new Dictionary<string, string>();
         readonly object savedTips;
-        MainForm form;
+        internal MainForm form;
 
         public EditorTests()
         {
@@ -59,19 +59,19 @@ namespace ProfileEditor.Tests
             Directory.Delete(folder, true);
         }
 
-        void Start(params string[] args)
+        internal void Start(params string[] args)
         {
             form = new MainForm(args);
             form.Show();
             Pump(200);
         }
 
-        T Field<T>(string name)
+        internal T Field<T>(string name)
         {
             return (T)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
-        ProfileDoc Doc { get { return Field<ProfileDoc>("docProfile"); } }
+        internal ProfileDoc Doc { get { return Field<ProfileDoc>("docProfile"); } }
 
         static void Pump(int milliseconds)
         {
@@ -111,7 +111,7 @@ namespace ProfileEditor.Tests
             return opened;
         }
 
-        static IEnumerable<Control> All(Control parent)
+        internal static IEnumerable<Control> All(Control parent)
         {
             foreach (Control child in parent.Controls)
             {
@@ -146,7 +146,7 @@ namespace ProfileEditor.Tests
             };
         }
 
-        string NewProfilePath(string name)
+        internal string NewProfilePath(string name)
         {
             return Path.Combine(folder, name + ".pr0");
         }
