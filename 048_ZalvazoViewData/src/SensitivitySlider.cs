@@ -37,6 +37,8 @@ namespace Zalvazo.ViewData
             parent.Controls.Add(this);
             BringToFront();
             Focus();
+            // The grid pressed on never sees this button's release, so it gives up the mouse.
+            parent.Capture = false;
             Capture = true;
 
             Point point = PointToClient(Control.MousePosition);
@@ -44,6 +46,15 @@ namespace Zalvazo.ViewData
             {
                 SetFromX(point.X);
             }
+        }
+
+        /// <summary>
+        /// Where the pointer is across the slider. A release queued before the slider took the
+        /// mouse still carries the grid's coordinates, so the events' own are not used.
+        /// </summary>
+        private int PointerX
+        {
+            get { return PointToClient(Control.MousePosition).X; }
         }
 
         /// <summary>
@@ -137,20 +148,20 @@ namespace Zalvazo.ViewData
             base.OnMouseMove(e);
             if (Capture)
             {
-                SetFromX(e.X);
+                SetFromX(PointerX);
             }
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
-            SetFromX(e.X);
+            SetFromX(PointerX);
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
-            SetFromX(e.X);
+            SetFromX(PointerX);
             Finish(true);
         }
 
