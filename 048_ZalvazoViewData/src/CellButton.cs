@@ -20,6 +20,7 @@ namespace Zalvazo.ViewData
         private const int TokenName = 2;
         private const int TokenData = 3;
         private const uint PressedValue = 1;
+        private const string LatchedText = "Latched";
 
         private ControlButton m_button;
 
@@ -143,6 +144,22 @@ namespace Zalvazo.ViewData
             {
                 Band band = PressedBand();
                 menu = GetStandardMenu(null, band.Command, new MenuItemEventArgs(band, cellRectangle), ControlRoleFallback, band);
+            }
+
+            // A latchable button stays pressed after a press while it is latched; the device
+            // takes the setting from the controller's button, the same in every shift.
+            ControlButton template = TemplateNodeControl as ControlButton;
+            if (template != null && template.Latchable)
+            {
+                ToolStripMenuItem latched = new ToolStripMenuItem(LatchedText);
+                latched.Checked = template.Latched;
+                latched.Click += delegate
+                {
+                    template.Latched = !template.Latched;
+                    Notifications.CallDataChanged(template);
+                };
+                menu.Items.Add(new ToolStripSeparator());
+                menu.Items.Add(latched);
             }
             menu.Show(parent, x, y);
         }

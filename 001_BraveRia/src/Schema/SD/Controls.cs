@@ -254,7 +254,7 @@ namespace BraveRia.Schema.SD
         public override string Tag { get { return s_tag; } }
 
         public bool Latchable { get { return m_latchable; } }
-        public bool Latched { get { return m_latched; } }
+        public bool Latched { get { return m_latched; } set { m_latched = value; } }
 
         protected override void Persist(IPersistAttributes stream, IMsgSink msgSink)
         {
