@@ -1476,6 +1476,7 @@ namespace ProfileEditor
 		{
 
 			SetDeviceReaderButtonsLatchedState(lDeviceReaders);
+			SetTitle();
 
 		}
 
