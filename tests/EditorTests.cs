@@ -24,7 +24,7 @@ namespace ProfileEditor.Tests
         readonly string folder = Path.Combine(Path.GetTempPath(), "editortests-" + Guid.NewGuid().ToString("N"));
         readonly Dictionary<string, string> savedEnvironment = new Dictionary<string, string>();
         readonly object savedTips;
-        MainForm form;
+        internal MainForm form;
 
         public EditorTests()
         {
@@ -59,21 +59,21 @@ namespace ProfileEditor.Tests
             Directory.Delete(folder, true);
         }
 
-        void Start(params string[] args)
+        internal void Start(params string[] args)
         {
             form = new MainForm(args);
             form.Show();
             Pump(200);
         }
 
-        T Field<T>(string name)
+        internal T Field<T>(string name)
         {
             return (T)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
-        ProfileDoc Doc { get { return Field<ProfileDoc>("docProfile"); } }
+        internal ProfileDoc Doc { get { return Field<ProfileDoc>("docProfile"); } }
 
-        static void Pump(int milliseconds)
+        internal static void Pump(int milliseconds)
         {
             Stopwatch clock = Stopwatch.StartNew();
             while (clock.ElapsedMilliseconds < milliseconds) { Application.DoEvents(); Thread.Sleep(10); }
@@ -90,7 +90,7 @@ namespace ProfileEditor.Tests
         /// Runs act; each window that opens meanwhile gets the next answer. Returns the type and
         /// text of each window that opened.
         /// </summary>
-        static List<string> Answer(Action act, params Action<Form>[] answers)
+        internal static List<string> Answer(Action act, params Action<Form>[] answers)
         {
             List<string> opened = new List<string>();
             HashSet<Form> known = new HashSet<Form>(Application.OpenForms.Cast<Form>());
@@ -111,7 +111,7 @@ namespace ProfileEditor.Tests
             return opened;
         }
 
-        static IEnumerable<Control> All(Control parent)
+        internal static IEnumerable<Control> All(Control parent)
         {
             foreach (Control child in parent.Controls)
             {
@@ -129,7 +129,7 @@ namespace ProfileEditor.Tests
                 .GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(window)));
         }
 
-        static Action<Form> Click(string button)
+        internal static Action<Form> Click(string button)
         {
             return window => All(window).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
         }
@@ -137,7 +137,7 @@ namespace ProfileEditor.Tests
         /// <summary>
         /// Types the path into a file dialog's name box and presses its Open or Save button.
         /// </summary>
-        static Action<Form> Choose(string path)
+        internal static Action<Form> Choose(string path)
         {
             return window =>
             {
@@ -146,7 +146,7 @@ namespace ProfileEditor.Tests
             };
         }
 
-        string NewProfilePath(string name)
+        internal string NewProfilePath(string name)
         {
             return Path.Combine(folder, name + ".pr0");
         }

@@ -1,0 +1,374 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using BraveRia;
+using BraveRia.Schema.SD;
+using Microsoft.Win32;
+using NorvaDor;
+using PInvoke;
+using TorvavoEdit;
+using Xunit;
+using Zalvazo.Hid;
+using Zalvazo.Menu;
+using Zalvazo.ViewData;
+
+namespace ProfileEditor.Tests
+{
+    /// <summary>
+    /// The grid view's jobs on the Generic Controller, in the running MainForm: the mouse is put
+    /// where a user points and the grid gets the window messages a user's mouse and keys send.
+    /// </summary>
+    public class GridTests : IDisposable
+    {
+        const uint Button1 = 0x90001, Button3 = 0x90003, XAxis = 0x10030, YAxis = 0x10031, Hat = 0x10039, MiniX = 0x10033, Pointer = 0x10001;
+        const string Normal = "e8ba5133-845e-4098-ba2e-a44ac0d1be72", Fire = "9b790ecf-b618-4210-a453-7b99414ed059", Jump = "312d102b-2a67-4408-8768-cef017e5f482";
+        const string EditorKey = "Software\\Zalvazo\\ProfileEditor";
+
+        /// <summary>
+        /// Two shifts: in Normal the X axis moves the mouse along X; Shifted falls back to Normal,
+        /// has its own unprogrammed X axis, a Y axis moving the mouse along X and Fire on Button 1.
+        /// </summary>
+        const string TwoShifts = "[profile name=Two version=3 [controllers [controller guid=3cde3379-47bb-4002-83d6-702b20a5e680 name='Generic Controller' [shifts\n" +
+            "[shift guid=" + Normal + " name=Normal [assignments [axis hid=0x00010030 role=Mouse [mousex sensitivity=15]]]]\n" +
+            "[shift guid=0c2f7a41-5d3e-4b8f-9a61-2e4d6c8b0f13 name=Shifted fallback=" + Normal + " [assignments\n" +
+            "  [button hid=0x00090001 role=Bands [bands [band value=1 command=" + Fire + "]]]\n" +
+            "  [axis hid=0x00010030 role=Unprogrammed] [axis hid=0x00010031 role=Mouse [mousex sensitivity=10]]]]]]]]";
+
+        static readonly MethodInfo WndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        readonly EditorTests editor = new EditorTests();
+        readonly object savedAlwaysCopy;
+        ViewGrid grid;
+
+        public GridTests()
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(EditorKey))
+            {
+                savedAlwaysCopy = key.GetValue("AlwaysCopySeedCommand");
+                key.DeleteValue("AlwaysCopySeedCommand", false);
+            }
+            editor.Start();
+            // On the screen (640 x 480 under xvfb-run), so the pointer can be put anywhere on it.
+            editor.form.Bounds = new Rectangle(0, 0, 600, 460);
+            FindGrid();
+        }
+
+        public void Dispose()
+        {
+            InplaceEditManager.Instance.Close(true);
+            foreach (ColouredMenuStrip menu in Menus()) menu.Close();
+            editor.Dispose();
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(EditorKey))
+            {
+                if (savedAlwaysCopy == null) key.DeleteValue("AlwaysCopySeedCommand", false); else key.SetValue("AlwaysCopySeedCommand", savedAlwaysCopy);
+            }
+        }
+
+        void FindGrid()
+        {
+            EditorTests.Pump(100);
+            grid = EditorTests.All(editor.form).OfType<ViewGrid>().Single();
+        }
+
+        Column Column(int index) { return grid.Grid.Columns[index]; }
+
+        ICell Cell(uint hid, int column = 0) { return Column(column).OrderedCells.First(c => c != null && c.Hid == hid); }
+
+        T Node<T>(uint hid, int column = 0) where T : NodeControl { return (T)Column(column).ShiftState.FindControl(hid); }
+
+        /// <summary>
+        /// Where the grid shows the cell now, in its client coordinates: columns side by side,
+        /// rows under the header, a group's cells under its header row.
+        /// </summary>
+        Rectangle Bounds(ICell cell, int column = 0)
+        {
+            int x = -ScrollApi.ScrollApiClass.HScrollPos(grid.Handle);
+            for (int c = 0; c < column; c++) x += Column(c).Width + 1;
+            int y = grid.Grid.MaxHeaderCellHeight + 1 - ScrollApi.ScrollApiClass.VScrollPos(grid.Handle);
+            for (int row = 0; ; y += grid.Grid.MaxRowHeight(row++))
+            {
+                ICell top = Column(column).Cells[row];
+                if (top == cell) return new Rectangle(x, y, Column(column).Width, grid.Grid.MaxRowHeight(row) - 1);
+                CellGroup group = top as CellGroup;
+                if (group != null && group.ChildCells.Contains(cell))
+                {
+                    int childY = y + CellBase.CellHeight + 1;
+                    foreach (ICell child in group.ChildCells.TakeWhile(c => c != cell)) childY += child.Height;
+                    return new Rectangle(x, childY, Column(column).Width - 6, cell.Height - 1);
+                }
+            }
+        }
+
+        static Point MenuButton(Rectangle cell) { return new Point(cell.Right - 10, cell.Y + 10); }
+
+        static void Send(Control control, int message, int wParam, Point point)
+        {
+            Message m = Message.Create(control.Handle, message, (IntPtr)wParam, (IntPtr)((point.Y << 16) | (point.X & 0xffff)));
+            WndProc.Invoke(control, new object[] { m });
+        }
+
+        /// <summary>
+        /// Puts the pointer on the point and moves it there a pixel at a time.
+        /// </summary>
+        void Hover(Control control, Point point)
+        {
+            Cursor.Position = control.PointToScreen(point);
+            Send(control, 0x200, 0, point);
+            EditorTests.Pump(50);
+        }
+
+        /// <summary>
+        /// Presses a button at the point and lets it go there, or at release when given; the
+        /// release goes to the control that took the mouse.
+        /// </summary>
+        void Click(Control control, Point point, MouseButtons button = MouseButtons.Left, Point? release = null)
+        {
+            bool left = button == MouseButtons.Left;
+            Hover(control, point);
+            Send(control, left ? 0x201 : 0x204, left ? 1 : 2, point);
+            EditorTests.Pump(50);
+            Control target = new[] { control }.Concat(EditorTests.All(grid)).FirstOrDefault(c => c.Capture) ?? control;
+            Point end = release ?? point;
+            if (release != null)
+            {
+                Cursor.Position = control.PointToScreen(end);
+                Send(target, 0x200, left ? 1 : 2, target.PointToClient(control.PointToScreen(end)));
+            }
+            Send(target, left ? 0x202 : 0x205, 0, target.PointToClient(control.PointToScreen(end)));
+            EditorTests.Pump(100);
+        }
+
+        /// <summary>
+        /// A key pressed on the control: first as the message loop offers it (command keys), then
+        /// to the control itself.
+        /// </summary>
+        static void Key(Control control, Keys key)
+        {
+            Message down = Message.Create(control.Handle, 0x100, (IntPtr)key, IntPtr.Zero);
+            if (!control.PreProcessMessage(ref down))
+            {
+                WndProc.Invoke(control, new object[] { down });
+                WndProc.Invoke(control, new object[] { Message.Create(control.Handle, 0x101, (IntPtr)key, IntPtr.Zero) });
+            }
+            EditorTests.Pump(50);
+        }
+
+        static IEnumerable<ColouredMenuStrip> Menus()
+        {
+            List<WeakReference> strips = (List<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            return strips.Select(s => s.Target).OfType<ColouredMenuStrip>().Where(m => m.Visible).ToList();
+        }
+
+        /// <summary>
+        /// The texts of the open menu's items, "(x)" after a checked one and "(-)" after a
+        /// disabled one.
+        /// </summary>
+        static string[] MenuItems()
+        {
+            return Menus().Single().Items.OfType<ToolStripMenuItem>().Select(i => i.Text + (i.Checked ? " (x)" : "") + (i.Enabled ? "" : " (-)")).ToArray();
+        }
+
+        static void Pick(string text)
+        {
+            ColouredMenuStrip menu = Menus().Single();
+            menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == text).PerformClick();
+            menu.Close();
+            EditorTests.Pump(100);
+        }
+
+        T Editor<T>() where T : Control { return EditorTests.All(grid).OfType<T>().Single(); }
+
+        bool Editing { get { return EditorTests.All(grid).Any(c => c is IInplaceEdit); } }
+
+        /// <summary>
+        /// Types keys into an open command editor, names the command when a name is given, and
+        /// presses Enter.
+        /// </summary>
+        void TypeCommand(string name, params Keys[] keys)
+        {
+            TextBox[] boxes = EditorTests.All(Editor<ActionCommandEditor>()).OfType<TextBox>().ToArray();
+            TextBox keysBox = boxes.Single(b => b.ReadOnly);
+            foreach (Keys key in keys) Key(keysBox, key);
+            if (name != null) boxes.Single(b => !b.ReadOnly).Text = name;
+            Key(keysBox, Keys.Return);
+        }
+
+        void AssertChanged()
+        {
+            Assert.True(editor.Doc.IsDirty);
+            Assert.EndsWith(" *", editor.form.Text);
+        }
+
+        /// <summary>
+        /// Saves the profile under a new name, starts a new one and opens the saved one again;
+        /// returns the file's text.
+        /// </summary>
+        string SaveAndReopen()
+        {
+            string path = editor.NewProfilePath("grid");
+            EditorTests.Answer(() => editor.Field<ToolStripMenuItem>("m_toolStripMenuItemSaveAs").PerformClick(), EditorTests.Choose(path));
+            EditorTests.Answer(() => editor.Field<ToolStripButton>("m_toolStripButtonNew").PerformClick());
+            EditorTests.Answer(() => editor.Field<ToolStripButton>("m_toolStripButtonOpen").PerformClick(), EditorTests.Choose(path));
+            FindGrid();
+            return File.ReadAllText(path);
+        }
+
+        void OpenTwoShifts()
+        {
+            string path = editor.NewProfilePath("two");
+            File.WriteAllText(path, TwoShifts);
+            EditorTests.Answer(() => editor.Field<ToolStripButton>("m_toolStripButtonOpen").PerformClick(), EditorTests.Choose(path));
+            FindGrid();
+        }
+
+        /// <summary>
+        /// Drags the column's right edge in the header by dx.
+        /// </summary>
+        void Widen(int column, int dx)
+        {
+            Control header = EditorTests.All(grid).OfType<ViewGridHeader>().Single();
+            int edge = Bounds(Column(column).Cells[0], column).Right;
+            Click(header, new Point(edge, 8), MouseButtons.Left, new Point(edge + dx, 8));
+        }
+
+        [Fact]
+        public void GridOpensOnTheSeedAndAfterNewAndOpen()
+        {
+            Assert.Equal(new[] { "Normal" }, grid.Grid.Columns.Select(c => c.ShiftState.Name));
+            Assert.Same(editor.Doc.CurrentController.FindChildRecursive(ShiftList.StaticTag).GetChild(0), Column(0).ShiftState);
+
+            EditorTests.Answer(() => editor.Field<ToolStripButton>("m_toolStripButtonNew").PerformClick());
+            FindGrid();
+            Assert.Same(editor.Doc.CurrentController.FindChildRecursive(ShiftList.StaticTag).GetChild(0), Column(0).ShiftState);
+
+            OpenTwoShifts();
+            Assert.Equal(new[] { "Normal", "Shifted" }, grid.Grid.Columns.Select(c => c.ShiftState.Name));
+            Assert.True(grid.Visible);
+        }
+
+        [Fact]
+        public void GridShowsEveryControlOfEveryShiftWithItsAssignment()
+        {
+            OpenTwoShifts();
+            ControlList controls = (ControlList)editor.Doc.CurrentController.FindChildRecursive(ControlList.StaticTag);
+            foreach (Column column in grid.Grid.Columns)
+            {
+                Assert.Equal(new[] { "Button 1", "Button 2", "Button 3", "X Axis", "Y Axis", "Hat", "Slider Up", "Slider Down", "Mini Stick", "Mouse Pointer" },
+                    column.Cells.Select(c => NodeControl.FindControl(c.Hid, controls).Name));
+                Assert.Equal(new uint[] { MiniX, 0x10034 }, ((CellGroup)column.Cells[8]).ChildCells.Select(c => c.Hid));
+            }
+            // Rows line up across the shifts: Normal's banded Y axis sets the height of Shifted's.
+            Assert.Equal(Cell(YAxis, 0).Height, Cell(YAxis, 1).Height);
+
+            // Shifted's Button 1 shows Fire and its key where Normal's shows its name only.
+            using (Bitmap picture = new Bitmap(grid.Width, grid.Height))
+            {
+                grid.DrawToBitmap(picture, new Rectangle(Point.Empty, grid.Size));
+                Assert.True(DarkPixels(picture, Bounds(Cell(Button1, 1), 1)) > DarkPixels(picture, Bounds(Cell(Button1, 0), 0)) + 100);
+            }
+        }
+
+        [Fact]
+        public void HoverHotTracksThePartUnderTheMouseAndShowsItsCursor()
+        {
+            Rectangle button = Bounds(Cell(Button1));
+            Hover(grid, new Point(button.X + 20, button.Y + 10));
+            Assert.Same(Cell(Button1), grid.SelectedCell);
+            Assert.True(Cell(Button1).Selected);
+            Assert.Equal(Cursors.IBeam, grid.Cursor);
+
+            Rectangle axis = Bounds(Cell(XAxis));
+            Hover(grid, new Point(axis.X + 40, axis.Y + 50));
+            Assert.Same(Cell(XAxis), grid.SelectedCell);
+            Assert.False(Cell(Button1).Selected);
+            Assert.Equal(Cursors.Hand, grid.Cursor);
+
+            Hover(grid, new Point(axis.X + 40, axis.Y + 50 + Bounds(Cell(Hat)).Y - axis.Y));
+            Assert.Same(Cell(Hat), grid.SelectedCell);
+            Assert.Equal(Cursors.Hand, grid.Cursor);
+
+            Hover(grid, new Point(axis.Right, axis.Y + 5));
+            Assert.Equal(Cursors.VSplit, grid.Cursor);
+            Hover(grid, new Point(axis.Right + 20, axis.Y + 5));
+            Assert.Null(grid.SelectedCell);
+            Assert.Equal(Cursors.Arrow, grid.Cursor);
+
+            // The mini stick's axes are cells of their own.
+            Key(grid, Keys.End);
+            Rectangle mini = Bounds(Cell(MiniX));
+            Hover(grid, new Point(mini.X + 40, mini.Y + 50));
+            Assert.Same(Cell(MiniX), grid.SelectedCell);
+        }
+
+        [Fact]
+        public void KeysTheWheelAndTheScrollBarsScroll()
+        {
+            OpenTwoShifts();
+            editor.form.Size = new Size(300, 260);
+            EditorTests.Pump(200);
+            Func<int> top = () => ScrollApi.ScrollApiClass.VScrollPos(grid.Handle);
+            Func<int> left = () => ScrollApi.ScrollApiClass.HScrollPos(grid.Handle);
+
+            Key(grid, Keys.Down);
+            Assert.Equal(CellBase.CellHeight + 1, top());
+            Send(grid, 0x20A, 120 << 16, new Point(10, 10));
+            Assert.Equal(0, top());
+            Key(grid, Keys.Next);
+            int page = top();
+            Assert.True(page > 2 * (CellBase.CellHeight + 1));
+            Key(grid, Keys.End);
+            int last = top();
+            Assert.True(last > page);
+            Key(grid, Keys.Down);
+            Assert.Equal(last, top());
+            Key(grid, Keys.Home);
+            Assert.Equal(0, top());
+
+            VScrollBar bar = EditorTests.All(grid).OfType<VScrollBar>().Single(b => b.Visible);
+            Click(bar, new Point(bar.Width / 2, bar.Height - 5));
+            Assert.Equal(CellBase.CellHeight + 1, top());
+
+            Key(grid, Keys.Right);
+            Assert.Equal(161, left());
+            HScrollBar across = EditorTests.All(grid).OfType<HScrollBar>().Single(b => b.Visible);
+            Click(across, new Point(5, across.Height / 2));
+            Assert.Equal(0, left());
+        }
+
+        [Fact]
+        public void DraggingAColumnsEdgeChangesItsWidth()
+        {
+            Widen(0, 90);
+            Assert.Equal(250, Column(0).Width);
+            // A column is never narrower than it starts.
+            Widen(0, -200);
+            Assert.Equal(Zalvazo.ViewData.Grid.InitialColumnWidth, Column(0).Width);
+        }
+
+        [Fact]
+        public void DraggingAShiftColumnMovesIt()
+        {
+            OpenTwoShifts();
+            Control header = EditorTests.All(grid).OfType<ViewGridHeader>().Single();
+            Shift normal = Column(0).ShiftState;
+            Click(header, new Point(40, 8), MouseButtons.Left, new Point(Column(0).Width + 40, 8));
+            Assert.Equal(new[] { "Shifted", "Normal" }, grid.Grid.Columns.Select(c => c.ShiftState.Name));
+            // Only the view changes: the profile keeps its shifts' order.
+            Assert.Same(normal, editor.Doc.CurrentController.FindChildRecursive(ShiftList.StaticTag).GetChild(0));
+            Assert.False(editor.Doc.IsDirty);
+        }
+
+        static int DarkPixels(Bitmap picture, Rectangle area)
+        {
+            int count = 0;
+            for (int x = area.Left; x < area.Right; x++)
+                for (int y = area.Top; y < area.Bottom; y++)
+                    if (picture.GetPixel(x, y).GetBrightness() < 0.3) count++;
+            return count;
+        }
+    }
+}
