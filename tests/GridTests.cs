@@ -42,6 +42,7 @@ namespace ProfileEditor.Tests
 
         readonly EditorTests editor = new EditorTests();
         readonly object savedAlwaysCopy;
+        readonly HashSet<ViewGrid> grids = new HashSet<ViewGrid>();
         ViewGrid grid;
 
         public GridTests()
@@ -61,6 +62,10 @@ namespace ProfileEditor.Tests
         {
             InplaceEditManager.Instance.Close(true);
             foreach (ColouredMenuStrip menu in Menus()) menu.Close();
+            // One program runs one window; a grid stays registered with the cells' shared
+            // notifier for good, so the closed window's grid goes with it.
+            foreach (ViewGrid closed in grids)
+                CellBase.ICellCallback.Unregister((Zalvazo.Interfaces.Handler<ICellCallbackArgs>)Delegate.CreateDelegate(typeof(Zalvazo.Interfaces.Handler<ICellCallbackArgs>), closed, "ICellCallbackHandler"));
             editor.Dispose();
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(EditorKey))
             {
@@ -72,6 +77,7 @@ namespace ProfileEditor.Tests
         {
             EditorTests.Pump(100);
             grid = EditorTests.All(editor.form).OfType<ViewGrid>().Single();
+            grids.Add(grid);
         }
 
         Column Column(int index) { return grid.Grid.Columns[index]; }
@@ -152,7 +158,7 @@ namespace ProfileEditor.Tests
             if (!control.PreProcessMessage(ref down))
             {
                 WndProc.Invoke(control, new object[] { down });
-                WndProc.Invoke(control, new object[] { Message.Create(control.Handle, 0x101, (IntPtr)key, IntPtr.Zero) });
+                if (!control.IsDisposed) WndProc.Invoke(control, new object[] { Message.Create(control.Handle, 0x101, (IntPtr)key, IntPtr.Zero) });
             }
             EditorTests.Pump(50);
         }
@@ -360,6 +366,225 @@ namespace ProfileEditor.Tests
             // Only the view changes: the profile keeps its shifts' order.
             Assert.Same(normal, editor.Doc.CurrentController.FindChildRecursive(ShiftList.StaticTag).GetChild(0));
             Assert.False(editor.Doc.IsDirty);
+        }
+
+        static IEnumerable<T> Children<T>(Base node) where T : Base
+        {
+            foreach (Base child in node) if (child is T) yield return (T)child;
+        }
+
+        static PersistRole.EnumRoleType Role(ControlProgrammable control) { return control.RoleType; }
+
+        [Fact]
+        public void AnAxisRoleChangesFromItsMenuAndClashingMouseRolesAreRefused()
+        {
+            OpenTwoShifts();
+            Click(grid, MenuButton(Bounds(Cell(YAxis))));
+            Assert.Equal(new[] { "Unprogrammed", "Fallback", "Bands (x)", "Directional Axis", "Mouse X (-)", "Mouse Y", "Edit Bands" }, MenuItems());
+            Pick("Mouse Y");
+            Assert.Equal(PersistRole.EnumRoleType.Mouse2, Role(Node<ControlAxis>(YAxis)));
+            AssertChanged();
+
+            // Shifted's X would fall back to Normal's Mouse X while Shifted's Y has it.
+            Click(grid, Bounds(Cell(XAxis, 1), 1).Location + new Size(30, 10), MouseButtons.Right);
+            Assert.Equal(new[] { "Unprogrammed (x)", "Fallback (-)", "Bands", "Directional Axis", "Mouse X (-)", "Mouse Y" }, MenuItems());
+            Pick("Directional Axis");
+            Click(grid, MenuButton(Bounds(Cell(YAxis, 1), 1)));
+            Pick("Bands");
+            Click(grid, MenuButton(Bounds(Cell(XAxis, 1), 1)));
+            Pick("Fallback");
+            // Falling back to Normal's X, Shifted's X now moves the mouse along X there.
+            Click(grid, MenuButton(Bounds(Cell(YAxis, 1), 1)));
+            Assert.Contains("Mouse X (-)", MenuItems());
+            Pick("Unprogrammed");
+
+            SaveAndReopen();
+            Assert.Equal(new[] { PersistRole.EnumRoleType.Mouse, PersistRole.EnumRoleType.Mouse2, PersistRole.EnumRoleType.NoRole, PersistRole.EnumRoleType.Unprogrammed },
+                new[] { Node<ControlAxis>(XAxis), Node<ControlAxis>(YAxis), Node<ControlAxis>(XAxis, 1), Node<ControlAxis>(YAxis, 1) }.Select(Role).ToArray());
+            Assert.Equal(1, Cell(XAxis, 1).NCellUnitsHigh);
+        }
+
+        uint[] BandValues(uint hid) { return Children<Band>(Node<ControlAxis>(hid).FindChild(Bands.StaticTag)).Select(b => b.Value).ToArray(); }
+
+        [Fact]
+        public void AnAxisBandsAreEditedInPlace()
+        {
+            Rectangle axis = Bounds(Cell(XAxis));
+            Hover(grid, new Point(axis.X + 40, axis.Y + 50));
+            Click(grid, new Point(axis.X + 105, axis.Y + 10));
+            InplaceBandEditor bands = Editor<InplaceBandEditor>();
+            int top = CellBase.CellHeight + 1, height = bands.Height - top;
+            Func<int, int> at = percent => top + (int)Math.Round(height * percent / 100f);
+
+            Click(bands, new Point(50, at(50)));
+            Click(bands, new Point(50, at(50)), MouseButtons.Left, new Point(50, at(70)));
+            Click(bands, new Point(50, at(20)));
+            Click(bands, new Point(50, at(70)), MouseButtons.Right);
+            Assert.Equal(new uint[] { 100 }, BandValues(XAxis));
+            Key(bands, Keys.Return);
+            Assert.False(Editing);
+            Assert.Equal(new uint[] { 20, 100 }, BandValues(XAxis));
+            AssertChanged();
+
+            Assert.Contains("[band value=20]", SaveAndReopen());
+            Assert.Equal(new uint[] { 20, 100 }, BandValues(XAxis));
+        }
+
+        CommandList Commands { get { return (CommandList)editor.Doc.CurrentProfile.FindChild(CommandList.StaticTag); } }
+
+        [Fact]
+        public void CommandsAreTypedInPlaceOrPickedFromTheMenuAndSeedCommandsAreCopiedAfterAsking()
+        {
+            Rectangle axis = Bounds(Cell(YAxis));
+            Click(grid, new Point(axis.X + 40, axis.Y + 50));
+            TypeCommand("Dash", Keys.D);
+            CommandAction dash = Children<CommandAction>(Commands).Single();
+            Assert.Equal("Dash", dash.Name);
+            Assert.Equal("D", ((ActionBlock)dash.GetChild(0)).Key);
+            Assert.Equal(dash.Guid, ((Band)Node<ControlAxis>(YAxis).FindChild(Bands.StaticTag).GetChild(0)).Command);
+            AssertChanged();
+
+            Click(grid, MenuButton(Bounds(Cell(XAxis))));
+            Pick("Directional Axis");
+            Rectangle down = Bounds(Cell(XAxis));
+            down = new Rectangle(down.X, down.Y + 2 * (CellBase.CellHeight + 1), down.Width - 6, CellBase.CellHeight);
+            Click(grid, MenuButton(down));
+            Assert.Equal(new[] { "Dash", "Fire", "Jump", "Unprogrammed", "Fallback (x)" }, MenuItems());
+            Pick("Fire");
+            Directional directional = (Directional)Node<ControlAxis>(XAxis).FindChild(Directional.StaticTag);
+            Assert.Equal(new Guid(Fire), directional.Down);
+
+            // Fire is the seed's: naming it asks first, and the copy gets the new name.
+            List<string> asked = EditorTests.Answer(() => Click(grid, new Point(down.X + 10, down.Y + 10)),
+                window => { EditorTests.All(window).OfType<CheckBox>().Single().Checked = true; EditorTests.Click("Copy")(window); });
+            Assert.StartsWith("SeedCommandNotify", asked.Single());
+            TypeCommand("My Fire");
+            CommandAction copy = Children<CommandAction>(Commands).Single(c => c.Name == "My Fire");
+            Assert.Equal(new[] { "ControlKey" }, Children<ActionBlock>(copy).Select(b => b.Key));
+            Assert.Equal(copy.Guid, directional.Down);
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(EditorKey)) Assert.Equal(1, key.GetValue("AlwaysCopySeedCommand"));
+
+            // From then on it copies without asking.
+            Rectangle up = new Rectangle(down.X, down.Y - CellBase.CellHeight - 1, down.Width, down.Height);
+            Click(grid, MenuButton(up));
+            Pick("Jump");
+            Assert.Empty(EditorTests.Answer(() => Click(grid, new Point(up.X + 10, up.Y + 10))));
+            Assert.True(Editing);
+            Key(EditorTests.All(Editor<ActionCommandEditor>()).OfType<TextBox>().First(), Keys.Escape);
+
+            string saved = SaveAndReopen();
+            Assert.Contains("name='My Fire'", saved);
+            Assert.Contains("name=Dash", saved);
+            directional = (Directional)Node<ControlAxis>(XAxis).FindChild(Directional.StaticTag);
+            Assert.Equal(new[] { "My Fire", "Jump" }, new[] { directional.Down, directional.Up }.Select(g => SDDataManipulation.FindCommand(Commands, g).Name));
+        }
+
+        [Fact]
+        public void SensitivityIsSetWithTheSliders()
+        {
+            Widen(0, 240);
+            Click(grid, MenuButton(Bounds(Cell(XAxis))));
+            Pick("Mouse X");
+            Click(grid, MenuButton(Bounds(Cell(YAxis))));
+            Pick("Directional Axis");
+            Rectangle x = Bounds(Cell(XAxis)), y = Bounds(Cell(YAxis));
+            Point xEnd = new Point(x.Right - 23, x.Y + 10), yEnd = new Point(y.Right - 23, y.Y + 10);
+
+            Click(grid, xEnd);
+            MouseX mouse = (MouseX)Node<ControlAxis>(XAxis).FindChild(MouseX.StaticTag);
+            Assert.Equal(30u, mouse.Sensitivity);
+            // Dragged off its left end, a slider stops at its least.
+            Click(grid, xEnd, MouseButtons.Left, new Point(x.X + x.Width / 2, x.Y + 10));
+            Assert.Equal(1u, mouse.Sensitivity);
+            Click(grid, yEnd);
+            Directional directional = (Directional)Node<ControlAxis>(YAxis).FindChild(Directional.StaticTag);
+            Assert.Equal(60u, directional.Sensitivity);
+            Assert.False(Editing || EditorTests.All(grid).OfType<SensitivitySlider>().Any());
+            AssertChanged();
+
+            string saved = SaveAndReopen();
+            Assert.Contains("[mousex sensitivity=1]", saved);
+            Assert.Equal(60u, ((Directional)Node<ControlAxis>(YAxis).FindChild(Directional.StaticTag)).Sensitivity);
+        }
+
+        [Fact]
+        public void ButtonsHatsMiniSticksAndThePointerAreEditedFromTheirCells()
+        {
+            string device = Path.Combine(Environment.GetEnvironmentVariable("SIMULATED_DEVICES"), "pad.device");
+            File.WriteAllText(device + ".part", EditorTests.Pad);
+            File.Move(device + ".part", device);
+            List<HidReadDevice> readers = (List<HidReadDevice>)typeof(MainForm).GetField("lDeviceReaders", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.True(EditorTests.PumpUntil(() => readers.Count == 1));
+
+            Rectangle button = Bounds(Cell(Button1));
+            Click(grid, new Point(button.X + 100, button.Y + 10));
+            TypeCommand(null, Keys.F5);
+            Band pressed = (Band)Node<ControlButton>(Button1).FindChild(Bands.StaticTag).GetChild(0);
+            Assert.Equal("Button 1 Untitled", SDDataManipulation.FindCommand(Commands, pressed.Command).Name);
+            AssertChanged();
+
+            Click(grid, Bounds(Cell(Button3)).Location + new Size(30, 10), MouseButtons.Right);
+            Assert.Equal("Latched", MenuItems().Last());
+            Pick("Latched");
+            Assert.True(((ControlButton)NodeControl.FindControl(Button3, (ControlList)editor.Doc.CurrentController.FindChildRecursive(ControlList.StaticTag))).Latched);
+            Assert.True(readers.Single().ControlButtons[Button3].IsLatched);
+
+            Rectangle hat = Bounds(Cell(Hat));
+            Click(grid, new Point(hat.X + hat.Width / 2 + 5, hat.Y + CellBase.CellHeight + 10), MouseButtons.Right);
+            Pick("Jump");
+            Assert.Equal(new Guid(Jump), Children<Band>(Node<ControlHat>(Hat).FindChild(Bands.StaticTag)).Single(b => b.Value == 1).Command);
+
+            Key(grid, Keys.End);
+            Click(grid, MenuButton(Bounds(Cell(MiniX))));
+            Pick("Mouse Y");
+            Assert.Equal(PersistRole.EnumRoleType.Mouse2, Role(Node<ControlAxis>(MiniX)));
+
+            // The pointer moves the mouse and takes nothing: its cell opens no menu.
+            Rectangle pointer = Bounds(Cell(Pointer));
+            Click(grid, new Point(pointer.X + 30, pointer.Y + 10), MouseButtons.Right);
+            Assert.Empty(Menus());
+
+            string saved = SaveAndReopen();
+            Assert.Contains("latched=true", saved);
+            Assert.Equal(new Guid(Jump), Children<Band>(Node<ControlHat>(Hat).FindChild(Bands.StaticTag)).Single(b => b.Value == 1).Command);
+            Assert.Equal(PersistRole.EnumRoleType.Mouse2, Role(Node<ControlAxis>(MiniX)));
+            Assert.Equal("Button 1 Untitled", SDDataManipulation.FindCommand(Commands, ((Band)Node<ControlButton>(Button1).FindChild(Bands.StaticTag).GetChild(0)).Command).Name);
+            File.Delete(device);
+            Assert.True(EditorTests.PumpUntil(() => readers.Count == 0));
+        }
+
+        [Fact]
+        public void AnInPlaceEditIsKeptOnEnterOrAClickElsewhereAndDroppedOnEscapeOrAScroll()
+        {
+            Func<uint, Guid> command = hid => Node<ControlButton>(hid).FindChild(Bands.StaticTag) == null ? Guid.Empty : ((Band)Node<ControlButton>(hid).FindChild(Bands.StaticTag).GetChild(0)).Command;
+            Point name = new Point(20, 10);
+            Click(grid, Bounds(Cell(Button1)).Location + (Size)name);
+            TypeCommand(null, Keys.A);
+            Assert.NotEqual(Guid.Empty, command(Button1));
+
+            Click(grid, Bounds(Cell(0x90002)).Location + (Size)name);
+            Key(EditorTests.All(Editor<ActionCommandEditor>()).OfType<TextBox>().Single(b => b.ReadOnly), Keys.B);
+            Click(grid, Bounds(Cell(Button3)).Location + new Size(30, 10), MouseButtons.Right);
+            Assert.False(Editing);
+            Assert.NotEqual(Guid.Empty, command(0x90002));
+            foreach (ColouredMenuStrip menu in Menus()) menu.Close();
+
+            Click(grid, Bounds(Cell(Button3)).Location + (Size)name);
+            TextBox keys = EditorTests.All(Editor<ActionCommandEditor>()).OfType<TextBox>().Single(b => b.ReadOnly);
+            Key(keys, Keys.C);
+            Key(keys, Keys.Escape);
+            Assert.False(Editing);
+            Assert.Equal(Guid.Empty, command(Button3));
+
+            editor.form.Size = new Size(300, 260);
+            EditorTests.Pump(200);
+            Click(grid, Bounds(Cell(Button3)).Location + (Size)name);
+            Key(EditorTests.All(Editor<ActionCommandEditor>()).OfType<TextBox>().Single(b => b.ReadOnly), Keys.C);
+            VScrollBar bar = EditorTests.All(grid).OfType<VScrollBar>().Single(b => b.Visible);
+            Click(bar, new Point(bar.Width / 2, bar.Height - 5));
+            Assert.False(Editing);
+            Assert.Equal(Guid.Empty, command(Button3));
+            Assert.Equal(2, Children<CommandAction>(Commands).Count());
         }
 
         static int DarkPixels(Bitmap picture, Rectangle area)
