@@ -587,6 +587,87 @@ namespace ProfileEditor.Tests
             Assert.Equal(2, Children<CommandAction>(Commands).Count());
         }
 
+        [Fact]
+        public void HitTestingFindsThePartOfACellUnderAPoint()
+        {
+            OpenTwoShifts();
+            Rectangle row = new Rectangle(0, 0, 160, CellBase.CellHeight - 1), tall = new Rectangle(0, 0, 160, 4 * (CellBase.CellHeight + 1) - 1);
+            Func<ICell, Rectangle, int, int, string> part = (cell, r, x, y) =>
+            {
+                ViewGrid.HitTestCells hit = new ViewGrid.HitTestCells();
+                if (!hit.HitTestCell(x, y, grid, 0, 0, cell, r.X, r.Y, r.Width, r.Height)) return "none";
+                return (hit.Cell == cell ? "" : "child ") + hit.Token + (hit.Cursor == Cursors.Hand ? " hand" : hit.Cursor == Cursors.IBeam ? " text" : "");
+            };
+            ICell button = Cell(Button1), bands = Cell(YAxis), mouse = Cell(XAxis), hat = Cell(Hat);
+            Assert.Equal(new[] { "1", "2 text", "3 hand", "none" }, new[] { part(button, row, 150, 10), part(button, row, 20, 10), part(button, row, 100, 10), part(button, row, 170, 10) });
+            Assert.Equal(new[] { "1", "10 hand", "11 hand", "0" }, new[] { part(bands, tall, 150, 10), part(bands, tall, 105, 10), part(bands, tall, 40, 50), part(bands, tall, 20, 10) });
+            Assert.Equal(new[] { "2 hand", "0" }, new[] { part(mouse, new Rectangle(0, 0, 400, CellBase.CellHeight - 1), 300, 10), part(mouse, row, 20, 10) });
+            Assert.Equal(new[] { "11 hand", "10 hand", "18 hand" }, new[] { part(hat, tall, 80, 30), part(hat, tall, 80, 50), part(hat, tall, 20, 30) });
+            Rectangle group = Bounds(Column(0).Cells[8]);
+            Assert.Equal("child 11 hand", part(Column(0).Cells[8], new Rectangle(0, 0, 160, group.Height), 40, CellBase.CellHeight + 60));
+        }
+
+        [Fact]
+        public void TheBandUnderAPointIsTheFirstWhoseValueReachesIt()
+        {
+            Bands bands = Bands.CreateNode(null);
+            foreach (uint value in new uint[] { 33, 67, 100 }) Band.CreateNode(bands).Value = value;
+            Rectangle area = new Rectangle(0, 10, 50, 100);
+            Func<int, ControlAxis.EnumAxisOrientation, string> band = (y, orientation) =>
+            {
+                Band found = BandedEditor.BandFromY(area, bands, y, orientation);
+                return found == null ? "none" : found.Value.ToString();
+            };
+            ControlAxis.EnumAxisOrientation down = ControlAxis.EnumAxisOrientation.DividerToLeft, up = ControlAxis.EnumAxisOrientation.DividerToRight;
+            Assert.Equal(new[] { "33", "33", "67", "100", "none", "none" }, new[] { 10, 43, 44, 109, 110, 9 }.Select(y => band(y, down)));
+            // Dividers to the right put 0 % at the bottom.
+            Assert.Equal(new[] { "100", "67", "33" }, new[] { 10, 50, 109 }.Select(y => band(y, up)));
+            Assert.Null(BandedEditor.BandFromY(area, null, 50, down));
+        }
+
+        [Fact]
+        public void AScrollPositionStaysWithinTheRangeLessAPage()
+        {
+            using (Control control = new Control())
+            {
+                Func<int, uint, int> set = (position, page) =>
+                {
+                    ScrollApi.SCROLLINFO info = new ScrollApi.SCROLLINFO { fMask = UnsafeNativeMethods.SIF_RANGE | UnsafeNativeMethods.SIF_PAGE | UnsafeNativeMethods.SIF_POS, nMin = 0, nMax = 99, nPage = page, nPos = position };
+                    ScrollApi.ScrollApiClass.SetScrollInfo(control.Handle, UnsafeNativeMethods.SB_VERT, ref info, 1);
+                    return ScrollApi.ScrollApiClass.VScrollPos(control.Handle);
+                };
+                Assert.Equal(new[] { 90, 0, 40, 99 }, new[] { set(200, 10), set(-5, 10), set(40, 10), set(200, 0) });
+                Assert.True(control.Controls.OfType<VScrollBar>().Single().Visible);
+                set(0, 100);
+                Assert.False(control.Controls.OfType<VScrollBar>().Single().Visible);
+            }
+            // Data a little wider than the client needs a horizontal bar, whose height then makes
+            // data a little shorter than the client need a vertical one too.
+            Size client = new Size(200, 100), space = ScrollApi.ScrollApiClass.AvailableSpaceAccountingForScrollbars(IntPtr.Zero, client, new Size(210, 95));
+            Assert.Equal(new Size(200 - SystemInformation.VerticalScrollBarWidth, 100 - SystemInformation.HorizontalScrollBarHeight), space);
+            Assert.Equal(client, ScrollApi.ScrollApiClass.AvailableSpaceAccountingForScrollbars(IntPtr.Zero, client, client));
+        }
+
+        [Fact]
+        public void OnlyTheControlsAndCommandsThatChangedAreSaved()
+        {
+            Rectangle button = Bounds(Cell(0x90002));
+            Click(grid, new Point(button.X + 100, button.Y + 10));
+            TypeCommand("Duck", Keys.Z);
+            Click(grid, Bounds(Cell(Button3)).Location + new Size(20, 10));
+            Key(EditorTests.All(Editor<ActionCommandEditor>()).OfType<TextBox>().Single(b => b.ReadOnly), Keys.C);
+            Key(EditorTests.All(Editor<ActionCommandEditor>()).OfType<TextBox>().Single(b => b.ReadOnly), Keys.Escape);
+
+            string saved = SaveAndReopen();
+            string assignments = saved.Substring(saved.IndexOf("[assignments"));
+            Assert.Contains("0x00090002", assignments);
+            Assert.DoesNotContain("0x00090001", assignments);
+            Assert.DoesNotContain("0x00090003", assignments);
+            Assert.DoesNotContain("0x00010030", assignments);
+            Assert.Equal(new[] { "Duck" }, Children<CommandAction>(Commands).Select(c => c.Name));
+            Assert.DoesNotContain("Fire", saved);
+        }
+
         static int DarkPixels(Bitmap picture, Rectangle area)
         {
             int count = 0;
