@@ -105,7 +105,11 @@ namespace Zalvazo.ViewData
 
         public void CloseInplaceEditor(bool cancelled)
         {
-            Parent.Controls.Remove(this);
+            Control grid = Parent;
+            grid.Controls.Remove(this);
+            // The grid takes the keys back once the editor is gone; they go to no window
+            // otherwise.
+            grid.BeginInvoke((MethodInvoker)delegate { grid.Focus(); });
             Dispose();
         }
 

@@ -130,6 +130,9 @@ namespace Zalvazo.ViewData
             Control parent = Parent;
             parent.Controls.Remove(this);
             parent.Invalidate();
+            // The grid takes the keys back once the slider is gone; they go to no window
+            // otherwise.
+            parent.BeginInvoke((MethodInvoker)delegate { parent.Focus(); });
             if (InplaceFinished != null)
             {
                 InplaceFinished(this, new InplaceEditFinishedEventArgs(oked));
