@@ -37,6 +37,8 @@ namespace Zalvazo.ViewData
             parent.Controls.Add(this);
             BringToFront();
             Focus();
+            // The grid pressed on never sees this button's release, so it gives up the mouse.
+            parent.Capture = false;
             Capture = true;
 
             Point point = PointToClient(Control.MousePosition);
@@ -44,6 +46,15 @@ namespace Zalvazo.ViewData
             {
                 SetFromX(point.X);
             }
+        }
+
+        /// <summary>
+        /// Where the pointer is across the slider. A release queued before the slider took the
+        /// mouse still carries the grid's coordinates, so the events' own are not used.
+        /// </summary>
+        private int PointerX
+        {
+            get { return PointToClient(Control.MousePosition).X; }
         }
 
         /// <summary>
@@ -119,6 +130,9 @@ namespace Zalvazo.ViewData
             Control parent = Parent;
             parent.Controls.Remove(this);
             parent.Invalidate();
+            // The grid takes the keys back once the slider is gone; they go to no window
+            // otherwise.
+            parent.BeginInvoke((MethodInvoker)delegate { parent.Focus(); });
             if (InplaceFinished != null)
             {
                 InplaceFinished(this, new InplaceEditFinishedEventArgs(oked));
@@ -137,20 +151,20 @@ namespace Zalvazo.ViewData
             base.OnMouseMove(e);
             if (Capture)
             {
-                SetFromX(e.X);
+                SetFromX(PointerX);
             }
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
-            SetFromX(e.X);
+            SetFromX(PointerX);
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
-            SetFromX(e.X);
+            SetFromX(PointerX);
             Finish(true);
         }
 
