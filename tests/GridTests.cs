@@ -42,7 +42,6 @@ namespace ProfileEditor.Tests
 
         readonly EditorTests editor = new EditorTests();
         readonly object savedAlwaysCopy;
-        readonly HashSet<ViewGrid> grids = new HashSet<ViewGrid>();
         ViewGrid grid;
 
         public GridTests()
@@ -62,10 +61,6 @@ namespace ProfileEditor.Tests
         {
             InplaceEditManager.Instance.Close(true);
             foreach (ColouredMenuStrip menu in Menus()) menu.Close();
-            // One program runs one window; a grid stays registered with the cells' shared
-            // notifier for good, so the closed window's grid goes with it.
-            foreach (ViewGrid closed in grids)
-                CellBase.ICellCallback.Unregister((Zalvazo.Interfaces.Handler<ICellCallbackArgs>)Delegate.CreateDelegate(typeof(Zalvazo.Interfaces.Handler<ICellCallbackArgs>), closed, "ICellCallbackHandler"));
             editor.Dispose();
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(EditorKey))
             {
@@ -77,7 +72,6 @@ namespace ProfileEditor.Tests
         {
             EditorTests.Pump(100);
             grid = EditorTests.All(editor.form).OfType<ViewGrid>().Single();
-            grids.Add(grid);
         }
 
         Column Column(int index) { return grid.Grid.Columns[index]; }

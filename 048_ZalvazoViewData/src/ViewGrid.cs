@@ -2377,6 +2377,7 @@ namespace Zalvazo.ViewData
 
         protected override void Dispose(bool disposing)
         {
+            CellBase.ICellCallback.Unregister(ICellCallbackHandler);
             if (disposing && (components != null))
             {
                 components.Dispose();
