@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Zalvazo.Interfaces;
 using System.Drawing;
-using SaiProfileCommon.Commands.SD;
-using Zalvazo.ViewData.CellValues;
 using Pr0fileEditorForms;
 
 namespace RotationalView

@@ -11,12 +11,10 @@ using System.Drawing;
 using System.Timers;
 
 using Zalvazo.Exceptions;
-using Zalvazo.FileSystems;
 using BraveRia.Schema.SD;
 using Zalvazo.ViewData;
 using Zalvazo.CustomArgs;
 using Zalvazo.CustomButton;
-using Zalvazo.CustomMessageBox;
 using Zalvazo.Interfaces;
 using Zalvazo.OutputWindow;
 using Pr0fileEditorForms;
@@ -31,7 +29,7 @@ namespace RotationalView
     //proxy view for ST3 taks bar replacement
     //</summary>  
     public class View :
-        SaiProfileCommon.ViewBase,
+        TorvavoProfileCommon.ViewBase,
         Zalvazo.Interfaces.IDeviceView,
         Zalvazo.Interfaces.IProfileView
     {
@@ -2305,8 +2303,6 @@ namespace RotationalView
                 {
                     return false;
                 }
-                Seeds seeds = Seeds.Instance;
-                int deviceId = seeds.PluggedInSeed;
                 Process pro = new Process();
                     pro.EnableRaisingEvents = false;
                     pro.StartInfo.FileName = m_app;

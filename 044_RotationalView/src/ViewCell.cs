@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Zalvazo.Drivers;
 using Zalvazo.Interfaces;
 using Zalvazo.ViewData;
 using Zalvazo.CustomArgs;
