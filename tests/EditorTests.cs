@@ -73,7 +73,7 @@ namespace ProfileEditor.Tests
 
         ProfileDoc Doc { get { return Field<ProfileDoc>("docProfile"); } }
 
-        static void Pump(int milliseconds)
+        internal static void Pump(int milliseconds)
         {
             Stopwatch clock = Stopwatch.StartNew();
             while (clock.ElapsedMilliseconds < milliseconds) { Application.DoEvents(); Thread.Sleep(10); }
@@ -90,7 +90,7 @@ namespace ProfileEditor.Tests
         /// Runs act; each window that opens meanwhile gets the next answer. Returns the type and
         /// text of each window that opened.
         /// </summary>
-        static List<string> Answer(Action act, params Action<Form>[] answers)
+        internal static List<string> Answer(Action act, params Action<Form>[] answers)
         {
             List<string> opened = new List<string>();
             HashSet<Form> known = new HashSet<Form>(Application.OpenForms.Cast<Form>());
@@ -111,7 +111,7 @@ namespace ProfileEditor.Tests
             return opened;
         }
 
-        static IEnumerable<Control> All(Control parent)
+        internal static IEnumerable<Control> All(Control parent)
         {
             foreach (Control child in parent.Controls)
             {
@@ -129,7 +129,7 @@ namespace ProfileEditor.Tests
                 .GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(window)));
         }
 
-        static Action<Form> Click(string button)
+        internal static Action<Form> Click(string button)
         {
             return window => All(window).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
         }
@@ -137,7 +137,7 @@ namespace ProfileEditor.Tests
         /// <summary>
         /// Types the path into a file dialog's name box and presses its Open or Save button.
         /// </summary>
-        static Action<Form> Choose(string path)
+        internal static Action<Form> Choose(string path)
         {
             return window =>
             {
