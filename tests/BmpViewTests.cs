@@ -29,24 +29,15 @@ namespace ProfileEditor.Tests
             + "value 1 0x30 0 255 8\nvalue 1 0x31 0 255 8\nvalue 1 0x32 0 255 8\ninput\n";
         const uint Button1 = 0x90001, Button2 = 0x90002, Button3 = 0x90003, Button4 = 0x90004, Button6 = 0x90006, Lever2 = 0x10031;
 
-        readonly string folder = Path.Combine(Path.GetTempPath(), "bmpviewtests-" + Guid.NewGuid().ToString("N"));
-        readonly Dictionary<string, string> savedEnvironment = new Dictionary<string, string>();
+        // The editor tests' setting: own seed, device and document folders, no tips at start.
+        readonly EditorTests editor = new EditorTests();
         MainForm form;
 
         public BmpViewTests()
         {
-            Directory.CreateDirectory(Path.Combine(folder, "devices"));
-            foreach (var variable in new[] { new[] { "SIMULATED_DEVICES", "devices" }, new[] { "XDG_DOCUMENTS_DIR", "documents" }, new[] { "XDG_DATA_HOME", "data" } })
-            {
-                savedEnvironment[variable[0]] = Environment.GetEnvironmentVariable(variable[0]);
-                Environment.SetEnvironmentVariable(variable[0], Path.Combine(folder, variable[1]));
-            }
-            Directory.CreateDirectory(Folders.LocalSeed);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "Default.seed"), Path.Combine(Folders.LocalSeed, "Default.seed"));
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "003_ThrottleQuadrant", "ThrottleQuadrant.seed"), Path.Combine(Folders.LocalSeed, "ThrottleQuadrant.seed"));
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKey))
             {
-                key.SetValue("ShowStartupPage", 0);
                 key.SetValue("WindowLeft", 0);
                 key.SetValue("WindowTop", 0);
                 key.SetValue("WindowWidth", 800);
@@ -59,10 +50,7 @@ namespace ProfileEditor.Tests
         public void Dispose()
         {
             if (form != null && !form.IsDisposed) EditorTests.Answer(() => form.Close(), EditorTests.Click("No"));
-            foreach (string name in new[] { "OnDeviceAdded", "OnDeviceRemoved" })
-                typeof(SaiDevice.DeviceList).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Zalvazo.DeviceSeeds.Seeds.Instance.DeviceList, null);
-            foreach (var variable in savedEnvironment) Environment.SetEnvironmentVariable(variable.Key, variable.Value);
-            Directory.Delete(folder, true);
+            editor.Dispose();
         }
 
         /// <summary>
@@ -143,7 +131,7 @@ namespace ProfileEditor.Tests
 
         string Plug()
         {
-            string device = Path.Combine(folder, "devices", "quadrant.device");
+            string device = Path.Combine(editor.folder, "devices", "quadrant.device");
             File.WriteAllText(device + ".part", Device);
             File.Move(device + ".part", device);
             Assert.True(EditorTests.PumpUntil(() => Field<ToolStripButton>(form, "m_toolStripButtonPr0file").Enabled));
@@ -249,7 +237,7 @@ namespace ProfileEditor.Tests
         [Fact]
         public void TheShiftListChangesTheShiftInEveryView()
         {
-            string path = Path.Combine(folder, "two.pr0");
+            string path = Path.Combine(editor.folder, "two.pr0");
             File.WriteAllText(path, "[profile name=Two version=3 [controllers [controller guid=" + Quadrant + " name=Quadrant [shifts"
                 + " [shift guid=387c69d2-1549-5f93-b60a-fb4fb3965a01 name=Normal [selectionset] [assignments]]"
                 + " [shift guid=b0c1d2e3-f405-4617-8829-3a4b5c6d7e8f name=Shifted [selectionset [combo [buttonhid hid=0x00090006]]] [assignments]]]]]]");

@@ -21,7 +21,7 @@ namespace ProfileEditor.Tests
         const string SettingsKey = "Software\\Zalvazo\\ProfileEditor";
         internal const string Pad = "balias 3cde3379-47bb-4002-83d6-702b20a5e680\nalias 0a1b2c3d-4e5f-4061-8273-94a5b6c7d8e9\nbutton 9 1 8\ninput\n";
 
-        readonly string folder = Path.Combine(Path.GetTempPath(), "editortests-" + Guid.NewGuid().ToString("N"));
+        internal readonly string folder = Path.Combine(Path.GetTempPath(), "editortests-" + Guid.NewGuid().ToString("N"));
         readonly Dictionary<string, string> savedEnvironment = new Dictionary<string, string>();
         readonly object savedTips;
         internal MainForm form;

@@ -765,6 +765,27 @@ namespace Zalvazo.ViewData
                 menu.Items.Add(new ToolStripSeparator());
             }
 
+            AddRoleItems(menu, isFallback);
+            return menu;
+        }
+
+        /// <summary>
+        /// Takes an in-place editor off its grid; the grid takes the keys back once the editor is
+        /// gone (they go to no window otherwise).
+        /// </summary>
+        internal static void RemoveEditor(Control editor)
+        {
+            Control grid = editor.Parent;
+            grid.Controls.Remove(editor);
+            grid.BeginInvoke((MethodInvoker)delegate { grid.Focus(); });
+        }
+
+        /// <summary>
+        /// Adds Unprogrammed and Fallback to a menu; the current one is checked and does nothing,
+        /// and Fallback is disabled where it would clash with a mouse axis.
+        /// </summary>
+        protected void AddRoleItems(ColouredMenuStrip menu, bool isFallback)
+        {
             ToolStripMenuItem unprogrammed = new ToolStripMenuItem();
             unprogrammed.Text = Localize.Unprogrammed;
             if (CellControl.RoleType == PersistRole.EnumRoleType.Unprogrammed)
@@ -793,7 +814,6 @@ namespace Zalvazo.ViewData
 
             menu.Items.Add(unprogrammed);
             menu.Items.Add(fallback);
-            return menu;
         }
 
         /// <summary>
@@ -960,11 +980,7 @@ namespace Zalvazo.ViewData
 
             public void CloseInplaceEditor(bool cancelled)
             {
-                Control grid = Parent;
-                grid.Controls.Remove(this);
-                // The grid takes the keys back once the editor is gone; they go to no window
-                // otherwise.
-                grid.BeginInvoke((MethodInvoker)delegate { grid.Focus(); });
+                RemoveEditor(this);
                 Dispose();
             }
 

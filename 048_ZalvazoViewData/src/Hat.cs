@@ -197,31 +197,7 @@ namespace Zalvazo.ViewData
         {
             ColouredMenuStrip menu = new ColouredMenuStrip();
 
-            ToolStripMenuItem unprogrammed = new ToolStripMenuItem();
-            unprogrammed.Text = Localize.Unprogrammed;
-            if (CellControl.RoleType == PersistRole.EnumRoleType.Unprogrammed)
-            {
-                unprogrammed.CheckState = CheckState.Checked;
-            }
-            else
-            {
-                unprogrammed.Click += new EventHandler(OnMenuItemUnprogrammedClick);
-            }
-
-            ToolStripMenuItem fallback = new ToolStripMenuItem();
-            fallback.Text = Localize.Fallback;
-            if (ControlRoleFallback)
-            {
-                fallback.CheckState = CheckState.Checked;
-            }
-            else if (RoleFallbackWouldClashWithMiceAxis(CellControl))
-            {
-                fallback.Enabled = false;
-            }
-            else
-            {
-                fallback.Click += new EventHandler(OnMenuItemFallbackClick);
-            }
+            AddRoleItems(menu, ControlRoleFallback);
 
             ToolStripMenuItem bands = new ToolStripMenuItem();
             bands.Text = Localize.Bands;
@@ -234,7 +210,7 @@ namespace Zalvazo.ViewData
                 bands.Click += new EventHandler(OnBandsClick);
             }
 
-            menu.Items.AddRange(new ToolStripItem[] { unprogrammed, fallback, bands });
+            menu.Items.Add(bands);
             menu.Show(parent, x, y);
         }
 

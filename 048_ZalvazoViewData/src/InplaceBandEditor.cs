@@ -105,11 +105,7 @@ namespace Zalvazo.ViewData
 
         public void CloseInplaceEditor(bool cancelled)
         {
-            Control grid = Parent;
-            grid.Controls.Remove(this);
-            // The grid takes the keys back once the editor is gone; they go to no window
-            // otherwise.
-            grid.BeginInvoke((MethodInvoker)delegate { grid.Focus(); });
+            CellBase.RemoveEditor(this);
             Dispose();
         }
 

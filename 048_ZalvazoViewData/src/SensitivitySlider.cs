@@ -127,12 +127,8 @@ namespace Zalvazo.ViewData
                 m_set(m_original);
             }
             Capture = false;
-            Control parent = Parent;
-            parent.Controls.Remove(this);
-            parent.Invalidate();
-            // The grid takes the keys back once the slider is gone; they go to no window
-            // otherwise.
-            parent.BeginInvoke((MethodInvoker)delegate { parent.Focus(); });
+            Parent.Invalidate();
+            CellBase.RemoveEditor(this);
             if (InplaceFinished != null)
             {
                 InplaceFinished(this, new InplaceEditFinishedEventArgs(oked));
