@@ -201,6 +201,7 @@ namespace ProfileEditor.Tests
             Assert.Equal("Other - Rotational Example Stick - Profile Editor", form.Text);
 
             // Profile and Test need the stick plugged in.
+            Assert.False(((Control)Get(view, "m_testButton")).Enabled);
             string device = Path.Combine(folder, "devices", "stick.device");
             File.WriteAllText(device + ".part", "balias " + Stick + "\nalias 0a1b2c3d-4e5f-4061-8273-94a5b6c7d8e9\nbutton 9 1 4\ninput\n");
             File.Move(device + ".part", device);

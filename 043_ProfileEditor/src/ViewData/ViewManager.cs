@@ -106,6 +106,8 @@ namespace ViewData
 			if (m_events != null)
 			{
 				m_events.ViewButtonActivatedChanged.Broadcast(new ViewButtonActivatedChanged(ViewsOnTheToolbar));
+				// The new views learn whether Profile and Test may be used now, not only at the next change.
+				m_events.ProfileButtonActivatedChanged.Broadcast(new ProfileButtonActivatedChanged(Seeds.Instance.CurSeedPluggedIn));
 			}
 			string lastId = null;
 			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(RegistryKeyName))
