@@ -234,8 +234,11 @@ namespace Zalvazo.CustomButton
         {
             get
             {
-                if (!Enabled && m_imageDisabled != null) return m_imageDisabled;
-                if (m_pressed && m_hot && m_imagePressed != null) return m_imagePressed;
+                // The draw states pick the image too, so a button kept pressed (a selected shift)
+                // shows its pressed image.
+                PushButtonState state = ButtonState;
+                if (state == PushButtonState.Disabled && m_imageDisabled != null) return m_imageDisabled;
+                if (state == PushButtonState.Pressed && m_imagePressed != null) return m_imagePressed;
                 if ((m_hot || m_pressed) && m_imageOver != null) return m_imageOver;
                 return m_imageDefault;
             }
