@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using BraveRia;
 using BraveRia.Schema.SD;
 using TorvavoEdit;
 using TorvavoPaint;
@@ -132,7 +131,7 @@ namespace Zalvazo.ViewData
             if (ControlRoleFallback && programming != null)
             {
                 templateBands = programming.FindChild(Bands.StaticTag) as Bands;
-                templateBand = FindPressedBand(templateBands);
+                templateBand = programming.FindBand(PressedValue);
             }
 
             if (templateBand != null)
@@ -169,34 +168,18 @@ namespace Zalvazo.ViewData
         /// </summary>
         private Band PressedBand()
         {
-            Bands bands = m_button.FindChild(Bands.StaticTag) as Bands;
-            if (bands == null)
-            {
-                bands = Bands.CreateNode(m_button);
-            }
-            Band band = FindPressedBand(bands);
+            Band band = m_button.FindBand(PressedValue);
             if (band == null)
             {
+                Bands bands = m_button.FindChild(Bands.StaticTag) as Bands;
+                if (bands == null)
+                {
+                    bands = Bands.CreateNode(m_button);
+                }
                 band = Band.CreateNode(bands);
                 band.Value = PressedValue;
             }
             return band;
-        }
-
-        private static Band FindPressedBand(Bands bands)
-        {
-            if (bands != null)
-            {
-                foreach (Base b in bands)
-                {
-                    Band band = b as Band;
-                    if (band != null && band.Value == PressedValue)
-                    {
-                        return band;
-                    }
-                }
-            }
-            return null;
         }
     }
 }

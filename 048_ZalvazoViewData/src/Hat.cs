@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-using BraveRia;
 using BraveRia.Schema.SD;
 using Pr0fileEditorForms;
 using TorvavoPaint;
@@ -94,11 +93,10 @@ namespace Zalvazo.ViewData
             DrawString(graphics, AssignmentDescriptionRectangle(rectangle), TemplateName);
             if (programming.RoleType == PersistRole.EnumRoleType.Bands)
             {
-                Bands bands = programming.FindChild(Bands.StaticTag) as Bands;
                 int live = (Highlighted && HidControl != null) ? HidControl.Value : -1;
                 for (int notch = 0; notch < NotchCount; notch++)
                 {
-                    DrawNotch(graphics, NotchRectangle(rectangle, notch), notch, FindNotch(bands, notch), notch == live);
+                    DrawNotch(graphics, NotchRectangle(rectangle, notch), notch, programming.FindBand((uint)notch), notch == live);
                 }
             }
             DrawMenuButton(graphics, MenuButtonRectangle(rectangle), CellBackground, hotButton, hot);
@@ -182,7 +180,7 @@ namespace Zalvazo.ViewData
             }
             else if (token >= TokenNotch && CellControl.RoleType == PersistRole.EnumRoleType.Bands)
             {
-                Band band = FindNotch(m_hat.FindChild(Bands.StaticTag) as Bands, token - TokenNotch);
+                Band band = m_hat.FindBand((uint)(token - TokenNotch));
                 CommandAction action = FindCommand(band.Command) as CommandAction;
                 Rectangle row = new Rectangle(cellRectangle.X, hitRectangle.Y, cellRectangle.Width, CellHeight);
                 EditCommand(action, row, band, (action == null) ? EditFlags.Command : EditFlags.CommandAndName);
@@ -224,13 +222,13 @@ namespace Zalvazo.ViewData
             if (ControlRoleFallback)
             {
                 Bands templateBands = Programming.FindChild(Bands.StaticTag) as Bands;
-                Band templateBand = FindNotch(templateBands, notch);
+                Band templateBand = Programming.FindBand((uint)notch);
                 menu = GetStandardMenu(null, Guid.Empty, new MenuItemEventArgs(templateBands, templateBand, hitRectangle),
                     true, templateBand, templateBands);
             }
             else
             {
-                Band band = FindNotch(m_hat.FindChild(Bands.StaticTag) as Bands, notch);
+                Band band = m_hat.FindBand((uint)notch);
                 menu = GetStandardMenu(null, band.Command, new MenuItemEventArgs(band, hitRectangle), false, band);
             }
             menu.Show(parent, x, y);
@@ -300,22 +298,6 @@ namespace Zalvazo.ViewData
             {
                 DrawString(graphics, new Rectangle(rectangle.X + 16, rectangle.Y, rectangle.Width - 16, rectangle.Height), command.Name);
             }
-        }
-
-        private static Band FindNotch(Bands bands, int notch)
-        {
-            if (bands != null)
-            {
-                foreach (Base b in bands)
-                {
-                    Band band = b as Band;
-                    if (band != null && band.Value == (uint)notch)
-                    {
-                        return band;
-                    }
-                }
-            }
-            return null;
         }
     }
 }

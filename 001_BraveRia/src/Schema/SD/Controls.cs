@@ -157,7 +157,7 @@ namespace BraveRia.Schema.SD
         {
             if (RoleType == PersistRole.EnumRoleType.Bands && slot >= 0)
             {
-                Band band = FindBand(delegate (Band b) { return b.Value == (uint)slot; });
+                Band band = FindBand((uint)slot);
                 if (band != null) return band.Command;
             }
             return Guid.Empty;
@@ -217,6 +217,14 @@ namespace BraveRia.Schema.SD
                 if (c != null) return c;
             }
             return null;
+        }
+
+        /// <summary>
+        /// The control's own band whose Value is value, or null.
+        /// </summary>
+        public Band FindBand(uint value)
+        {
+            return FindBand(delegate (Band b) { return b.Value == value; });
         }
 
         private Band FindBand(Predicate<Band> match)
