@@ -516,9 +516,7 @@ namespace Zalvazo.ViewData
         /// </summary>
         protected void DrawString(Graphics graphics, Rectangle rectangle, string text)
         {
-            TextRenderer.DrawText(graphics, text, SystemFonts.DefaultFont, rectangle, SystemColors.WindowText,
-                TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine |
-                TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix);
+            ActionCommandEditor.DrawText(graphics, rectangle, text, SystemColors.WindowText);
         }
 
         /// <summary>
@@ -651,7 +649,15 @@ namespace Zalvazo.ViewData
             {
                 editor.Command = command;
             }
+            OpenEditor(editor, rectangle);
+        }
 
+        /// <summary>
+        /// Saves and closes any other open in-place edit, then opens the editor over the rectangle
+        /// of the grid.
+        /// </summary>
+        protected void OpenEditor<T>(T editor, Rectangle rectangle) where T : Control, IInplaceEdit
+        {
             InplaceEditManager.Instance.Close(false);
             InplaceEditManager.Instance.Register(editor);
             editor.Bounds = rectangle;

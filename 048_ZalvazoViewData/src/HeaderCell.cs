@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using BraveRia;
 using BraveRia.Schema.SD;
-using NorvaDor;
 using Pr0fileEditorForms;
 using TorvavoEdit;
 using Zalvazo.Menu;
@@ -129,13 +128,7 @@ namespace Zalvazo.ViewData
             CommandAction command = FindShiftCommand();
             InplaceEditSimpleShiftCommand editor = new InplaceEditSimpleShiftCommand(CommandList, command, Shift, Notifications);
             editor.Command = command;
-
-            InplaceEditManager.Instance.Close(false);
-            InplaceEditManager.Instance.Register(editor);
-            editor.Bounds = HeaderRectangle(m_cellRectangle);
-            Parent.Controls.Add(editor);
-            editor.BringToFront();
-            editor.Focus();
+            OpenEditor(editor, HeaderRectangle(m_cellRectangle));
         }
 
         /// <summary>
