@@ -67,12 +67,7 @@ namespace ProfileEditor.Tests
 
         static T Field<T>(object owner, string name)
         {
-            for (Type type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-                if (field != null) return (T)field.GetValue(owner);
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
+            return (T)EditorTests.Get(owner, name);
         }
 
         List<IProfileView> Views { get { return Field<List<IProfileView>>(Field<object>(form, "ManagerView"), "m_views"); } }
@@ -205,9 +200,8 @@ namespace ProfileEditor.Tests
         /// </summary>
         static ToolStripDropDown OpenMenu()
         {
-            IEnumerable toolStrips = (IEnumerable)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             ToolStripDropDown menu = null;
-            Assert.True(EditorTests.PumpUntil(() => (menu = toolStrips.Cast<WeakReference>().Select(w => w.Target).OfType<ContextMenuStrip>().FirstOrDefault(m => m.Visible)) != null));
+            Assert.True(EditorTests.PumpUntil(() => (menu = EditorTests.OpenMenus().FirstOrDefault()) != null));
             return menu;
         }
 

@@ -129,6 +129,31 @@ namespace ProfileEditor.Tests
                 .GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(window)));
         }
 
+        /// <summary>
+        /// A field or property of any visibility, declared by the object's class or a base.
+        /// </summary>
+        internal static object Get(object target, string name)
+        {
+            const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, all);
+                if (field != null) return field.GetValue(target);
+                PropertyInfo property = type.GetProperty(name, all);
+                if (property != null) return property.GetValue(target, null);
+            }
+            throw new MissingMemberException(target.GetType().Name, name);
+        }
+
+        /// <summary>
+        /// The context menus open now (found through Mono's list of tool strips).
+        /// </summary>
+        internal static List<ContextMenuStrip> OpenMenus()
+        {
+            IEnumerable<WeakReference> strips = (IEnumerable<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            return strips.Select(s => s.Target).OfType<ContextMenuStrip>().Where(m => m.Visible).ToList();
+        }
+
         internal static Action<Form> Click(string button)
         {
             return window => All(window).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();

@@ -159,8 +159,7 @@ namespace ProfileEditor.Tests
 
         static IEnumerable<ColouredMenuStrip> Menus()
         {
-            List<WeakReference> strips = (List<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            return strips.Select(s => s.Target).OfType<ColouredMenuStrip>().Where(m => m.Visible).ToList();
+            return EditorTests.OpenMenus().OfType<ColouredMenuStrip>().ToList();
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using EditorControl = Zalvazo.ProfileEditor_Control.MainForm;
@@ -36,7 +35,7 @@ namespace ProfileEditor.Tests
 
         T Field<T>(string name)
         {
-            return (T)typeof(EditorControl).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+            return (T)EditorTests.Get(editor, name);
         }
 
         [Fact]

@@ -48,10 +48,10 @@ namespace ProfileEditor.Tests
             form = new MainForm(new string[0]);
             form.Show();
             EditorTests.Pump(200);
-            ToolStripComboBox seeds = (ToolStripComboBox)Get(form, "m_toolStripCombo");
+            ToolStripComboBox seeds = (ToolStripComboBox)EditorTests.Get(form, "m_toolStripCombo");
             seeds.SelectedIndex = seeds.Items.Cast<object>().Select(s => s.ToString()).ToList().IndexOf("Rotational Example Stick");
             EditorTests.Pump(200);
-            IList views = (IList)Get(Get(form, "ManagerView"), "m_views");
+            IList views = (IList)EditorTests.Get(EditorTests.Get(form, "ManagerView"), "m_views");
             view = (IProfileView)views[0];
             grid = (IProfileView)views[1];
         }
@@ -66,22 +66,6 @@ namespace ProfileEditor.Tests
             editor.Dispose();
         }
 
-        /// <summary>
-        /// A field or property of any visibility, declared by the object's class or a base.
-        /// </summary>
-        static object Get(object target, string name)
-        {
-            const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-            for (Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, all);
-                if (field != null) return field.GetValue(target);
-                PropertyInfo property = type.GetProperty(name, all);
-                if (property != null) return property.GetValue(target, null);
-            }
-            throw new MissingMemberException(target.GetType().Name, name);
-        }
-
         static object Call(object target, string method, params object[] args)
         {
             return target.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
@@ -92,32 +76,32 @@ namespace ProfileEditor.Tests
         /// </summary>
         void Press(string button)
         {
-            Call(Get(view, button), "OnClick", EventArgs.Empty);
+            Call(EditorTests.Get(view, button), "OnClick", EventArgs.Empty);
         }
 
-        Control Picture { get { return (Control)Get(view, "BmpPanel"); } }
+        Control Picture { get { return (Control)EditorTests.Get(view, "BmpPanel"); } }
 
         void Mouse(string handler, MouseButtons buttons, int x, int y)
         {
             Call(Picture, handler, new MouseEventArgs(buttons, 1, x, y, 0));
         }
 
-        int Rotation { get { return (int)Get(view, "m_rotation"); } }
+        int Rotation { get { return (int)EditorTests.Get(view, "m_rotation"); } }
 
-        bool Turning { get { return ((System.Timers.Timer)Get(view, "m_timer")).Enabled; } }
+        bool Turning { get { return ((System.Timers.Timer)EditorTests.Get(view, "m_timer")).Enabled; } }
 
         /// <summary>
         /// The control's hot spot on the front page (page 0).
         /// </summary>
         object HotSpot(int hid)
         {
-            object front = ((IDictionary)Get(view, "m_activeImage"))[0];
-            return ((IEnumerable)Get(front, "activeSection")).Cast<object>().Single(s => (int)Get(s, "hid") == hid);
+            object front = ((IDictionary)EditorTests.Get(view, "m_activeImage"))[0];
+            return ((IEnumerable)EditorTests.Get(front, "activeSection")).Cast<object>().Single(s => (int)EditorTests.Get(s, "hid") == hid);
         }
 
         string Shown(object hotSpot)
         {
-            return ((Shift)Get(Get(hotSpot, "cellData"), "CurrentDisplayedShift")).Name;
+            return ((Shift)EditorTests.Get(EditorTests.Get(hotSpot, "cellData"), "CurrentDisplayedShift")).Name;
         }
 
         [Fact]
@@ -129,13 +113,13 @@ namespace ProfileEditor.Tests
             Assert.False(grid.Visible);
             Assert.Equal(new Size(32, 32), view.ViewIcon.Size);
             Assert.Equal(new Size(760, 480), Picture.BackgroundImage.Size);
-            Assert.False(((ToolStrip)Get(form, "m_toolStrip")).Visible);
+            Assert.False(((ToolStrip)EditorTests.Get(form, "m_toolStrip")).Visible);
         }
 
         [Fact]
         public void ThePictureTurnsWithTheViewIconsAndByDragging()
         {
-            object side = ((IEnumerable)Get(view, "m_viewButtons")).Cast<object>().Single(b => (int)Get(b, "page") == 3);
+            object side = ((IEnumerable)EditorTests.Get(view, "m_viewButtons")).Cast<object>().Single(b => (int)EditorTests.Get(b, "page") == 3);
             Call(side, "OnClick", EventArgs.Empty);
             Assert.True(EditorTests.PumpUntil(() => Rotation == 3 && !Turning));
 
@@ -153,9 +137,9 @@ namespace ProfileEditor.Tests
         public void HoveringAHotSpotShowsTheControlsCommandInTheCurrentShift()
         {
             object trigger = HotSpot(Trigger);
-            Rectangle spot = (Rectangle)Get(trigger, "hitRectange");
+            Rectangle spot = (Rectangle)EditorTests.Get(trigger, "hitRectange");
             Mouse("OnMouseMove", MouseButtons.None, spot.X + 20, spot.Y + 20);
-            Assert.True(EditorTests.PumpUntil(() => (bool)Get(trigger, "cellDataVisible")));
+            Assert.True(EditorTests.PumpUntil(() => (bool)EditorTests.Get(trigger, "cellDataVisible")));
             Assert.Equal("Normal", Shown(trigger));
             Assert.Equal("Fire", Call(view, "GetCommandName", Trigger));
         }
@@ -163,17 +147,17 @@ namespace ProfileEditor.Tests
         [Fact]
         public void TheShiftButtonsChangeTheShiftInEveryView()
         {
-            List<object> buttons = ((IEnumerable)Get(view, "m_shiftButtons")).Cast<object>().Where(b => ((Control)b).Visible).ToList();
-            Assert.Equal(new[] { "Normal", "Shifted" }, buttons.Select(b => (string)Get(b, "textOnButton")));
-            Assert.True((bool)Get(buttons[0], "selected"));
+            List<object> buttons = ((IEnumerable)EditorTests.Get(view, "m_shiftButtons")).Cast<object>().Where(b => ((Control)b).Visible).ToList();
+            Assert.Equal(new[] { "Normal", "Shifted" }, buttons.Select(b => (string)EditorTests.Get(b, "textOnButton")));
+            Assert.True((bool)EditorTests.Get(buttons[0], "selected"));
             List<string> heard = new List<string>();
-            ((IProfileEvents)Get(form, "ProfileEvents")).ShiftStateSelectionChange.Register(args => heard.Add(args.ShiftState.Name));
+            ((IProfileEvents)EditorTests.Get(form, "ProfileEvents")).ShiftStateSelectionChange.Register(args => heard.Add(args.ShiftState.Name));
 
             Call(buttons[1], "OnClick", EventArgs.Empty);
             Assert.Equal(new[] { "Shifted" }, heard);
-            Assert.Equal("Shifted", ((Shift)Get(view, "m_shiftstate")).Name);
-            Assert.False((bool)Get(buttons[0], "selected"));
-            Assert.True((bool)Get(buttons[1], "selected"));
+            Assert.Equal("Shifted", ((Shift)EditorTests.Get(view, "m_shiftstate")).Name);
+            Assert.False((bool)EditorTests.Get(buttons[0], "selected"));
+            Assert.True((bool)EditorTests.Get(buttons[1], "selected"));
             Assert.Equal("Shifted", Shown(HotSpot(Trigger)));
             Assert.Equal("Missile", Call(view, "GetCommandName", Trigger));
         }
@@ -181,7 +165,7 @@ namespace ProfileEditor.Tests
         [Fact]
         public void ItsToolbarDoesWhatTheEditorsButtonsDo()
         {
-            ProfileDoc doc = (ProfileDoc)Get(form, "docProfile");
+            ProfileDoc doc = (ProfileDoc)EditorTests.Get(form, "docProfile");
             string folder = Path.GetDirectoryName(Environment.GetEnvironmentVariable("SIMULATED_DEVICES"));
             string saved = Path.Combine(folder, "stick.pr0"), other = Path.Combine(folder, "other.pr0");
             object profile = doc.CurrentProfile;
@@ -201,11 +185,11 @@ namespace ProfileEditor.Tests
             Assert.Equal("Other - Rotational Example Stick - Profile Editor", form.Text);
 
             // Profile and Test need the stick plugged in.
-            Assert.False(((Control)Get(view, "m_testButton")).Enabled);
+            Assert.False(((Control)EditorTests.Get(view, "m_testButton")).Enabled);
             string device = Path.Combine(folder, "devices", "stick.device");
             File.WriteAllText(device + ".part", "balias " + Stick + "\nalias 0a1b2c3d-4e5f-4061-8273-94a5b6c7d8e9\nbutton 9 1 4\ninput\n");
             File.Move(device + ".part", device);
-            Assert.True(EditorTests.PumpUntil(() => ((ToolStripButton)Get(form, "m_toolStripButtonPr0file")).Enabled));
+            Assert.True(EditorTests.PumpUntil(() => ((ToolStripButton)EditorTests.Get(form, "m_toolStripButtonPr0file")).Enabled));
             Press("m_activateButton");
             Assert.Equal(other, File.ReadAllText(Path.ChangeExtension(device, ".profile")));
             Assert.StartsWith("Testing", EditorTests.Answer(() => Press("m_testButton"), EditorTests.Click("Stop Testing")).Single());
@@ -213,14 +197,14 @@ namespace ProfileEditor.Tests
             Press("m_viewsButton");
             Assert.True(grid.Visible);
             Assert.False(view.Visible);
-            Assert.True(((ToolStrip)Get(form, "m_toolStrip")).Visible);
+            Assert.True(((ToolStrip)EditorTests.Get(form, "m_toolStrip")).Visible);
         }
 
         [Fact]
         public void TheSettingsButtonLaunchesTheSkinsProgramAndWaitsForIt()
         {
             Control settings = Picture.Controls.Cast<Control>().Single(c => c.GetType().Name == "AppLaunch");
-            Assert.Equal("/usr/bin/xmessage", Get(settings, "application"));
+            Assert.Equal("/usr/bin/xmessage", EditorTests.Get(settings, "application"));
             int editorProcess = Process.GetCurrentProcess().Id;
             Process launched = null;
             DateTime closed = DateTime.MaxValue;

@@ -63,8 +63,7 @@ namespace ProfileEditor.Tests
         static void ChooseFromMenu(Action show, string item)
         {
             show();
-            ContextMenuStrip menu = ((IEnumerable<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
-                .Select(w => w.Target).OfType<ContextMenuStrip>().Last(m => m.Visible);
+            ContextMenuStrip menu = EditorTests.OpenMenus().Last();
             menu.Close();
             menu.Items.Cast<ToolStripItem>().First(i => i.Text == item).PerformClick();
         }
