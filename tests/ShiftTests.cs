@@ -115,6 +115,7 @@ namespace ProfileEditor.Tests
             Shift pending = (Shift)Children(editor.Doc.ShiftList).OfType<NotSavedNode>().Single().FindChild(Shift.StaticTag);
             AddShift("Fly");
             Assert.Same(pending, Header("Fly").Shift);
+            Assert.All(pending.Controls.OfType<ControlAxis>().Where(a => a.RoleType == PersistRole.EnumRoleType.AXIS_REGULAR), a => Assert.True(a.FindChild(Bands.StaticTag).HasChildren));
             Assert.Equal(new[] { "Normal", "Fly" }, Shifts);
             Assert.NotSame(pending, Children(editor.Doc.ShiftList).OfType<NotSavedNode>().Single().FindChild(Shift.StaticTag));
             SaveAndReopen();

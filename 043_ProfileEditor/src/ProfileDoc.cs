@@ -132,6 +132,7 @@ namespace ProfileEditor
 		public void ShiftStateAddedHandler(Zalvazo.CustomArgs.ShiftStateAddedArgs args)
 		{
             UpdateTemplateIndexes(true);
+            AddMissingAxisBands(m_curController);
         }
 		public void ShiftStateDeletedHandler(Zalvazo.CustomArgs.ShiftStateDeletedArgs args)
 		{
