@@ -247,6 +247,12 @@ namespace ProfileEditor.Tests
             Mouse(shifts, new Point(20, shifts.Height + shifts.ItemHeight * 3 / 2), 1);
             Assert.Equal(new[] { "Shifted" }, heard);
             Assert.Equal("Shifted", Field<Shift>(PictureGrid, "sCurrentDisplayedShift").Name);
+
+            HeaderCell header = GridPlusGrid.Grid.Columns.Select(c => c.Header).OfType<HeaderCell>().Single(h => h.Shift.Name == "Shifted");
+            Rectangle rectangle = new Rectangle(0, 0, 160, CellBase.CellHeight);
+            ShiftTests.ChooseFromMenu(() => header.Clicked(150, 10, rectangle, rectangle, GridPlusGrid, new MouseEventArgs(MouseButtons.Left, 1, 150, 10, 0), 1), "Delete Shift State");
+            Assert.Equal(new[] { "Normal" }, shifts.Items.Cast<object>().Select(s => s.ToString()));
+            Assert.Equal("Normal", Field<Shift>(PictureGrid, "sCurrentDisplayedShift").Name);
         }
 
         [Fact]

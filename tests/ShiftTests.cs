@@ -60,7 +60,7 @@ namespace ProfileEditor.Tests
         /// Clicks an item of the context menu show opens. Mono keeps every tool strip in
         /// ToolStripManager's list; the menu is the one shown.
         /// </summary>
-        static void ChooseFromMenu(Action show, string item)
+        internal static void ChooseFromMenu(Action show, string item)
         {
             show();
             ContextMenuStrip menu = EditorTests.OpenMenus().Last();

@@ -149,7 +149,7 @@ namespace Zalvazo.ViewData
                 }
             }
             Notifications.CallDelShift(shift);
-            Notifications.CallDataChanged(shiftList);
+            Notifications.CallDataChanged(shift);
         }
 
         private void OnDeleteUnusedClick(object sender, EventArgs e)
