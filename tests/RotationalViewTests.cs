@@ -179,6 +179,12 @@ namespace ProfileEditor.Tests
             File.Delete(saved);
             Assert.Empty(EditorTests.Answer(() => Press("m_saveButton")));
             Assert.True(File.Exists(saved));
+            // Reopened, the seed's shifts keep their shift button and assignments.
+            EditorTests.Answer(() => Press("m_openButton"), EditorTests.Choose(saved));
+            Shift normal = doc.ShiftList.FindShift(Guid.Parse("f51d0c95-dc20-4f21-b698-c280122eb8a9")), shifted = doc.ShiftList.FindShift(Guid.Parse("5b6ba6e3-ac38-4b4d-b155-cb97b8f7f3d3"));
+            Assert.Equal(Guid.Parse("0ffb1450-2fc8-4bf6-8fb8-c2e7d08d8844"), ((ControlProgrammable)normal.FindControl(0x00010039)).Command(1));
+            Assert.Equal(Guid.Parse("4e8f7c16-e91b-42db-9d37-bcef52928fd2"), ((ControlProgrammable)shifted.FindControl(Trigger)).Command(1));
+            Assert.True(((Control)grid).Controls.OfType<Zalvazo.ViewData.ViewGrid>().Single().Grid.Columns[1].Cells.Single(c => c.Hid == 0x00090003).IsShiftButton);
 
             File.WriteAllText(other, "[profile name=Other version=3]");
             EditorTests.Answer(() => Press("m_openButton"), EditorTests.Choose(other));

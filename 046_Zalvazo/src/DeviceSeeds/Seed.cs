@@ -31,7 +31,7 @@ namespace Zalvazo.DeviceSeeds
             get { return m_node.FindChild(CommandList.StaticTag) as CommandList; }
         }
 
-        private Controller Template
+        internal Controller Template
         {
             get { return m_node.FindChild(Controller.StaticTag) as Controller; }
         }

@@ -151,8 +151,9 @@ namespace Zalvazo.DeviceSeeds
         }
 
         /// <summary>
-        /// Marks the current seed's controller in the profile for saving, with its controls and
-        /// its shifts, so the saved file describes the device it programs.
+        /// Marks the current seed's controller in the profile for saving, with its controls, its
+        /// shifts and what the seed gives each shift, so the saved file describes the device it
+        /// programs and opens with the seed's shift buttons and assignments.
         /// </summary>
         public void EnsureControllerMarkedAsSave(Base root)
         {
@@ -164,10 +165,39 @@ namespace Zalvazo.DeviceSeeds
             ShiftList shifts = controller.FindChild(ShiftList.StaticTag) as ShiftList;
             if (shifts == null) return;
             shifts.Save = true;
+            ShiftList seedShifts = CurSeed.Template.FindChild(ShiftList.StaticTag) as ShiftList;
             foreach (Base child in shifts)
             {
                 Shift shift = child as Shift;
-                if (shift != null) shift.Save = true;
+                if (shift == null) continue;
+                shift.Save = true;
+                Shift seedShift = (seedShifts == null) ? null : seedShifts.FindShift(shift.Guid);
+                if (seedShift != null) MarkSeedPartsAsSave(seedShift, shift);
+            }
+        }
+
+        /// <summary>
+        /// Marks for saving the parts of the shift that the seed's shift gives: its selection set
+        /// and other parts, and of its assignments only the controls the seed assigns.
+        /// </summary>
+        private static void MarkSeedPartsAsSave(Shift seedShift, Shift shift)
+        {
+            foreach (Base part in seedShift)
+            {
+                if (!(part is AssignmentList))
+                {
+                    Base own = shift.FindChild(part.Tag);
+                    if (own != null) own.DownSaveFlag(true);
+                    continue;
+                }
+                foreach (Base b in part)
+                {
+                    NodeControl seedControl = b as NodeControl;
+                    NodeControl control = (seedControl == null) ? null : shift.FindControl(seedControl.Hid);
+                    if (control == null) continue;
+                    control.DownSaveFlag(true);
+                    control.UpSaveFlag(true);
+                }
             }
         }
 
