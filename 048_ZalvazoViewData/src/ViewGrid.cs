@@ -1642,6 +1642,25 @@ namespace Zalvazo.ViewData
             return base.ProcessCmdKey(ref msg, keyData);
         }
 
+        /// <summary>
+        /// Mono never asks for the dialog code (WM_GETDLGCODE in WndProc), so the arrow keys are
+        /// claimed here. Otherwise dialog navigation takes them after ProcessCmdKey and moves the
+        /// focus on, and the keys and the wheel no longer reach the grid.
+        /// </summary>
+        protected override bool IsInputKey(Keys keyData)
+        {
+            switch (keyData)
+            {
+                case Keys.Up:
+                case Keys.Down:
+                case Keys.Left:
+                case Keys.Right:
+                    return true;
+            }
+
+            return base.IsInputKey(keyData);
+        }
+
 
         #endregion
 
@@ -2597,7 +2616,8 @@ namespace Zalvazo.ViewData
 
                 case WM_GETDLGCODE:
                     // DLGC_WANTALLKEYS keeps arrow, page and navigation keys from being taken by
-                    // dialog navigation, so ProcessCmdKey receives them.
+                    // dialog navigation, so ProcessCmdKey receives them. Mono never sends it, see
+                    // IsInputKey.
                     m.Result = (IntPtr)DLGC_WANTALLKEYS;
                     break;
             }
