@@ -226,6 +226,19 @@ namespace ProfileEditor.Tests
             Mouse(PictureGrid, InGrid(PictureGrid, Button1));
             Assert.False(Lit(Lever2));
             Assert.True(Lit(Button1));
+
+            // In a window shorter than the grid, each arrow key (offered as the message loop
+            // offers it) and wheel notch (None) scrolls the grid a row and leaves it the focus.
+            form.Height = 300;
+            int top = 0;
+            foreach (Keys key in new[] { Keys.Down, Keys.Down, Keys.None, Keys.Down, Keys.None, Keys.Up })
+            {
+                Message down = Message.Create(PictureGrid.Handle, 0x100, (IntPtr)key, IntPtr.Zero);
+                if (key == Keys.None) Mouse(PictureGrid, InGrid(PictureGrid, Button1), 5); else PictureGrid.PreProcessMessage(ref down);
+                top += (key == Keys.Up ? -1 : 1) * (CellBase.CellHeight + 1);
+                Assert.Equal(top, PInvoke.ScrollApi.ScrollApiClass.VScrollPos(PictureGrid.Handle));
+                Assert.True(PictureGrid.Focused);
+            }
         }
 
         [Fact]
