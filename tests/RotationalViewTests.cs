@@ -39,6 +39,7 @@ namespace ProfileEditor.Tests
         public RotationalViewTests()
         {
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "RotationalExample.seed"), Path.Combine(Folders.LocalSeed, "RotationalExample.seed"));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "003_ThrottleQuadrant", "ThrottleQuadrant.seed"), Path.Combine(Folders.LocalSeed, "ThrottleQuadrant.seed"));
             // The editor shows the view last shown for the seed; these tests start on the first.
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(ViewsKey))
             {
@@ -48,9 +49,7 @@ namespace ProfileEditor.Tests
             form = new MainForm(new string[0]);
             form.Show();
             EditorTests.Pump(200);
-            ToolStripComboBox seeds = (ToolStripComboBox)EditorTests.Get(form, "m_toolStripCombo");
-            seeds.SelectedIndex = seeds.Items.Cast<object>().Select(s => s.ToString()).ToList().IndexOf("Rotational Example Stick");
-            EditorTests.Pump(200);
+            ChooseSeed("Rotational Example Stick");
             IList views = (IList)EditorTests.Get(EditorTests.Get(form, "ManagerView"), "m_views");
             view = (IProfileView)views[0];
             grid = (IProfileView)views[1];
@@ -64,6 +63,13 @@ namespace ProfileEditor.Tests
                 if (savedView == null) key.DeleteValue(Stick, false); else key.SetValue(Stick, savedView);
             }
             editor.Dispose();
+        }
+
+        void ChooseSeed(string name)
+        {
+            ToolStripComboBox seeds = (ToolStripComboBox)EditorTests.Get(form, "m_toolStripCombo");
+            seeds.SelectedIndex = seeds.Items.Cast<object>().Select(s => s.ToString()).ToList().IndexOf(name);
+            EditorTests.Pump(200);
         }
 
         static object Call(object target, string method, params object[] args)
@@ -181,10 +187,15 @@ namespace ProfileEditor.Tests
             Assert.True(File.Exists(saved));
             // Reopened, the seed's shifts keep their shift button and assignments.
             EditorTests.Answer(() => Press("m_openButton"), EditorTests.Choose(saved));
-            Shift normal = doc.ShiftList.FindShift(Guid.Parse("f51d0c95-dc20-4f21-b698-c280122eb8a9")), shifted = doc.ShiftList.FindShift(Guid.Parse("5b6ba6e3-ac38-4b4d-b155-cb97b8f7f3d3"));
-            Assert.Equal(Guid.Parse("0ffb1450-2fc8-4bf6-8fb8-c2e7d08d8844"), ((ControlProgrammable)normal.FindControl(0x00010039)).Command(1));
-            Assert.Equal(Guid.Parse("4e8f7c16-e91b-42db-9d37-bcef52928fd2"), ((ControlProgrammable)shifted.FindControl(Trigger)).Command(1));
-            Assert.True(((Control)grid).Controls.OfType<Zalvazo.ViewData.ViewGrid>().Single().Grid.Columns[1].Cells.Single(c => c.Hid == 0x00090003).IsShiftButton);
+            Func<Shift> seedShiftsKept = () =>
+            {
+                Shift normal = doc.ShiftList.FindShift(Guid.Parse("f51d0c95-dc20-4f21-b698-c280122eb8a9")), shifted = doc.ShiftList.FindShift(Guid.Parse("5b6ba6e3-ac38-4b4d-b155-cb97b8f7f3d3"));
+                Assert.Equal(Guid.Parse("0ffb1450-2fc8-4bf6-8fb8-c2e7d08d8844"), ((ControlProgrammable)normal.FindControl(0x00010039)).Command(1));
+                Assert.Equal(Guid.Parse("4e8f7c16-e91b-42db-9d37-bcef52928fd2"), ((ControlProgrammable)shifted.FindControl(Trigger)).Command(1));
+                Assert.True(GridCell(1, 0x00090003).IsShiftButton);
+                return normal;
+            };
+            seedShiftsKept();
 
             File.WriteAllText(other, "[profile name=Other version=3]");
             EditorTests.Answer(() => Press("m_openButton"), EditorTests.Choose(other));
@@ -204,6 +215,27 @@ namespace ProfileEditor.Tests
             Assert.True(grid.Visible);
             Assert.False(view.Visible);
             Assert.True(((ToolStrip)EditorTests.Get(form, "m_toolStrip")).Visible);
+
+            // Saved while another device type is current, the changed stick is saved whole with
+            // the seed command it uses; a device type only looked at is not saved.
+            EditorTests.Answer(() => ((ToolStripButton)EditorTests.Get(form, "m_toolStripButtonNew")).PerformClick());
+            Rectangle cell = new Rectangle(0, 0, 160, Zalvazo.ViewData.CellBase.CellHeight);
+            ShiftTests.ChooseFromMenu(() => GridCell(0, 0x00090004).Clicked(30, 10, cell, cell, (Control)grid, new MouseEventArgs(MouseButtons.Right, 1, 30, 10, 0), 0), "Zoom");
+            ChooseSeed("Throttle Quadrant");
+            ChooseSeed("Generic Controller");
+            string multi = Path.Combine(folder, "multi.pr0");
+            EditorTests.Answer(() => ((ToolStripMenuItem)EditorTests.Get(form, "m_toolStripMenuItemSaveAs")).PerformClick(), EditorTests.Choose(multi));
+            Assert.DoesNotContain("Throttle Quadrant", File.ReadAllText(multi));
+            Assert.Contains("name=Zoom", File.ReadAllText(multi));
+            ChooseSeed("Rotational Example Stick");
+            EditorTests.Answer(() => ((ToolStripButton)EditorTests.Get(form, "m_toolStripButtonOpen")).PerformClick(), EditorTests.Choose(multi));
+            Assert.Equal(Guid.Parse("598c2dc7-cde0-4612-9149-386e1b7d2a9e"), ((ControlProgrammable)seedShiftsKept().FindControl(0x00090004)).Command(1));
+        }
+
+        Zalvazo.ViewData.ICell GridCell(int column, uint hid)
+        {
+            IList views = (IList)EditorTests.Get(EditorTests.Get(form, "ManagerView"), "m_views");
+            return ((Control)views[1]).Controls.OfType<Zalvazo.ViewData.ViewGrid>().Single().Grid.Columns[column].Cells.Single(c => c.Hid == hid);
         }
 
         [Fact]

@@ -151,21 +151,29 @@ namespace Zalvazo.DeviceSeeds
         }
 
         /// <summary>
-        /// Marks the current seed's controller in the profile for saving, with its controls, its
-        /// shifts and what the seed gives each shift, so the saved file describes the device it
-        /// programs and opens with the seed's shift buttons and assignments.
+        /// Marks for saving each controller of the profile that is written (the current seed's,
+        /// and any other already marked to be saved), with its controls, its shifts and what its
+        /// seed gives each shift, so the saved file describes each device it programs and opens
+        /// with the seed's shift buttons and assignments.
         /// </summary>
         public void EnsureControllerMarkedAsSave(Base root)
         {
-            Controller controller = FindController(root);
-            if (controller == null) return;
+            foreach (Seed seed in m_seeds)
+            {
+                Controller controller = FindController(root, seed);
+                if (controller != null && (seed == CurSeed || controller.Save)) MarkControllerAsSave(controller, seed);
+            }
+        }
+
+        private static void MarkControllerAsSave(Controller controller, Seed seed)
+        {
             controller.UpSaveFlag(true);
             Base controls = controller.FindChild(ControlList.StaticTag);
             if (controls != null) controls.DownSaveFlag(true);
             ShiftList shifts = controller.FindChild(ShiftList.StaticTag) as ShiftList;
             if (shifts == null) return;
             shifts.Save = true;
-            ShiftList seedShifts = CurSeed.Template.FindChild(ShiftList.StaticTag) as ShiftList;
+            ShiftList seedShifts = seed.Template.FindChild(ShiftList.StaticTag) as ShiftList;
             foreach (Base child in shifts)
             {
                 Shift shift = child as Shift;
@@ -202,31 +210,36 @@ namespace Zalvazo.DeviceSeeds
         }
 
         /// <summary>
-        /// Copies into the profile's command list, marked for saving, each built-in command of the
-        /// current seed that the profile's assignments use, and marks the used commands of the
-        /// profile for saving.
+        /// Copies into the profile's command list, marked for saving, each built-in command that
+        /// a written controller's assignments use, from that controller's own seed, and marks the
+        /// used commands of the profile for saving.
         /// </summary>
         public void EnsureAssignedSeedCommandsAreSavedToCommandList(Base root)
         {
-            Seed seed = CurSeed;
-            if (root == null || seed == null) return;
-            List<Guid> used = new List<Guid>();
-            Base controllers = root.FindChild(Controllers.StaticTag);
-            if (controllers != null) CollectCommands(controllers, used);
+            Base controllers = (root == null) ? null : root.FindChild(Controllers.StaticTag);
+            if (controllers == null) return;
             CommandList commands = root.FindChild(CommandList.StaticTag) as CommandList;
             if (commands == null)
             {
                 commands = CommandList.CreateNode(root);
             }
-            foreach (Guid guid in used)
+            foreach (Base node in controllers)
             {
-                Command command = commands.GetCommand(guid);
-                if (command == null && seed.CommandList != null)
+                Controller controller = node as Controller;
+                if (controller == null) continue;
+                Seed seed = m_seeds.Find(s => s.Guid == controller.Guid);
+                List<Guid> used = new List<Guid>();
+                CollectCommands(controller, used);
+                foreach (Guid guid in used)
                 {
-                    Command builtIn = seed.CommandList.GetCommand(guid);
-                    if (builtIn != null) command = (Command)builtIn.CloneEnsureSave(commands);
+                    Command command = commands.GetCommand(guid);
+                    if (command == null && seed != null && seed.CommandList != null)
+                    {
+                        Command builtIn = seed.CommandList.GetCommand(guid);
+                        if (builtIn != null) command = (Command)builtIn.CloneEnsureSave(commands);
+                    }
+                    if (command != null) command.UpSaveFlag(true);
                 }
-                if (command != null) command.UpSaveFlag(true);
             }
         }
 
@@ -242,11 +255,11 @@ namespace Zalvazo.DeviceSeeds
             foreach (Base child in node) CollectCommands(child, used);
         }
 
-        private Controller FindController(Base root)
+        private static Controller FindController(Base root, Seed seed)
         {
-            if (root == null || CurSeed == null) return null;
+            if (root == null) return null;
             Controllers controllers = root.FindChild(Controllers.StaticTag) as Controllers;
-            return controllers == null ? null : controllers.FindController(CurSeed.Guid);
+            return controllers == null ? null : controllers.FindController(seed.Guid);
         }
 
         /// <summary>
