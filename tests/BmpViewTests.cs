@@ -60,8 +60,7 @@ namespace ProfileEditor.Tests
         {
             form = new MainForm(new string[0]);
             form.Show();
-            ToolStripComboBox seeds = Field<ToolStripComboBox>(form, "m_toolStripCombo");
-            seeds.SelectedIndex = seeds.Items.Cast<object>().Select(s => s.ToString()).ToList().IndexOf("Throttle Quadrant");
+            EditorTests.ChooseSeed(form, "Throttle Quadrant");
             Assert.True(EditorTests.PumpUntil(() => Views.Count == 2 && Picture.Visible));
         }
 

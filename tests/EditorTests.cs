@@ -146,6 +146,15 @@ namespace ProfileEditor.Tests
         }
 
         /// <summary>
+        /// Chooses the device type of this name in the editor's seed combo.
+        /// </summary>
+        internal static void ChooseSeed(Form form, string name)
+        {
+            ToolStripComboBox seeds = (ToolStripComboBox)Get(form, "m_toolStripCombo");
+            seeds.SelectedIndex = seeds.Items.Cast<object>().Select(s => s.ToString()).ToList().IndexOf(name);
+        }
+
+        /// <summary>
         /// The context menus open now (found through Mono's list of tool strips).
         /// </summary>
         internal static List<ContextMenuStrip> OpenMenus()

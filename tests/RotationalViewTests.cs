@@ -50,9 +50,8 @@ namespace ProfileEditor.Tests
             form.Show();
             EditorTests.Pump(200);
             ChooseSeed("Rotational Example Stick");
-            IList views = (IList)EditorTests.Get(EditorTests.Get(form, "ManagerView"), "m_views");
-            view = (IProfileView)views[0];
-            grid = (IProfileView)views[1];
+            view = (IProfileView)Views[0];
+            grid = (IProfileView)Views[1];
         }
 
         public void Dispose()
@@ -67,10 +66,14 @@ namespace ProfileEditor.Tests
 
         void ChooseSeed(string name)
         {
-            ToolStripComboBox seeds = (ToolStripComboBox)EditorTests.Get(form, "m_toolStripCombo");
-            seeds.SelectedIndex = seeds.Items.Cast<object>().Select(s => s.ToString()).ToList().IndexOf(name);
+            EditorTests.ChooseSeed(form, name);
             EditorTests.Pump(200);
         }
+
+        /// <summary>
+        /// The views the editor shows now; a change of device type makes new ones.
+        /// </summary>
+        IList Views { get { return (IList)EditorTests.Get(EditorTests.Get(form, "ManagerView"), "m_views"); } }
 
         static object Call(object target, string method, params object[] args)
         {
@@ -234,8 +237,7 @@ namespace ProfileEditor.Tests
 
         Zalvazo.ViewData.ICell GridCell(int column, uint hid)
         {
-            IList views = (IList)EditorTests.Get(EditorTests.Get(form, "ManagerView"), "m_views");
-            return ((Control)views[1]).Controls.OfType<Zalvazo.ViewData.ViewGrid>().Single().Grid.Columns[column].Cells.Single(c => c.Hid == hid);
+            return ((Control)Views[1]).Controls.OfType<Zalvazo.ViewData.ViewGrid>().Single().Grid.Columns[column].Cells.Single(c => c.Hid == hid);
         }
 
         [Fact]
