@@ -341,12 +341,17 @@ namespace ProfileEditor.Tests
             view.Initialize(new Skin(vue => vue.Replace("[size width=30 height=24]", "[size width=30 height=24] [frompos x=120 y=50]")));
             Assert.Equal(9, Field<IList>(view, "lActiveHighlight").Count);
             Assert.Equal(1, ((Control)view).Controls.Cast<Control>().Single(c => c.Name == "BmpPanel").Controls.Count);
+            // A controller with no shifts leaves the shift list empty.
+            viewType.GetMethod("NewProfileData").Invoke(view, new object[] { new Zalvazo.CustomArgs.NewProfileDataArgs(null, new Controller(null)) });
+            Assert.Equal(-1, ((Control)view).Controls.OfType<ComboBox>().Single().SelectedIndex);
 
-            // An image list inside a control's graphic, and a tag the definition does not know.
-            foreach (string broken in new[] { "[size width=30 height=22] [images]", "[size width=30 height=22] [colour]" })
+            // An image list inside a control's graphic, a tag the definition does not know, and a
+            // picture that is no image.
+            const string Size = "[size width=30 height=22]";
+            foreach (string[] broken in new[] { new[] { Size, Size + " [images]" }, new[] { Size, Size + " [colour]" }, new[] { "device_active.png]", "BmpView.vue]" } })
             {
                 view = (IDeviceView)Activator.CreateInstance(viewType);
-                Assert.Throws<Zalvazo.Exceptions.ViewFailedException>(() => view.Initialize(new Skin(vue => vue.Replace("[size width=30 height=22]", broken))));
+                Assert.Throws<Zalvazo.Exceptions.ViewFailedException>(() => view.Initialize(new Skin(vue => vue.Replace(broken[0], broken[1]))));
             }
         }
     }

@@ -99,6 +99,20 @@ namespace ProfileEditor.Tests
             Assembly quadrant = Assembly.LoadFrom(Path.Combine(Bin, "ThrottleQuadrant.dll"));
             device = (IProfileDevice)Activator.CreateInstance(quadrant.GetType("ThrottleQuadrant.Controller"));
             AssertShowsSkin(device.Views(Guid.NewGuid().ToString())[0], quadrant, "2b9d5817-37df-47e1-a1f9-3186682b4263");
+
+            // No skin id gives the default skin, and a second call leaves the first call's views.
+            Assembly mouse = Assembly.LoadFrom(Path.Combine(Bin, "CyborgMouse.dll"));
+            device = (IProfileDevice)Activator.CreateInstance(mouse.GetType("CyborgMouse.Controller"));
+            views = device.Views("");
+            Assert.NotSame(device.Views(null)[0], views[0]);
+            AssertShowsSkin(views[0], mouse, "2e6cec68-f3b2-4870-8e35-6ab2d817af9a");
+
+            // The V.1 keyboard by its skin id: its own name, and no V.5 picture (it has none of its own).
+            const string V1 = "a3acac5d-573c-412e-b7fe-42b1ee5437c2";
+            Zalvazo.ControllerBase keyboard = (Zalvazo.ControllerBase)Activator.CreateInstance(Assembly.LoadFrom(Path.Combine(Bin, "Cyborg_V1_Keyboard.dll")).GetType("Cyborg_V1_Keyboard.Controller"));
+            Assert.Equal("Cyborg V.1 Keyboard", keyboard.GetName(V1));
+            Assert.NotNull(keyboard.GetImage1("bbdf3ded-f37c-4f35-b782-e532044f3129"));
+            Assert.Null(keyboard.GetImage1(V1));
         }
     }
 }

@@ -328,8 +328,12 @@ namespace BmpView
 				string m = "No config file found for this device. " + e.Message;
 				throw new ViewFailedException (m);
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				PR (e.Message);
+				Hide();
+				string m = "The view for this device could not be set up. " + e.Message;
+				throw new ViewFailedException (m);
 			}
 		}
 
@@ -543,7 +547,7 @@ namespace BmpView
 
             UpdateShiftListCombo();
             //update to the shiftstate 0
-            cbShiftList.SelectedIndex = 0;
+            if (cbShiftList.Items.Count > 0) cbShiftList.SelectedIndex = 0;
         }
 
 		private void UpdateShiftListCombo ()

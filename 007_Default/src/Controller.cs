@@ -6,13 +6,6 @@ namespace Default
 {
 	public class Controller : Zalvazo.ControllerBase, Zalvazo.Interfaces.IProfileDevice
 	{
-		static List<Zalvazo.Interfaces.IProfileView> lViews = new List<Zalvazo.Interfaces.IProfileView>();
-		/// <summary>
-		/// Wraps the shared static list without copying, so every returned collection changes when
-		/// any instance calls Views again.
-		/// </summary>
-		private ReadOnlyCollection<Zalvazo.Interfaces.IProfileView> readOnlyViews = new ReadOnlyCollection<Zalvazo.Interfaces.IProfileView>(lViews);
-
 		[CLSCompliant(false)]
 		public ReadOnlyCollection<Zalvazo.Interfaces.IProfileView> Views()
 		{
@@ -22,14 +15,14 @@ namespace Default
 		[CLSCompliant( false )]
 		public ReadOnlyCollection<Zalvazo.Interfaces.IProfileView> Views( string skinId )
 		{
-			// Cleared first so the list holds at most one view, and none if loading fails.
-			lViews.Clear();
+			// A list of its own each call: it holds at most one view, and none if loading fails.
+			List<Zalvazo.Interfaces.IProfileView> lViews = new List<Zalvazo.Interfaces.IProfileView>();
 			Zalvazo.Interfaces.IProfileView view = Zalvazo.Helpers.ViewHelpers.GetInitializedView( "GridView.dll", null, "GridView", null );
 			if ( view != null )
 			{
 				lViews.Add( view );
 			}
-			return readOnlyViews;
+			return new ReadOnlyCollection<Zalvazo.Interfaces.IProfileView>(lViews);
 		}
 	}
 }

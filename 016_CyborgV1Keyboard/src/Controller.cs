@@ -97,7 +97,7 @@ namespace Cyborg_V1_Keyboard
             // Only this exact string gives the V.1 name. Null, empty and every other ID give V.5.
             switch (skinID)
 		    {
-                case "a3acac5d-573c-412e_b7fe-42b1ee5437c2" :
+                case "a3acac5d-573c-412e-b7fe-42b1ee5437c2" :
                     name = "Cyborg V.1 Keyboard";
                     break;
                 default: 
@@ -116,7 +116,7 @@ namespace Cyborg_V1_Keyboard
             Stream imageStream;
             switch (skinID)
             {
-                case "a3acac5d-573c-412e_b7fe-42b1ee5437c2" :
+                case "a3acac5d-573c-412e-b7fe-42b1ee5437c2" :
                     resourceNamespace = Namespace + "._" + skinID.Replace('-', '_');
                     imageStream = GeneralHelpers.OpenAssemblyStream(resourceNamespace + ".cyb_v1Keyboard.png", Assembly.GetExecutingAssembly());
                     break;

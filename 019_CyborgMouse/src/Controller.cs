@@ -21,12 +21,6 @@ namespace CyborgMouse
 
         const string defaultSkinID  = "_2E6CEC68_F3B2_4870_8E35_6AB2D817AF9A";
 
-        /// <summary>
-        /// Wraps the shared static list, so it always reflects the latest Views call; callers of
-        /// earlier calls see their results replaced.
-        /// </summary>
-        readonly ReadOnlyCollection<IProfileView> readOnlyViews = new ReadOnlyCollection<IProfileView>(lViews);
-       
         [CLSCompliant(false)]
         public ReadOnlyCollection<IProfileView> Views()
         {
@@ -41,7 +35,7 @@ namespace CyborgMouse
             
             if( string.IsNullOrEmpty(skinId) )
             {
-                skinResource = Namespace + "._" + defaultSkinID;
+                skinResource = Namespace + "." + defaultSkinID;
             }
             else
             {
@@ -56,13 +50,12 @@ namespace CyborgMouse
             if( !skinValidationTest.IsValidResource )
             {
                 //The definition has some errors, so switch to the default skin instead
-                skinResource = Namespace + "._" + defaultSkinID;
+                skinResource = Namespace + "." + defaultSkinID;
 
             }
 
-            // The list is static and shared by every Controller, so it is emptied before refilling
-            // to avoid piling up views across calls.
-            lViews.Clear();
+            // Each call fills a list of its own, so collections returned earlier keep their views.
+            List<IProfileView> lViews = new List<IProfileView>();
 
             IProfileView head = ViewHelpers.GetInitializedView("BmpView.dll", skinResource, null, skinResource + ".cyborg_mouse.ico");
 
@@ -79,13 +72,8 @@ namespace CyborgMouse
             if (overlay != null)
                 lViews.Add(overlay);
 
-            return readOnlyViews;
+            return new ReadOnlyCollection<IProfileView>(lViews);
         }
-
-        /// <summary>
-        /// Declared static so the instance initializer above can reference it.
-        /// </summary>
-        private static List<IProfileView> lViews = new List<IProfileView>();
 
         const string Namespace = "CyborgMouse";
 

@@ -84,11 +84,11 @@ namespace CyborgEvo
             switch (str2)
             {
                 case "c0793304-7a8c-47d1-8ee2-975fff656c2f":
-                    str = "CyborgEvo._" + skinID.Replace('-', '_');
+                    str = "CyborgEvo._" + str2.Replace('-', '_');
                     stream = Zalvazo.Helpers.GeneralHelpers.OpenAssemblyStream(str + ".evo_Force_main.png", Assembly.GetExecutingAssembly());
                     break;
                 case "fdb18f33-adc1-4f25-bb3a-7469f0cf5536":
-                    str = "CyborgEvo._" + skinID.Replace('-', '_');
+                    str = "CyborgEvo._" + str2.Replace('-', '_');
                     stream = Zalvazo.Helpers.GeneralHelpers.OpenAssemblyStream(str + ".evo_Wireless_main.png", Assembly.GetExecutingAssembly());
                     break;
                 default:

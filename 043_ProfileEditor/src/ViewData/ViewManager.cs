@@ -150,7 +150,6 @@ namespace ViewData
 				if (deviceType != null)
 				{
 					IProfileDevice device = (IProfileDevice)Activator.CreateInstance(deviceType);
-					// A copy: some plug-ins hand out a list they clear on the next call.
 					ReadOnlyCollection<IProfileView> found = device.Views(seed.Guid.ToString());
 					if (found != null) views.AddRange(found);
 				}
