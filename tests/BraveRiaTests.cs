@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Text;
 using BraveRia;
@@ -5,6 +7,7 @@ using BraveRia.Schema;
 using BraveRia.Schema.MD;
 using BraveRia.Validator;
 using Xunit;
+using Record = BraveRia.Record;
 
 namespace ProfileEditor.Tests
 {
@@ -60,6 +63,34 @@ namespace ProfileEditor.Tests
             GenericSchemaReader reader = new GenericSchemaReader(schema);
             Assert.True(reader.Open(new MemoryStream(Encoding.UTF8.GetBytes("[a [b [c] [c]] [d] [b]]"))));
             Assert.False(reader.Open(new MemoryStream(Encoding.UTF8.GetBytes("[a [d [c]]]"))));
+        }
+
+        [Fact]
+        public void PathsReachEveryMatchingSiblingAndMovesKeepTheTreeWhole()
+        {
+            // [r (comment) [a [b [x]]] [a] [a [b [y]]]] under an invisible parent
+            Base top = new InvisibleParent(null);
+            Record r = new Record(top, "r");
+            new Comment(r, "note");
+            Record b1 = new Record(new Record(r, "a"), "b"), x = new Record(b1, "x");
+            Record a2 = new Record(r, "a");
+            Record b2 = new Record(new Record(r, "a"), "b"), y = new Record(b2, "y");
+            Collection<Base> found = new Collection<Base>();
+            r.SelectChildren("a", null, found);
+            Assert.Equal(new Base[] { b1, b2 }, found);
+            found.Clear();
+            r.SelectChildren2("a/b", null, found);
+            Assert.Equal(new Base[] { x, y }, found);
+            List<Base> seen = new List<Base>();
+            r.ProcessPathImmediate("a/b", delegate (Base n) { seen.Add(n); });
+            Assert.Equal(new Base[] { b1, b2 }, seen);
+            seen.Clear();
+            new EnumNodes().Enum(top, delegate (Base n) { seen.Add(n); return EnumNodesState.Continue; }, "r/a");
+            Assert.Equal(new Base[] { r, b1.Parent, a2, b2.Parent }, seen);
+            x.InsertBefore(y);
+            Assert.Same(b2, x.Parent);
+            Assert.False(b1.HasChildren);
+            Assert.Equal(new Base[] { x, y }, new Base[] { b2.GetChild(0), b2.GetChild(1) });
         }
 
         [Fact]

@@ -122,6 +122,12 @@ namespace ProfileEditor.Tests
         }
 
         [Fact]
+        public void NegativeDecimalWrapsAround()
+        {
+            Assert.Equal(0xFFFFFFFFu, ((Band)OpenText("[band value=-1]")).Value);
+        }
+
+        [Fact]
         public void ClonedControlKeepsItsAttributesAndChildren()
         {
             Base profile = OpenSample().Root;

@@ -263,10 +263,9 @@ namespace BraveRia
             EnumChildSelectorResults bailOut = EnumChildSelectorResults.BailOut | EnumChildSelectorResults.QuitEarly;
             // bail out without selecting the child or any previously selected objects.
             EnumChildSelectorResults allDone = EnumChildSelectorResults.BailOut;
-            // An empty child list leaves r as BailOut, which still reaches Clear below. Selecting
-            // from a node with no children therefore clears everything the collection already
-            // held, including results from earlier calls.
-            EnumChildSelectorResults r = allDone;
+            // An empty child list leaves r as None, so selecting from a node with no children adds
+            // nothing and clears nothing.
+            EnumChildSelectorResults r = EnumChildSelectorResults.None;
             foreach (Base b in this._children)
             {
                 // A null selector selects every child.
@@ -346,8 +345,8 @@ namespace BraveRia
             {
                 // The great divider
                 Collection<string> elements = Split(path);
-                // The split collection is consumed while matching, so it is built fresh for each
-                // call.
+                // The split collection is taken apart and put back while matching; it is built
+                // fresh for each call.
                 SelectChildren(elements, this, selectChild, collection);
             }
         }
@@ -363,8 +362,8 @@ namespace BraveRia
                 return;
             }
             // Remove deletes the first equal string, which is index 0 here. The same collection is
-            // shared by every branch, so after the first matching sibling recurses, later siblings
-            // see a shorter path.
+            // shared by every branch; each level puts its tag back when done, so every matching
+            // sibling sees the same remaining path.
             string tag = elements[0];
             // pop off the tag we're about to process
             elements.Remove(tag);
@@ -375,6 +374,7 @@ namespace BraveRia
                     SelectChildren(elements, n, selectChild, collection);
                 }
             }
+            elements.Insert(0, tag);
         }
 
         // Process root and all of its descendants, depth first
@@ -426,8 +426,8 @@ namespace BraveRia
 
         /// <summary>
         /// Calls processor on each node that matches the path, with '*' matching any tag. The path
-        /// collection is consumed in place, so sibling branches share what is left of it. An empty
-        /// path processes root itself.
+        /// collection is consumed in place and each element is put back once its level is done, so
+        /// sibling branches see the same remaining path. An empty path processes root itself.
         /// </summary>
         public static void ProcessPathImmediate(Collection<string> path, Base root, ProcessChild processor)
         {
@@ -445,6 +445,7 @@ namespace BraveRia
                     ProcessPathImmediate(path, n, processor);
                 }
             }
+            path.Insert(0, s);
         }
 
         public void ProcessPathImmediate(Collection<string> path, ProcessChild processor)
@@ -481,9 +482,11 @@ namespace BraveRia
             if (other != null && other.Parent != null)
             {
                 List<Base> siblings = other.Parent._children;
-                // Does nothing when other has no parent. The inserted node's own Parent field is
-                // not updated here, and it is not removed from any old list.
+                // Does nothing when other has no parent. The node first leaves its old parent's
+                // list, then takes other's parent.
+                Parent = null;
                 siblings.Insert(siblings.IndexOf(other), this);
+                _parent = other.Parent;
             }
         }
 

@@ -29,9 +29,9 @@ namespace BraveRia
 
         public override string Tag
         {
-            // A comment has no tag. Tag lookups throw, so search and path code must not reach a
-            // Comment.
-            get { throw new NotImplementedException(); }
+            // A comment has no tag. Null matches no path element, so search and path code pass
+            // over a Comment.
+            get { return null; }
         }
    }
 }

@@ -3,7 +3,7 @@ using System;
 namespace BraveRia
 {
     /// <summary>
-    /// Node used as a container that has no tag of its own. Reading Tag throws.
+    /// Node used as a container that has no tag of its own. Tag is null, which matches no path element.
     /// </summary>
     public class InvisibleParent : Base
     {
@@ -14,7 +14,7 @@ namespace BraveRia
 
         public override string Tag
         {
-            get { throw new NotImplementedException(); }
+            get { return null; }
         }
     }
 }

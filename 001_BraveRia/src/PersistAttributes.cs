@@ -160,7 +160,7 @@ namespace BraveRia
                     {
                         int i = Convert.ToInt32(uintString, 10);
                         // A negative value wraps around. For example, "-1" gives 0xFFFFFFFF.
-                        value = (uint)(-i);
+                        value = (uint)i;
                     }
                     else if (uintString.Length > 2 && '0' == uintString[0] && ('x' == uintString[1] || 'X' == uintString[1]))
                     {
