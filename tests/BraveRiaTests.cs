@@ -5,6 +5,7 @@ using System.Text;
 using BraveRia;
 using BraveRia.Schema;
 using BraveRia.Schema.MD;
+using BraveRia.TreeBuilder;
 using BraveRia.Validator;
 using Xunit;
 using Record = BraveRia.Record;
@@ -63,6 +64,18 @@ namespace ProfileEditor.Tests
             GenericSchemaReader reader = new GenericSchemaReader(schema);
             Assert.True(reader.Open(new MemoryStream(Encoding.UTF8.GetBytes("[a [b [c] [c]] [d] [b]]"))));
             Assert.False(reader.Open(new MemoryStream(Encoding.UTF8.GetBytes("[a [d [c]]]"))));
+        }
+
+        [Fact]
+        public void LenientBuilderFlagsOnlyUnknownElements()
+        {
+            foreach (string text in new string[] { "[model [unit [part]]]", "[model [bogus]]" })
+            {
+                BasicTreeBuilder builder = new BasicTreeBuilder();
+                builder.LoadSchemaProperties(BraveRia.Schema.MD.Schema.Instance);
+                Assert.True(new Read_Pr0().Read(new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(text))), builder));
+                Assert.Equal(text.Contains("bogus"), builder.UnknownElementsEncountered);
+            }
         }
 
         [Fact]

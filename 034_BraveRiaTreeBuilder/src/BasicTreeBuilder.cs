@@ -234,10 +234,10 @@ namespace BraveRia.TreeBuilder
 
         bool UnknownElement(string tag)
         {
-            // Set for every checked element, known or not, so this flag ends up true whenever any
-            // element was checked.
-            m_unknownElementsEncountered = true;
-            return m_creator == null || !m_creator.IsKnown(tag);
+            // Set only for an element the creator does not know; it stays set until Starting.
+            bool unknown = m_creator == null || !m_creator.IsKnown(tag);
+            if (unknown) m_unknownElementsEncountered = true;
+            return unknown;
         }
 
         bool SchemaMoveToChild(ParseParams pp) { return m_validator == null || m_validator.MoveToChild(pp); }
