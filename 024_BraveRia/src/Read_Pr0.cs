@@ -182,7 +182,11 @@ namespace BraveRia
             // Empty or whitespace-only input reaches EOI and counts as success; any other leading
             // token is a syntax error.
             if (EnumTokens.LT == token)
+            {
                 Elements();
+                // Trailing text or a stray ']' after the last element is a syntax error too.
+                Match(Read_Pr0.EnumTokens.EOI);
+            }
             else
             {
                 Match(Read_Pr0.EnumTokens.EOI);
@@ -233,8 +237,8 @@ namespace BraveRia
                 string attribName = txt;
                 Match(Read_Pr0.EnumTokens.EQ);
                 string attribValue = txt;                
-                // Dictionary.Add throws ArgumentException on a duplicate key, so repeating an
-                // attribute name escapes the parser instead of setting ErrorString.
+                // The dictionary was just cleared, so this first key cannot be a repeat; XmlAttribute
+                // reports a repeated name as a syntax error.
                 attributes.Add(attribName, attribValue);
                 Match(Read_Pr0.EnumTokens.NAME);                
             }
@@ -258,7 +262,10 @@ namespace BraveRia
                 Match(Read_Pr0.EnumTokens.NAME);
                 Match(Read_Pr0.EnumTokens.EQ);
                 string attribValue = txt;
-                attributes.Add(attribName, attribValue);
+                if (attributes.ContainsKey(attribName))
+                    Error("Invalid syntax - Attribute " + attribName + " repeated");
+                else
+                    attributes.Add(attribName, attribValue);
                 Match(Read_Pr0.EnumTokens.NAME);               
             }
         }

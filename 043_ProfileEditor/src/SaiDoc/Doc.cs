@@ -91,8 +91,8 @@ namespace SaiDoc
 				}
 				catch (Exception)
 				{
-					// Missing, unreadable or malformed files (a duplicate attribute throws
-					// ArgumentException) all end as a failed open; the document is unchanged.
+					// Missing, unreadable or malformed files (a bad number throws
+					// FormatException) all end as a failed open; the document is unchanged.
 					opened = false;
 				}
 
