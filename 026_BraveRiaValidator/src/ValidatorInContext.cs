@@ -25,7 +25,7 @@ namespace BraveRia.Validator {
 						if (s.EndsWith(resID)) {
 							sStm = assembly.GetManifestResourceStream(s);
 							if (sStm != null) {
-								ReadSchema(sStm);
+								using (sStm) ReadSchema(sStm);
 							}
 							break;
 						}
@@ -52,9 +52,11 @@ namespace BraveRia.Validator {
 					if (fRslt) {
 						m_root = tb.Root as ValidNodeRecord;
 					}
+					else {
+						return false;
+					}
 				}
-				// A failed read keeps any root from an earlier load, so true can come back even
-				// though this read failed.
+				// A failed read keeps any root from an earlier load but returns false.
 				return (m_root != null);
 			}
 			public bool ReadSchema(Stream stream) {
@@ -66,7 +68,7 @@ namespace BraveRia.Validator {
 				if (fRslt) {
 					m_root = tb.Root as ValidNodeRecord;
 				}
-				return (m_root != null);
+				return fRslt && (m_root != null);
 			}
 			private static void RecurseResetChild(ValidNodeRecord child) {
 				if (child != null) {
