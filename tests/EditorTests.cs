@@ -204,6 +204,16 @@ namespace ProfileEditor.Tests
         }
 
         [Fact]
+        public void SeedsThatFailToLoadCloseTheWindowQuietly()
+        {
+            // The seed folder cannot be made: the data folder is a file.
+            File.WriteAllText(Path.Combine(folder, "file"), "");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(folder, "file"));
+            Start();
+            Assert.True(form.IsDisposed);
+        }
+
+        [Fact]
         public void TipsShowAtStartWhileTheirSettingIsOnAndFromTheMenu()
         {
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKey)) key.SetValue("ShowStartupPage", 1);

@@ -849,7 +849,8 @@ namespace ProfileEditor
 
 
 
-				ManagerView.SaveViewsStatus();
+				if (ManagerView != null)
+					ManagerView.SaveViewsStatus();
 
 				CloseHidAllDevices();
 
@@ -1350,11 +1351,11 @@ namespace ProfileEditor
 
 			{
 
-				try
+				foreach (Device lDevice in seeds.DeviceList.Devices)
 
 				{
 
-					foreach (Device lDevice in seeds.DeviceList.Devices)
+					try
 
 					{
 
@@ -1362,11 +1363,11 @@ namespace ProfileEditor
 
 					}
 
-				}
+					catch (HidException)
 
-				catch (HidException)
+					{
 
-				{
+					}
 
 				}
 
@@ -1597,31 +1598,30 @@ namespace ProfileEditor
 
 		{
 
-			try
+			// A reader whose Close throws is still announced, and the remaining readers are closed.
+			foreach (HidReadDevice device in lDeviceReaders)
 
 			{
 
-				// If Close throws, the remaining readers are left unclosed and unannounced, but
-				// the list is still cleared below.
-				foreach (HidReadDevice device in lDeviceReaders)
+				try
 
 				{
 
 					device.Close();
 
-					ProfileEvents.HidDeviceClosed.Broadcast(new HidDeviceClosedArgs(device.LinkName));
+				}
+
+				catch (InvalidOperationException)
+
+				{
+
+					// The device that we exited control panel mode could be closing, which will cause an exception
+
+					// We would always request exit control panel mode, but now never response as the device is closing
 
 				}
 
-			}
-
-			catch (InvalidOperationException)
-
-			{
-
-				// The device that we exited control panel mode could be closing, which will cause an exception
-
-				// We would always request exit control panel mode, but now never response as the device is closing
+				ProfileEvents.HidDeviceClosed.Broadcast(new HidDeviceClosedArgs(device.LinkName));
 
 			}
 
