@@ -146,6 +146,28 @@ namespace ProfileEditor.Tests
             }
         }
 
+        [Fact]
+        public void LatchedButtonTogglesAtTheReportResolutionHeardOrNot()
+        {
+            HidReadDevice device = new HidReadDevice(Plug("stick", Stick), null);
+            try
+            {
+                device.SetButtonLatchedState(0x90002, true);
+                HidControl button = device.ControlButtons[0x90002];
+                button.ReportResolution = Resolution.Bits8;
+                button.Value = 1;
+                Assert.Equal(128, button.Value);
+                List<int> heard = new List<int>();
+                button.ValueChanged += (s, e) => heard.Add(e.Value);
+                foreach (int value in new[] { 0, 1, 0, 1 }) button.Value = value;
+                Assert.Equal(new[] { 0, 128 }, heard);
+            }
+            finally
+            {
+                device.Close();
+            }
+        }
+
         Seeds LoadSeeds()
         {
             string seeds = Path.Combine(folder, "data", "Zalvazo", "SD6", "Seeds");

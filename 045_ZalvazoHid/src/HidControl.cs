@@ -226,13 +226,16 @@ namespace Zalvazo.Hid
 						{
 							if (iValue > iMinVal)
 							{
-								iValue = ApplyResolutionModifyer(iMinVal);
+								iValue = iMinVal;
 							}
 							else
 							{
-								iValue = ApplyResolutionModifyer(iMaxVal);
+								iValue = iMaxVal;
 							}
-							ValueChangedEvent(this, new HidControlEventArgs(iId, ApplyResolutionModifyer(iValue), this));
+							if (ValueChangedEvent != null)
+							{
+								ValueChangedEvent(this, new HidControlEventArgs(iId, ApplyResolutionModifyer(iValue), this));
+							}
 							latchedButtonReleased = false;
 						}
 					}
