@@ -10,8 +10,8 @@ namespace Zalvazo.Views
     public static class ViewHelpers
     {
         /// <summary>
-        /// Returns null if the file is missing, no class implements IDeviceView, the instance does
-        /// not cast, or a type-load or view failure is caught.
+        /// Returns null if the file is missing, no concrete class implements IDeviceView, the
+        /// instance does not cast, or a type-load or view failure is caught.
         /// </summary>
         [CLSCompliant(false)]
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -63,6 +63,7 @@ namespace Zalvazo.Views
                             if (icoStream != null)
                             {
                                 customView.ViewIcon = new System.Drawing.Icon(icoStream);
+                                icoStream.Dispose();
                             }
                         }
 
@@ -87,10 +88,10 @@ namespace Zalvazo.Views
             Type vType = null;
             foreach (Type t in asm.GetTypes())
             {
-                if (t.IsClass == true)
+                if (t.IsClass == true && t.IsAbstract == false)
                 {
                     // Matches by simple name, so any interface named IDeviceView in any namespace
-                    // qualifies; the first class found in GetTypes order is used.
+                    // qualifies; the first concrete class found in GetTypes order is used.
                     Type intf = t.GetInterface("IDeviceView");
 
                     if (intf != null)
