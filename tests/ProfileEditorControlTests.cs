@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using EditorControl = Zalvazo.ProfileEditor_Control.MainForm;
@@ -36,6 +37,20 @@ namespace ProfileEditor.Tests
         T Field<T>(string name)
         {
             return (T)EditorTests.Get(editor, name);
+        }
+
+        [Fact]
+        public void AControlWhoseSeedsFailToLoadTakesALanguageChangeAndCloses()
+        {
+            // The seed folder cannot be made: the data folder is a file.
+            File.WriteAllText(Path.Combine(folder, "file"), "");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(folder, "file"));
+            window.Show();
+            EditorTests.Pump(200);
+            // What the language registry calls when the user picks a language.
+            typeof(EditorControl).GetMethod("Instance_Mutating", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { null, EventArgs.Empty });
+            window.Close();
+            Assert.True(window.IsDisposed);
         }
 
         [Fact]

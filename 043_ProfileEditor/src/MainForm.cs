@@ -1022,6 +1022,8 @@ namespace ProfileEditor
 
 					test.ShowDialog(this);
 
+					test.Dispose();
+
 
 
 					//restore the  seed loads
@@ -1249,9 +1251,9 @@ namespace ProfileEditor
 
 						if (ctl == null) continue;
 
-						// The match uses the raw args.Id rather than the id after the odd-control
-						// rewrite, and shift buttons are never auto-selected.
-						if (ctl.Hid == args.Id && !ManagerShiftState.IsShiftButton(ctl.Hid))
+						// The match uses the id after the odd-control rewrite, and shift buttons are
+						// never auto-selected.
+						if (ctl.Hid == id && !ManagerShiftState.IsShiftButton(ctl.Hid))
 
 						{
 

@@ -137,6 +137,16 @@ namespace Zalvazo.ProfileEditor_Control
             Application.AddMessageFilter(filter);
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Application.RemoveMessageFilter(filter);
+                MutantRegistry.SingletonMutantRegistry.Instance.Mutating -= new EventHandler(Instance_Mutating);
+            }
+            base.Dispose(disposing);
+        }
+
         public void Initalise()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
@@ -171,8 +181,8 @@ namespace Zalvazo.ProfileEditor_Control
         }
 
         /// <summary>
-        /// Raised by the mutant registry when the language changes; it relies on OnLoad having
-        /// created ManagerView.
+        /// Raised by the mutant registry when the language changes; the views are refreshed only
+        /// once OnLoad has created ManagerView.
         /// </summary>
         private void Instance_Mutating(object sender, EventArgs e)
         {
@@ -180,7 +190,8 @@ namespace Zalvazo.ProfileEditor_Control
 
             //We need to trigger a seed change event so that all the controls will refresh (bang!).
             //For some reason this does not trigger when the language changes.
-            ManagerView.SeedChanged(new SeedChangedArgs(seeds.CurSeed), true);
+            if (ManagerView != null)
+                ManagerView.SeedChanged(new SeedChangedArgs(seeds.CurSeed), true);
 
             ApplyLocalizationStrings();
             this.Resize_Toolstrip();
@@ -404,7 +415,8 @@ namespace Zalvazo.ProfileEditor_Control
             if (closed)
             {
                 // gather up view status and save it off
-                ManagerView.SaveViewsStatus();
+                if (ManagerView != null)
+                    ManagerView.SaveViewsStatus();
                 CloseHidAllDevices();
 
                 Seeds.Instance.DeviceList.UnregisterForChanges();
@@ -427,12 +439,13 @@ namespace Zalvazo.ProfileEditor_Control
 
             CloseHidDevice(e.Device.LinkName);
 
-            // CloseHidDevice already drops the first reader with this link name; this pass takes
-            // out any others with the same name.
+            // CloseHidDevice already drops the first reader with this link name; this pass closes
+            // and takes out any others with the same name.
             foreach (HidReadDevice hidReaderDevice in lDeviceReaders.ToArray())
             {
                 if (hidReaderDevice.LinkName == e.Device.LinkName)
                 {
+                    hidReaderDevice.Close();
                     lDeviceReaders.Remove(hidReaderDevice);
                 }
             }
@@ -614,6 +627,7 @@ namespace Zalvazo.ProfileEditor_Control
                 // ShowDialog blocks until the test window closes; the restore steps below run only
                 // after that.
                 dialog.ShowDialog(this);
+                dialog.Dispose();
 
 
                 // restore profile now
@@ -757,7 +771,7 @@ namespace Zalvazo.ProfileEditor_Control
                                 {
                                     // Ignore shift events - memory modifier controls are not currently flagged
                                     // as memory controls to SD as per proper Hid spec
-                                    if (cCurrentControl.Hid == args.Id && ManagerShiftState.IsShiftButton(cCurrentControl.Hid) == false)
+                                    if (cCurrentControl.Hid == value && ManagerShiftState.IsShiftButton(cCurrentControl.Hid) == false)
                                     {
                                         // found a match on node control hid
                                         m_profileEvents.ControlSelectionChange.Broadcast(new ControlSelectionChangeArgs(cCurrentControl.Index));
