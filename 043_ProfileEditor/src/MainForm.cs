@@ -849,7 +849,8 @@ namespace ProfileEditor
 
 
 
-				ManagerView.SaveViewsStatus();
+				if (ManagerView != null)
+					ManagerView.SaveViewsStatus();
 
 				CloseHidAllDevices();
 
@@ -1020,6 +1021,8 @@ namespace ProfileEditor
 					test.Focus();
 
 					test.ShowDialog(this);
+
+					test.Dispose();
 
 
 
@@ -1248,9 +1251,9 @@ namespace ProfileEditor
 
 						if (ctl == null) continue;
 
-						// The match uses the raw args.Id rather than the id after the odd-control
-						// rewrite, and shift buttons are never auto-selected.
-						if (ctl.Hid == args.Id && !ManagerShiftState.IsShiftButton(ctl.Hid))
+						// The match uses the id after the odd-control rewrite, and shift buttons are
+						// never auto-selected.
+						if (ctl.Hid == id && !ManagerShiftState.IsShiftButton(ctl.Hid))
 
 						{
 
@@ -1350,11 +1353,11 @@ namespace ProfileEditor
 
 			{
 
-				try
+				foreach (Device lDevice in seeds.DeviceList.Devices)
 
 				{
 
-					foreach (Device lDevice in seeds.DeviceList.Devices)
+					try
 
 					{
 
@@ -1362,11 +1365,11 @@ namespace ProfileEditor
 
 					}
 
-				}
+					catch (HidException)
 
-				catch (HidException)
+					{
 
-				{
+					}
 
 				}
 
@@ -1597,31 +1600,30 @@ namespace ProfileEditor
 
 		{
 
-			try
+			// A reader whose Close throws is still announced, and the remaining readers are closed.
+			foreach (HidReadDevice device in lDeviceReaders)
 
 			{
 
-				// If Close throws, the remaining readers are left unclosed and unannounced, but
-				// the list is still cleared below.
-				foreach (HidReadDevice device in lDeviceReaders)
+				try
 
 				{
 
 					device.Close();
 
-					ProfileEvents.HidDeviceClosed.Broadcast(new HidDeviceClosedArgs(device.LinkName));
+				}
+
+				catch (InvalidOperationException)
+
+				{
+
+					// The device that we exited control panel mode could be closing, which will cause an exception
+
+					// We would always request exit control panel mode, but now never response as the device is closing
 
 				}
 
-			}
-
-			catch (InvalidOperationException)
-
-			{
-
-				// The device that we exited control panel mode could be closing, which will cause an exception
-
-				// We would always request exit control panel mode, but now never response as the device is closing
+				ProfileEvents.HidDeviceClosed.Broadcast(new HidDeviceClosedArgs(device.LinkName));
 
 			}
 
