@@ -97,7 +97,7 @@ namespace ProfileEditor.Tests
 
         int Rotation { get { return (int)EditorTests.Get(view, "m_rotation"); } }
 
-        bool Turning { get { return ((System.Timers.Timer)EditorTests.Get(view, "m_timer")).Enabled; } }
+        bool Turning { get { return ((System.Windows.Forms.Timer)EditorTests.Get(view, "m_timer")).Enabled; } }
 
         /// <summary>
         /// The control's hot spot on the front page (page 0).
@@ -130,6 +130,9 @@ namespace ProfileEditor.Tests
         {
             object side = ((IEnumerable)EditorTests.Get(view, "m_viewButtons")).Cast<object>().Single(b => (int)EditorTests.Get(b, "page") == 3);
             Call(side, "OnClick", EventArgs.Empty);
+            // It turns on the UI thread alone, so not while that thread is busy.
+            Thread.Sleep(200);
+            Assert.Equal(0, Rotation);
             Assert.True(EditorTests.PumpUntil(() => Rotation == 3 && !Turning));
 
             // Dragging with the right button turns one image per 10 pixels, up when leftwards.

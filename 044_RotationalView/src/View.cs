@@ -241,9 +241,9 @@ namespace RotationalView
             this.MouseDown += new MouseEventHandler(View_MouseDown);
             this.MouseUp += new MouseEventHandler(View_MouseUp);
 
-            m_timer = new System.Timers.Timer();
+            m_timer = new System.Windows.Forms.Timer();
             m_timer.Interval = m_rotationInterval;
-            m_timer.Elapsed += new ElapsedEventHandler(timer_Elapsed);
+            m_timer.Tick += new EventHandler(timer_Elapsed);
 
             m_hoverTimer = new System.Timers.Timer();
             m_hoverTimer.Interval = HoverTimeout;
@@ -490,12 +490,12 @@ namespace RotationalView
         //<summary>
         //timer interval before advancing the rotate by a pixel chunk
         //</summary>
-        private double m_rotationInterval = 20;
+        private int m_rotationInterval = 20;
 
         //<summary>
         //timer tick interval for rotation timer stuff
         //</summary>
-        private System.Timers.Timer m_timer;
+        private System.Windows.Forms.Timer m_timer;
 
         //<summary>
         //timer to manage the thumb twiddling
@@ -504,9 +504,8 @@ namespace RotationalView
         private System.Timers.Timer m_hoverTimer;
 
         /// <summary>
-        /// Runs on a thread-pool thread, because System.Timers.Timer raises Elapsed there rather
-        /// than on the UI thread. Each tick moves one image and stops once the target page is
-        /// reached.
+        /// Runs on the UI thread, where System.Windows.Forms.Timer raises Tick. Each tick moves one
+        /// image and stops once the target page is reached.
         /// </summary>
         private void timer_Elapsed(object sender, EventArgs e)
         {
