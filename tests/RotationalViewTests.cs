@@ -12,6 +12,7 @@ using System.Xml;
 using BraveRia.Schema.SD;
 using Microsoft.Win32;
 using SDFolders;
+using Zalvazo.CustomArgs;
 using Zalvazo.Exceptions;
 using Zalvazo.Interfaces;
 using Zalvazo.Views;
@@ -164,6 +165,8 @@ namespace ProfileEditor.Tests
             Assert.True((bool)EditorTests.Get(buttons[0], "selected"));
             List<string> heard = new List<string>();
             ((IProfileEvents)EditorTests.Get(form, "ProfileEvents")).ShiftStateSelectionChange.Register(args => heard.Add(args.ShiftState.Name));
+            object closed = HotSpot(0x00090002);
+            Call(EditorTests.Get(closed, "cellData"), "Close");
 
             Call(buttons[1], "OnClick", EventArgs.Empty);
             Assert.Equal(new[] { "Shifted" }, heard);
@@ -172,6 +175,26 @@ namespace ProfileEditor.Tests
             Assert.True((bool)EditorTests.Get(buttons[1], "selected"));
             Assert.Equal("Shifted", Shown(HotSpot(Trigger)));
             Assert.Equal("Missile", Call(view, "GetCommandName", Trigger));
+            Assert.Equal("Normal", Shown(closed));
+        }
+
+        [Fact]
+        public void AClosedViewNoLongerFollowsTheEditor()
+        {
+            Control viewsButton = (Control)EditorTests.Get(view, "m_viewsButton");
+            ChooseSeed("Throttle Quadrant");
+            ((IProfileEvents)EditorTests.Get(form, "ProfileEvents")).ViewButtonActivatedChanged.Broadcast(new ViewButtonActivatedChanged(false));
+            Assert.True(viewsButton.Enabled);
+        }
+
+        [Fact]
+        public void ThePicturePaintsForAControllerWithoutShifts()
+        {
+            Controller bare = new Controller(null);
+            new ControlList(bare);
+            new ShiftList(bare);
+            Call(view, "Event_NewProfileData", new NewProfileDataArgs((Profile)EditorTests.Get(view, "m_profile"), bare));
+            using (Bitmap shot = new Bitmap(Picture.Width, Picture.Height)) Picture.DrawToBitmap(shot, new Rectangle(Point.Empty, shot.Size));
         }
 
         [Fact]

@@ -644,8 +644,8 @@ namespace RotationalView
         }
 
         /// <summary>
-        /// Unregisters this view's event handlers from the host, stops the rotation timer, and logs
-        /// the close.
+        /// Unregisters this view's event handlers from the host, stops the rotation and hover
+        /// timers, and logs the close.
         /// </summary>
         public void Close()
         {
@@ -656,8 +656,11 @@ namespace RotationalView
             m_profileEvents.ShiftStateAdded.Unregister(Event_ShiftStateAdded);
             m_profileEvents.EditorLostFocus.Unregister(Event_EditorLostFocus);
             m_profileEvents.ProfileButtonActivatedChanged.Unregister(Event_ProfileButtonActivatedChanged);
+            m_profileEvents.Command_SaveasProfile.Unregister(Event_SaveAsProfile);
+            m_profileEvents.ViewButtonActivatedChanged.Unregister(Event_ViewButtonState);
 
             m_timer.Stop();
+            m_hoverTimer.Stop();
             PR(ViewName + ": Closed");
         }
 
@@ -1250,7 +1253,7 @@ namespace RotationalView
         private string GetCommandName(int hid)
         {
             string commandName = string.Empty;
-            if (m_commandList == null)
+            if (m_commandList == null || m_shiftstate == null)
             {//	dont do work in vain
                 return commandName;
             }

@@ -281,7 +281,6 @@ namespace RotationalView
             events.ShiftStateAdded.Register(new Handler<ShiftStateAddedArgs>(NewShift));
             events.ShiftStateDeleted.Register(new Handler<ShiftStateDeletedArgs>(DelShift));
             events.ControlDataChange.Register(new Handler<ControlDataChangeArgs>(ControlDataChanged));
-            // The selection change is not unregistered in Close.
             events.ShiftStateSelectionChange.Register(new Handler<ShiftStateSelectionChangeArgs>(ShifttStateSelectionChange));
         }
 
@@ -484,6 +483,7 @@ namespace RotationalView
             ProfileEvents.ShiftStateAdded.Unregister(new Handler<ShiftStateAddedArgs>(NewShift));
             ProfileEvents.ShiftStateDeleted.Unregister(new Handler<ShiftStateDeletedArgs>(DelShift));
             ProfileEvents.ControlDataChange.Unregister(new Handler<ControlDataChangeArgs>(ControlDataChanged));
+            ProfileEvents.ShiftStateSelectionChange.Unregister(new Handler<ShiftStateSelectionChangeArgs>(ShifttStateSelectionChange));
         }
 
 
