@@ -76,7 +76,7 @@ namespace ProfileEditor.Tests
         /// </summary>
         IList Views { get { return (IList)EditorTests.Get(EditorTests.Get(form, "ManagerView"), "m_views"); } }
 
-        static object Call(object target, string method, params object[] args)
+        internal static object Call(object target, string method, params object[] args)
         {
             return target.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
         }
@@ -301,11 +301,12 @@ namespace ProfileEditor.Tests
 
     /// <summary>
     /// The rules the rotational view reads its skin by: the example's skin with one element taken
-    /// out, given to the view as a plug-in gives it.
+    /// out, given to the view as a plug-in gives it. Also a label of its toolbar on its own.
     /// </summary>
     public class RotationalSkinTests
     {
         const string ConfigFile = "RotationalView.xml";
+        static readonly Assembly Views = Assembly.LoadFile(ProfileDirectory.Directory.Views + "RotationalView.dll");
 
         class EditedSkin : IGetStreamData
         {
@@ -342,9 +343,32 @@ namespace ProfileEditor.Tests
         [InlineData("savebutton", "The config file for this device has errors.")]
         public void ASkinWithoutARequiredElementIsRefused(string removed, string message)
         {
-            Assembly views = Assembly.LoadFile(ProfileDirectory.Directory.Views + "RotationalView.dll");
-            IDeviceView view = (IDeviceView)Activator.CreateInstance(views.GetType("RotationalView.View"));
+            IDeviceView view = (IDeviceView)Activator.CreateInstance(Views.GetType("RotationalView.View"));
             Assert.StartsWith(message, Assert.Throws<ViewFailedException>(() => view.Initialize(new EditedSkin(removed))).Message);
+        }
+
+        [Fact]
+        public void WithoutViewIconsADragStillEnds()
+        {
+            IDeviceView view = (IDeviceView)Activator.CreateInstance(Views.GetType("RotationalView.View"));
+            view.Initialize(new EditedSkin("viewicon"));
+            RotationalViewTests.Call(view, "View_MouseDown", view, new MouseEventArgs(MouseButtons.Right, 1, 10, 10, 0));
+            RotationalViewTests.Call(view, "View_MouseUp", view, new MouseEventArgs(MouseButtons.Right, 1, 10, 10, 0));
+            Assert.False((bool)EditorTests.Get(view, "m_dragging"));
+        }
+
+        [Fact]
+        public void ALabelDrawsItsTextInTheRectangleGivenAfterItWasPlaced()
+        {
+            Control label = (Control)Activator.CreateInstance(Views.GetType("RotationalView.GfxLabel"), true);
+            label.SetBounds(40, 20, 100, 30);
+            label.Text = "MMMM";
+            label.GetType().GetProperty("textRectangle").SetValue(label, new Rectangle(40, 20, 100, 30));
+            using (Bitmap shot = new Bitmap(100, 30))
+            {
+                label.DrawToBitmap(shot, new Rectangle(0, 0, 100, 30));
+                Assert.Contains(Enumerable.Range(0, 100), x => shot.GetPixel(x, 15).GetBrightness() < 0.5f);
+            }
         }
     }
 }

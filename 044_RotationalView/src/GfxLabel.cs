@@ -36,7 +36,7 @@ namespace RotationalView
             }
         }
         
-        public Rectangle textRectangle { get { return m_textRectangle; } set { m_textRectangle = value; } }
+        public Rectangle textRectangle { get { return m_textRectangle; } set { m_textRectangle = value; m_textRectangleControl = new Rectangle(value.X - Location.X, value.Y - Location.Y, value.Width, value.Height); } }
         public Bitmap background { get { return m_background; } set { m_background = value; } }
 
         public GfxLabel()
@@ -75,8 +75,8 @@ namespace RotationalView
         {
             base.OnSizeChanged(e);
             // Moves the text rectangle from parent into control coordinates, e.g. text at (50,30)
-            // with the label at (40,20) draws at (10,10). It is refreshed only on a size change,
-            // so moving the label alone does not update it.
+            // with the label at (40,20) draws at (10,10). It is refreshed only on a size change or
+            // a new text rectangle, so moving the label alone does not update it.
             m_textRectangleControl = new Rectangle(m_textRectangle.X - this.Location.X, m_textRectangle.Y - this.Location.Y, m_textRectangle.Width, m_textRectangle.Height);
         }
 

@@ -143,7 +143,7 @@ namespace RotationalView
         //<summary>
         //View Buttons to change views on the rotational view
         //</summary>
-        private FlatButtonView[] m_viewButtons = null;
+        private FlatButtonView[] m_viewButtons = new FlatButtonView[0];
 
         //<summary>
         //View Buttons to change views on a remote application
