@@ -4,6 +4,7 @@ using System.IO;
 using System.Xml;
 using System.Drawing.Text;
 using System.Drawing;
+using System.Runtime.InteropServices;
 
 namespace RotationalView
 {
@@ -28,21 +29,18 @@ namespace RotationalView
                 for (int i = 0; i < xmlEmbeddedfonts.Count; i++)
                 {
                     // open the font.
-                    //  and pin the font into an array so the GC does not try to move it.
-                    Stream s = resources.OpenStream(xmlEmbeddedfonts[i].InnerText);
+                    //  and copy the font into unmanaged memory so the GC does not try to move it.
+                    using (Stream s = resources.OpenStream(xmlEmbeddedfonts[i].InnerText))
                     if (s != null)
                     {
                         // Reads the whole stream in one call and assumes the stream reports its
                         // length.
                         byte[] fontData = new byte[s.Length];
                         s.Read(fontData, 0, (int)s.Length);
-                        // The buffer stays pinned only while AddMemoryFont runs.
-                        fixed (byte* fd = fontData)
-                        {
-                            // Get a pointer to the font data buffer
-                            // and add the font to the PrivateFontCollection
-                            m_fonts.AddMemoryFont((IntPtr)fd,(int)s.Length);
-                        }
+                        // The copy is never freed: the collection reads it for as long as it lives.
+                        IntPtr fd = Marshal.AllocCoTaskMem(fontData.Length);
+                        Marshal.Copy(fontData, 0, fd, fontData.Length);
+                        m_fonts.AddMemoryFont(fd, fontData.Length);
                         s.Close();
                     }
                 }
