@@ -177,8 +177,8 @@ namespace RotationalView
             Font baseFont = fonts.CreateFont(fontName, fontSize);
 
             // A non-regular style is applied on top of the base font. If the base font is null,
-            // the default font is returned for a regular style.
-            if (style != FontStyle.Regular)
+            // the default font is returned whatever the style.
+            if (baseFont != null && style != FontStyle.Regular)
                 baseFont = new Font(baseFont, style);
 
             if (baseFont != null)
