@@ -79,7 +79,7 @@ namespace RotationalView
                     }
 
                     float fontSize = XmlHelpers.GetFloatAttrib("size", xmlChild);
-                    if (fontSize == float.NaN)
+                    if (float.IsNaN(fontSize))
                     {
                         throw new GeneralException("No attribute 'size' set on font.");
                     }

@@ -249,7 +249,7 @@ namespace RotationalView
             {
                 Point location = m_cellData.Location;
 
-                if (location.X != m_commandRect.Left && m_cellData.Location.Y != m_commandRect.Bottom)
+                if (location.X != m_commandRect.Left || m_cellData.Location.Y != m_commandRect.Bottom)
                 {
                     m_cellData.Location = new Point(m_commandRect.Left, m_commandRect.Bottom);
                     m_cellData.Size = new Size(m_commandRect.Width, m_cellData.Height);
@@ -335,6 +335,7 @@ namespace RotationalView
             }
 
             graphics.DrawString(name, m_font, Brushes.Black, m_commandRect, stringFormat);
+            stringFormat.Dispose();
 
             // Recorded after each paint because hit testing checks the cell rectangle only when
             // this flag is set.

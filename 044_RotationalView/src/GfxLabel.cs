@@ -15,7 +15,7 @@ namespace RotationalView
         private Bitmap m_background;
         private string m_text;
         private TextCasing m_textCasing;
-        public TextCasing buttonTextCasing { get { return m_textCasing; } set { m_textCasing = value; ApplyTextCasing(); } }
+        public TextCasing buttonTextCasing { get { return m_textCasing; } set { m_textCasing = value; ApplyTextCasing(); Invalidate(); } }
 
         public override string Text
         {
@@ -69,6 +69,8 @@ namespace RotationalView
 
             SolidBrush brush = new SolidBrush(this.ForeColor);
             graphics.DrawString(text, font, brush, rectangle, stringFormat);
+            brush.Dispose();
+            stringFormat.Dispose();
         }
 
         protected override void OnSizeChanged(EventArgs e)

@@ -567,7 +567,7 @@ namespace RotationalView
                     throw new ViewConfigFileNotFoundException("Unable to get config stream from the controller dll");
                 }
                 PR("Opening: " + ConfigFilename);
-                XmlProcessConfig(configData, resources);
+                using (configData) XmlProcessConfig(configData, resources);
                 PR("Processed: " + ConfigFilename);
 
                 BmpPanel.Anchor = AnchorStyles.None;
@@ -2305,7 +2305,8 @@ namespace RotationalView
                 {
                     return false;
                 }
-                Process pro = new Process();
+                using (Process pro = new Process())
+                {
                     pro.EnableRaisingEvents = false;
                     pro.StartInfo.FileName = m_app;
                     pro.StartInfo.Arguments = m_args;
@@ -2313,6 +2314,7 @@ namespace RotationalView
                     pro.StartInfo.CreateNoWindow = false;
                     pro.Start();
                     pro.WaitForExit();
+                }
 
                 return true;
             }
