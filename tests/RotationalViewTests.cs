@@ -12,6 +12,7 @@ using System.Xml;
 using BraveRia.Schema.SD;
 using Microsoft.Win32;
 using SDFolders;
+using Zalvazo.CustomArgs;
 using Zalvazo.Exceptions;
 using Zalvazo.Interfaces;
 using Zalvazo.Views;
@@ -75,7 +76,7 @@ namespace ProfileEditor.Tests
         /// </summary>
         IList Views { get { return (IList)EditorTests.Get(EditorTests.Get(form, "ManagerView"), "m_views"); } }
 
-        static object Call(object target, string method, params object[] args)
+        internal static object Call(object target, string method, params object[] args)
         {
             return target.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
         }
@@ -97,7 +98,7 @@ namespace ProfileEditor.Tests
 
         int Rotation { get { return (int)EditorTests.Get(view, "m_rotation"); } }
 
-        bool Turning { get { return ((System.Timers.Timer)EditorTests.Get(view, "m_timer")).Enabled; } }
+        bool Turning { get { return ((System.Windows.Forms.Timer)EditorTests.Get(view, "m_timer")).Enabled; } }
 
         /// <summary>
         /// The control's hot spot on the front page (page 0).
@@ -130,6 +131,9 @@ namespace ProfileEditor.Tests
         {
             object side = ((IEnumerable)EditorTests.Get(view, "m_viewButtons")).Cast<object>().Single(b => (int)EditorTests.Get(b, "page") == 3);
             Call(side, "OnClick", EventArgs.Empty);
+            // It turns on the UI thread alone, so not while that thread is busy.
+            Thread.Sleep(200);
+            Assert.Equal(0, Rotation);
             Assert.True(EditorTests.PumpUntil(() => Rotation == 3 && !Turning));
 
             // Dragging with the right button turns one image per 10 pixels, up when leftwards.
@@ -161,6 +165,8 @@ namespace ProfileEditor.Tests
             Assert.True((bool)EditorTests.Get(buttons[0], "selected"));
             List<string> heard = new List<string>();
             ((IProfileEvents)EditorTests.Get(form, "ProfileEvents")).ShiftStateSelectionChange.Register(args => heard.Add(args.ShiftState.Name));
+            object closed = HotSpot(0x00090002);
+            Call(EditorTests.Get(closed, "cellData"), "Close");
 
             Call(buttons[1], "OnClick", EventArgs.Empty);
             Assert.Equal(new[] { "Shifted" }, heard);
@@ -169,6 +175,26 @@ namespace ProfileEditor.Tests
             Assert.True((bool)EditorTests.Get(buttons[1], "selected"));
             Assert.Equal("Shifted", Shown(HotSpot(Trigger)));
             Assert.Equal("Missile", Call(view, "GetCommandName", Trigger));
+            Assert.Equal("Normal", Shown(closed));
+        }
+
+        [Fact]
+        public void AClosedViewNoLongerFollowsTheEditor()
+        {
+            Control viewsButton = (Control)EditorTests.Get(view, "m_viewsButton");
+            ChooseSeed("Throttle Quadrant");
+            ((IProfileEvents)EditorTests.Get(form, "ProfileEvents")).ViewButtonActivatedChanged.Broadcast(new ViewButtonActivatedChanged(false));
+            Assert.True(viewsButton.Enabled);
+        }
+
+        [Fact]
+        public void ThePicturePaintsForAControllerWithoutShifts()
+        {
+            Controller bare = new Controller(null);
+            new ControlList(bare);
+            new ShiftList(bare);
+            Call(view, "Event_NewProfileData", new NewProfileDataArgs((Profile)EditorTests.Get(view, "m_profile"), bare));
+            using (Bitmap shot = new Bitmap(Picture.Width, Picture.Height)) Picture.DrawToBitmap(shot, new Rectangle(Point.Empty, shot.Size));
         }
 
         [Fact]
@@ -275,11 +301,12 @@ namespace ProfileEditor.Tests
 
     /// <summary>
     /// The rules the rotational view reads its skin by: the example's skin with one element taken
-    /// out, given to the view as a plug-in gives it.
+    /// out, given to the view as a plug-in gives it. Also a label of its toolbar on its own.
     /// </summary>
     public class RotationalSkinTests
     {
         const string ConfigFile = "RotationalView.xml";
+        static readonly Assembly Views = Assembly.LoadFile(ProfileDirectory.Directory.Views + "RotationalView.dll");
 
         class EditedSkin : IGetStreamData
         {
@@ -316,9 +343,32 @@ namespace ProfileEditor.Tests
         [InlineData("savebutton", "The config file for this device has errors.")]
         public void ASkinWithoutARequiredElementIsRefused(string removed, string message)
         {
-            Assembly views = Assembly.LoadFile(ProfileDirectory.Directory.Views + "RotationalView.dll");
-            IDeviceView view = (IDeviceView)Activator.CreateInstance(views.GetType("RotationalView.View"));
+            IDeviceView view = (IDeviceView)Activator.CreateInstance(Views.GetType("RotationalView.View"));
             Assert.StartsWith(message, Assert.Throws<ViewFailedException>(() => view.Initialize(new EditedSkin(removed))).Message);
+        }
+
+        [Fact]
+        public void WithoutViewIconsADragStillEnds()
+        {
+            IDeviceView view = (IDeviceView)Activator.CreateInstance(Views.GetType("RotationalView.View"));
+            view.Initialize(new EditedSkin("viewicon"));
+            RotationalViewTests.Call(view, "View_MouseDown", view, new MouseEventArgs(MouseButtons.Right, 1, 10, 10, 0));
+            RotationalViewTests.Call(view, "View_MouseUp", view, new MouseEventArgs(MouseButtons.Right, 1, 10, 10, 0));
+            Assert.False((bool)EditorTests.Get(view, "m_dragging"));
+        }
+
+        [Fact]
+        public void ALabelDrawsItsTextInTheRectangleGivenAfterItWasPlaced()
+        {
+            Control label = (Control)Activator.CreateInstance(Views.GetType("RotationalView.GfxLabel"), true);
+            label.SetBounds(40, 20, 100, 30);
+            label.Text = "MMMM";
+            label.GetType().GetProperty("textRectangle").SetValue(label, new Rectangle(40, 20, 100, 30));
+            using (Bitmap shot = new Bitmap(100, 30))
+            {
+                label.DrawToBitmap(shot, new Rectangle(0, 0, 100, 30));
+                Assert.Contains(Enumerable.Range(0, 100), x => shot.GetPixel(x, 15).GetBrightness() < 0.5f);
+            }
         }
     }
 }

@@ -143,7 +143,7 @@ namespace RotationalView
         //<summary>
         //View Buttons to change views on the rotational view
         //</summary>
-        private FlatButtonView[] m_viewButtons = null;
+        private FlatButtonView[] m_viewButtons = new FlatButtonView[0];
 
         //<summary>
         //View Buttons to change views on a remote application
@@ -241,9 +241,9 @@ namespace RotationalView
             this.MouseDown += new MouseEventHandler(View_MouseDown);
             this.MouseUp += new MouseEventHandler(View_MouseUp);
 
-            m_timer = new System.Timers.Timer();
+            m_timer = new System.Windows.Forms.Timer();
             m_timer.Interval = m_rotationInterval;
-            m_timer.Elapsed += new ElapsedEventHandler(timer_Elapsed);
+            m_timer.Tick += new EventHandler(timer_Elapsed);
 
             m_hoverTimer = new System.Timers.Timer();
             m_hoverTimer.Interval = HoverTimeout;
@@ -490,12 +490,12 @@ namespace RotationalView
         //<summary>
         //timer interval before advancing the rotate by a pixel chunk
         //</summary>
-        private double m_rotationInterval = 20;
+        private int m_rotationInterval = 20;
 
         //<summary>
         //timer tick interval for rotation timer stuff
         //</summary>
-        private System.Timers.Timer m_timer;
+        private System.Windows.Forms.Timer m_timer;
 
         //<summary>
         //timer to manage the thumb twiddling
@@ -504,9 +504,8 @@ namespace RotationalView
         private System.Timers.Timer m_hoverTimer;
 
         /// <summary>
-        /// Runs on a thread-pool thread, because System.Timers.Timer raises Elapsed there rather
-        /// than on the UI thread. Each tick moves one image and stops once the target page is
-        /// reached.
+        /// Runs on the UI thread, where System.Windows.Forms.Timer raises Tick. Each tick moves one
+        /// image and stops once the target page is reached.
         /// </summary>
         private void timer_Elapsed(object sender, EventArgs e)
         {
@@ -568,7 +567,7 @@ namespace RotationalView
                     throw new ViewConfigFileNotFoundException("Unable to get config stream from the controller dll");
                 }
                 PR("Opening: " + ConfigFilename);
-                XmlProcessConfig(configData, resources);
+                using (configData) XmlProcessConfig(configData, resources);
                 PR("Processed: " + ConfigFilename);
 
                 BmpPanel.Anchor = AnchorStyles.None;
@@ -645,8 +644,8 @@ namespace RotationalView
         }
 
         /// <summary>
-        /// Unregisters this view's event handlers from the host, stops the rotation timer, and logs
-        /// the close.
+        /// Unregisters this view's event handlers from the host, stops the rotation and hover
+        /// timers, and logs the close.
         /// </summary>
         public void Close()
         {
@@ -657,8 +656,11 @@ namespace RotationalView
             m_profileEvents.ShiftStateAdded.Unregister(Event_ShiftStateAdded);
             m_profileEvents.EditorLostFocus.Unregister(Event_EditorLostFocus);
             m_profileEvents.ProfileButtonActivatedChanged.Unregister(Event_ProfileButtonActivatedChanged);
+            m_profileEvents.Command_SaveasProfile.Unregister(Event_SaveAsProfile);
+            m_profileEvents.ViewButtonActivatedChanged.Unregister(Event_ViewButtonState);
 
             m_timer.Stop();
+            m_hoverTimer.Stop();
             PR(ViewName + ": Closed");
         }
 
@@ -1251,7 +1253,7 @@ namespace RotationalView
         private string GetCommandName(int hid)
         {
             string commandName = string.Empty;
-            if (m_commandList == null)
+            if (m_commandList == null || m_shiftstate == null)
             {//	dont do work in vain
                 return commandName;
             }
@@ -2303,7 +2305,8 @@ namespace RotationalView
                 {
                     return false;
                 }
-                Process pro = new Process();
+                using (Process pro = new Process())
+                {
                     pro.EnableRaisingEvents = false;
                     pro.StartInfo.FileName = m_app;
                     pro.StartInfo.Arguments = m_args;
@@ -2311,6 +2314,7 @@ namespace RotationalView
                     pro.StartInfo.CreateNoWindow = false;
                     pro.Start();
                     pro.WaitForExit();
+                }
 
                 return true;
             }
