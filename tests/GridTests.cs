@@ -361,6 +361,23 @@ namespace ProfileEditor.Tests
             Assert.False(editor.Doc.IsDirty);
         }
 
+        [Fact]
+        public void TheShiftCommandIsEditedInPlaceAndKeepsItsNode()
+        {
+            Control header = EditorTests.All(grid).OfType<ViewGridHeader>().Single();
+            List<object> heard = new List<object>();
+            ((Zalvazo.Interfaces.IProfileEvents)EditorTests.Get(editor.form, "ProfileEvents")).ControlDataChange.Register(args => heard.Add(args.Data));
+            foreach (string name in new[] { "Boost", "Turbo" })
+            {
+                Click(header, new Point(Column(0).Width - 10, 8));
+                Pick("Shift State Command");
+                TypeCommand(name, Keys.F);
+            }
+            CommandAction turbo = Children<CommandAction>(Commands).Single();
+            Assert.Equal("Turbo", turbo.Name);
+            Assert.Same(turbo, heard[heard.Count - 2]);
+        }
+
         static IEnumerable<T> Children<T>(Base node) where T : Base
         {
             foreach (Base child in node) if (child is T) yield return (T)child;

@@ -69,6 +69,7 @@ namespace Zalvazo.ViewData
                     list.ForEach(insertAfter);
 
                     m_currentCommand.Name = action.Name;
+                    action = m_currentCommand;
                 }
                 else
                 {
