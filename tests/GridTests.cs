@@ -378,6 +378,19 @@ namespace ProfileEditor.Tests
             Assert.Same(turbo, heard[heard.Count - 2]);
         }
 
+        [Fact]
+        public void AGraphicsPageReleasesItsGraphics()
+        {
+            using (Graphics graphics = grid.CreateGraphics())
+            {
+                GraphicsPage page = new GraphicsPage(graphics, new Rectangle(5, 5, 10, 10));
+                Assert.True(page.StartPaint());
+                page.FinishPaint();
+                page.Dispose();
+                Assert.Throws<ArgumentException>(() => page.graphics.PageUnit);
+            }
+        }
+
         static IEnumerable<T> Children<T>(Base node) where T : Base
         {
             foreach (Base child in node) if (child is T) yield return (T)child;

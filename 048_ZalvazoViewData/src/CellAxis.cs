@@ -534,6 +534,7 @@ namespace Zalvazo.ViewData {
 			}
 
             page.FinishPaint();
+            page.Dispose();
         }
         #endregion
 

@@ -81,12 +81,16 @@ namespace Zalvazo.ViewData
         }
 
         /// <summary>
-        /// Only the bitmap is disposed here; the Graphics made from it is not.
+        /// The Graphics made from the bitmap is disposed, then the bitmap.
         /// </summary>
         private void Dispose(bool disposing)
         {
             if (!disposed)
             {
+                if (grafx != null)
+                {
+                    grafx.Dispose();
+                }
                 if (buffer != null)
                 {
                     buffer.Dispose();
