@@ -262,6 +262,12 @@ namespace ProfileEditor.Tests
             }
             // Rows line up across the shifts: Normal's banded Y axis sets the height of Shifted's.
             Assert.Equal(Cell(YAxis, 0).Height, Cell(YAxis, 1).Height);
+            // In a shift with fewer controls the mini stick's cells past them stay out of its order.
+            Shift few = Shift.CreateNode(null);
+            few.Controls.AddRange(Column(0).ShiftState.Controls.Take(Column(0).Cells[8].Index + 1));
+            Column shorter = new Column { ShiftState = few };
+            shorter.AddCell(Column(0).Cells[8]);
+            Assert.Same(Column(0).Cells[8], shorter.OrderedCells.Last());
 
             // Shifted's Button 1 shows Fire and its key where Normal's shows its name only.
             using (Bitmap picture = new Bitmap(grid.Width, grid.Height))

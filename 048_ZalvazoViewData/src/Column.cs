@@ -25,7 +25,7 @@ namespace Zalvazo.ViewData
 
         public ReadOnlyCollection<ICell> OrderedCells
         {
-            get { return new ReadOnlyCollection<ICell>(lOrderedCells); }
+            get { return new ReadOnlyCollection<ICell>(lOrderedCells ?? new ICell[0]); }
         }
 
         public int Width
@@ -68,11 +68,11 @@ namespace Zalvazo.ViewData
 
         /// <summary>
         /// The first cell to claim an index keeps it; a later cell with the same Index is ignored,
-        /// and so are its children.
+        /// and so are its children. A child whose Index lies past the shift's controls is left out.
         /// </summary>
         private void AddCells(ICell cell)
         {
-            if (lOrderedCells[cell.Index] != null)
+            if (cell.Index >= lOrderedCells.Length || lOrderedCells[cell.Index] != null)
             {
                 return;
             }
