@@ -365,6 +365,11 @@ namespace ProfileEditor.Tests
             // Only the view changes: the profile keeps its shifts' order.
             Assert.Same(normal, editor.Doc.CurrentController.FindChildRecursive(ShiftList.StaticTag).GetChild(0));
             Assert.False(editor.Doc.IsDirty);
+
+            // Where dragging is off, a press and a release over another column move nothing.
+            grid.ColumnDraggingEnabled = false;
+            Click(header, new Point(40, 8), MouseButtons.Left, new Point(Column(0).Width + 40, 8));
+            Assert.Equal(new[] { "Shifted", "Normal" }, grid.Grid.Columns.Select(c => c.ShiftState.Name));
         }
 
         [Fact]

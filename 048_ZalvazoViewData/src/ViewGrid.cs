@@ -2208,7 +2208,7 @@ namespace Zalvazo.ViewData
                 Size availableSpace = PInvoke.ScrollApi.ScrollApiClass.AvailableSpaceAccountingForScrollbars(this.Handle, clientSize, dataSize);
                 UpdateHorizontalScrollbar(availableSpace.Width, dataSize.Width);
             }
-            else if (m_mouseclickHitRecord.HitResult == HitRecord.WhatHit.HEADER)
+            else if (m_mouseclickHitRecord.HitResult == HitRecord.WhatHit.HEADER && ColumnDraggingEnabled)
             {
                 Column dragCol = m_mouseclickHitRecord.Col;
 
