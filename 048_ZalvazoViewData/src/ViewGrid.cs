@@ -1292,7 +1292,7 @@ namespace Zalvazo.ViewData
                         start.X = rect.Right;
                         start.Y = rect.Top;
                         end.X = rect.Right;
-                        start.Y = rect.Bottom;
+                        end.Y = rect.Bottom;
                         graphics.DrawLine(pen, start, end);
 
                         rect.X = rect.X + col.Width + 1;
@@ -2190,6 +2190,7 @@ namespace Zalvazo.ViewData
 
             if (!commit)
             {
+                resizingColumn = false;
                 return;
             }
 
@@ -2241,10 +2242,10 @@ namespace Zalvazo.ViewData
                         // right edge, scroll so the right edges line up, but never below 0. If its
                         // left edge is left of the view, scroll to that edge. For example, left
                         // 600 and width 200, with client right 500 and scroll 100, give a visible
-                        // right of 600, so the new position is 400.
+                        // right of 600, so the new position is 800 - 500 = 300.
                         if (left + dragCol.Width > right)
                         {
-                            left = right - dragCol.Width;
+                            left = left + dragCol.Width - this.ClientRectangle.Right;
                             if (left < 0)
                             {
                                 left = 0;
