@@ -1157,7 +1157,7 @@ namespace Zalvazo.ViewData {
             Rectangle rectangle = hitRectangle;
             ControlProgrammable control = CellControl.RoleProgramming;
             ControlAxis axisControl = control as ControlAxis;
-            Band band = TorvavoEdit.BandedEditor.BandFromY(hitRectangle, CellControl.FindChild(Bands.StaticTag) as Bands, y, axisControl.Orientation);
+            Band band = TorvavoEdit.BandedEditor.BandFromY(hitRectangle, CellControl.FindChild(Bands.StaticTag) as Bands, y, ((ControlAxis)CellControl).Orientation);
             Bands bands = null;
 
             if (axisControl != null) {
