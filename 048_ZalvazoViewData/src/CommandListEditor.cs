@@ -114,9 +114,8 @@ namespace Zalvazo.ViewData
             // Now we search for more commands we might be able to use.
             // Check for commands in the seed:
             commandList = Seeds.Instance.CurSeed.CommandList;
-            // The seed list is added only while an editable command list is set, even though the
-            // seed list itself is what gets read.
-            if (this.m_commandList != null)
+            // The seed list is added whether or not an editable command list is set.
+            if (commandList != null)
             {
                 AddCommandsFrom(commandList, currentCommand, menuItemClickHandler, ref list);
             }

@@ -44,6 +44,7 @@ namespace Zalvazo.ViewData
             // leaves the stored setting as it was.
             RegistryKey editorKey = SaiRegistry.OpenKey("Software\\Zalvazo\\ProfileEditor", true);
             editorKey.SetValue("AlwaysCopySeedCommand", this.alwaysCopySeed.Checked ? 1 : 0);
+            editorKey.Close();
             this.DialogResult = DialogResult.OK;
             this.Close();
         }
