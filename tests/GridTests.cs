@@ -262,6 +262,12 @@ namespace ProfileEditor.Tests
             }
             // Rows line up across the shifts: Normal's banded Y axis sets the height of Shifted's.
             Assert.Equal(Cell(YAxis, 0).Height, Cell(YAxis, 1).Height);
+            // In a shift with fewer controls the mini stick's cells past them stay out of its order.
+            Shift few = Shift.CreateNode(null);
+            few.Controls.AddRange(Column(0).ShiftState.Controls.Take(Column(0).Cells[8].Index + 1));
+            Column shorter = new Column { ShiftState = few };
+            shorter.AddCell(Column(0).Cells[8]);
+            Assert.Same(Column(0).Cells[8], shorter.OrderedCells.Last());
 
             // Shifted's Button 1 shows Fire and its key where Normal's shows its name only.
             using (Bitmap picture = new Bitmap(grid.Width, grid.Height))
@@ -359,6 +365,41 @@ namespace ProfileEditor.Tests
             // Only the view changes: the profile keeps its shifts' order.
             Assert.Same(normal, editor.Doc.CurrentController.FindChildRecursive(ShiftList.StaticTag).GetChild(0));
             Assert.False(editor.Doc.IsDirty);
+
+            // Where dragging is off, a press and a release over another column move nothing.
+            grid.ColumnDraggingEnabled = false;
+            Click(header, new Point(40, 8), MouseButtons.Left, new Point(Column(0).Width + 40, 8));
+            Assert.Equal(new[] { "Shifted", "Normal" }, grid.Grid.Columns.Select(c => c.ShiftState.Name));
+        }
+
+        [Fact]
+        public void TheShiftCommandIsEditedInPlaceAndKeepsItsNode()
+        {
+            Control header = EditorTests.All(grid).OfType<ViewGridHeader>().Single();
+            List<object> heard = new List<object>();
+            ((Zalvazo.Interfaces.IProfileEvents)EditorTests.Get(editor.form, "ProfileEvents")).ControlDataChange.Register(args => heard.Add(args.Data));
+            foreach (string name in new[] { "Boost", "Turbo" })
+            {
+                Click(header, new Point(Column(0).Width - 10, 8));
+                Pick("Shift State Command");
+                TypeCommand(name, Keys.F);
+            }
+            CommandAction turbo = Children<CommandAction>(Commands).Single();
+            Assert.Equal("Turbo", turbo.Name);
+            Assert.Same(turbo, heard[heard.Count - 2]);
+        }
+
+        [Fact]
+        public void AGraphicsPageReleasesItsGraphics()
+        {
+            using (Graphics graphics = grid.CreateGraphics())
+            {
+                GraphicsPage page = new GraphicsPage(graphics, new Rectangle(5, 5, 10, 10));
+                Assert.True(page.StartPaint());
+                page.FinishPaint();
+                page.Dispose();
+                Assert.Throws<ArgumentException>(() => page.graphics.PageUnit);
+            }
         }
 
         static IEnumerable<T> Children<T>(Base node) where T : Base
