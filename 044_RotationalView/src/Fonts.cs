@@ -20,7 +20,7 @@ namespace RotationalView
             m_fonts = new PrivateFontCollection();
         }
 
-        public unsafe void XmlReadFonts(XmlDocument xmlDoc,IGetStreamData resources)
+        public void XmlReadFonts(XmlDocument xmlDoc,IGetStreamData resources)
         {
             XmlNodeList xmlEmbeddedfonts = xmlDoc.GetElementsByTagName("embeddedfont");
 
@@ -41,7 +41,6 @@ namespace RotationalView
                         IntPtr fd = Marshal.AllocCoTaskMem(fontData.Length);
                         Marshal.Copy(fontData, 0, fd, fontData.Length);
                         m_fonts.AddMemoryFont(fd, fontData.Length);
-                        s.Close();
                     }
                 }
             }
