@@ -35,7 +35,7 @@ namespace ProfileEditor.Tests
 
         public BmpViewTests()
         {
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "003_ThrottleQuadrant", "ThrottleQuadrant.seed"), Path.Combine(Folders.LocalSeed, "ThrottleQuadrant.seed"));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "ThrottleQuadrant", "ThrottleQuadrant.seed"), Path.Combine(Folders.LocalSeed, "ThrottleQuadrant.seed"));
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKey))
             {
                 key.SetValue("WindowLeft", 0);

@@ -62,8 +62,8 @@ namespace ProfileEditor.Tests
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(folder, "data"));
             Directory.CreateDirectory(Folders.LocalSeed);
-            // Each plug-in's seeds lie in its numbered folder, beside bin/.
-            foreach (string plugin in Directory.GetDirectories(Path.GetFullPath(Path.Combine(Bin, "..")), "0*"))
+            // Each plug-in's seeds lie in its folder, beside bin/.
+            foreach (string plugin in Directory.GetDirectories(Path.GetFullPath(Path.Combine(Bin, ".."))))
                 foreach (string seedFile in Directory.GetFiles(plugin, "*.seed"))
                     File.Copy(seedFile, Path.Combine(Folders.LocalSeed, Path.GetFileName(seedFile)));
             Seeds.Instance.InitEvents(null);

@@ -40,7 +40,7 @@ namespace ProfileEditor.Tests
         public RotationalViewTests()
         {
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "RotationalExample.seed"), Path.Combine(Folders.LocalSeed, "RotationalExample.seed"));
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "003_ThrottleQuadrant", "ThrottleQuadrant.seed"), Path.Combine(Folders.LocalSeed, "ThrottleQuadrant.seed"));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "ThrottleQuadrant", "ThrottleQuadrant.seed"), Path.Combine(Folders.LocalSeed, "ThrottleQuadrant.seed"));
             // The editor shows the view last shown for the seed; these tests start on the first.
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(ViewsKey))
             {

@@ -1,5 +1,5 @@
 /*
- * Stand-in for the Windows hid.dll: the eight functions that 045_ZalvazoHid/src/HidApiDeclarations.cs
+ * Stand-in for the Windows hid.dll: the eight functions that Zalvazo/Hid/HidApiDeclarations.cs
  * declares, working on a simulated device (these machines have no Windows and no game controller).
  * Mono loads it for "hid.dll" through the <dllmap> in Zalvazo.dll.config.
  *

@@ -1,6 +1,6 @@
 /*
  * Stand-in for SHGetFolderPathW of the Windows shell32.dll (these machines have no Windows), as
- * 049_SDFolders/src/Folders.cs calls it; Mono loads it for "shell32.dll" through the <dllmap> in
+ * Zalvazo/SDFolders/Folders.cs calls it; Mono loads it for "shell32.dll" through the <dllmap> in
  * Zalvazo.dll.config. It returns this machine's folders for the CSIDL values Folders uses, reading
  * the environment at each call, and creates the folder when it is missing (Windows folders always
  * exist). Under Mono the LPTStr StringBuilder arrives as a UTF-8 buffer; at most MAX_PATH bytes
