@@ -58,8 +58,7 @@ namespace Zalvazo.Views
 
                         if (newIcon != null)
                         {
-                            Assembly asmBytes = caller;
-                            Stream icoStream = asmBytes.GetManifestResourceStream(newIcon);
+                            Stream icoStream = caller.GetManifestResourceStream(newIcon);
                             if (icoStream != null)
                             {
                                 customView.ViewIcon = new System.Drawing.Icon(icoStream);
