@@ -138,17 +138,17 @@ namespace Zalvazo.Hid
 			// max - min. A span of 1023 sets bits 0-9, so the highest n up to 10 wins.
 			int interim = iMaxVal - iMinVal;
 			int test;
-			foreach (Resolution resy in Enum.GetValues(typeof(Resolution)))
+			foreach (Resolution resolution in Enum.GetValues(typeof(Resolution)))
 			{
 				test = 1;
-				test <<= (int)resy - 1;
-				if (((test & interim) > 0) && ((int)resy > (int)rNativeRes))
+				test <<= (int)resolution - 1;
+				if (((test & interim) > 0) && (resolution > rNativeRes))
 				{
-					rNativeRes = resy;
+					rNativeRes = resolution;
 				}
 			}
 			// Usage 0x39 starts at 1, matching the +1 offset the Value setter gives it.
-			if (iUsage == 0x39)
+			if (iUsage == (ushort)HidGenericDesktop.Hatswitch)
 			{ //switch hat is 0
 				iValue = 1;
 			}
@@ -185,7 +185,7 @@ namespace Zalvazo.Hid
 			{
 				// Usage 0x39 skips range, latch and jitter handling. With max 7, raw 0-7 becomes
 				// 1-8 and anything higher becomes 0.
-				if (iUsage == 0x39)
+				if (iUsage == (ushort)HidGenericDesktop.Hatswitch)
 				{
 					if (iMaxVal == 7)
 					{

@@ -10,14 +10,14 @@ namespace Zalvazo.Hid
 	{
 		uint _Id;
 		int _Value;
-		HidControl _me;
+		HidControl _sender;
 
 		[CLSCompliant(false)]
-		public HidControlEventArgs(uint id, int value, HidControl me)
+		public HidControlEventArgs(uint id, int value, HidControl sender)
 		{
 			_Id = id;
 			_Value = value;
-			_me = me;
+			_sender = sender;
 		}
 
 		[CLSCompliant(false)]
@@ -34,7 +34,7 @@ namespace Zalvazo.Hid
 		[CLSCompliant(false)]
 		public HidControl Sender
 		{
-			get { return _me;}
+			get { return _sender;}
 		}
 	}
 }
