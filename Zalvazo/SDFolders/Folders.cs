@@ -65,7 +65,7 @@ namespace SDFolders
             string path = null;
             // The capacity is above the 260-character MAX_PATH that this API writes at most, so
             // the path is not truncated.
-            StringBuilder ack = new StringBuilder(512);
+            StringBuilder buffer = new StringBuilder(512);
             int result = -1;
 
             try
@@ -74,7 +74,7 @@ namespace SDFolders
                 // That makes LocalAppData differ per user, while the common IDs give machine-wide
                 // paths. Flags of 0 ask for the current path, not the default one.
                 result = SafeNativeMethods.SHGetFolderPathW(
-                    IntPtr.Zero, folder, IntPtr.Zero, 0, ack);
+                    IntPtr.Zero, folder, IntPtr.Zero, 0, buffer);
             }
             catch
             {
@@ -94,14 +94,14 @@ namespace SDFolders
             // Path.Combine, which would throw on it.
             if (String.IsNullOrEmpty(suffix))
             {
-                path = ack.ToString();
+                path = buffer.ToString();
             }
             else
             {
                 // A rooted suffix would make Path.Combine return the suffix alone, ignoring the
                 // shell folder. For example, CommonAppData with "Zalvazo\\SD6\\Cpls" gives that
                 // root followed by \Zalvazo\SD6\Cpls.
-                path = Path.Combine(ack.ToString(), suffix);
+                path = Path.Combine(buffer.ToString(), suffix);
             }
 
             return path;
