@@ -31,7 +31,7 @@ namespace NorvaDor
                 throw new ArgumentNullException("manager");
             }
 
-            m_inplaceManager = (ICloseInplaceEdits)manager;
+            m_inplaceManager = manager;
         }
 
         protected override void OnKeyDown(KeyEventArgs e)

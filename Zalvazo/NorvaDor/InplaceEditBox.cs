@@ -34,7 +34,7 @@ namespace NorvaDor
                 throw new ArgumentNullException("manager");
             }
 
-            m_inplaceManager = (ICloseInplaceEdits)manager;
+            m_inplaceManager = manager;
         }
 
         /// <summary>
