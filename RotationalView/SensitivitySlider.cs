@@ -11,7 +11,7 @@ namespace RotationalView
     /// Sensitivity slider that can drive several hids at once; values are sent only when the mouse
     /// is released, not while dragging.
     /// </summary>
-    class SensivitySlider : TrackBar
+    class SensitivitySlider : TrackBar
     {
         List<int> m_hids = null;
         public int hid
@@ -31,7 +31,7 @@ namespace RotationalView
 
         Label label;
 
-        public SensivitySlider(IProfileEvents events)
+        public SensitivitySlider(IProfileEvents events)
         {
             TabStop = false;
             TickStyle = TickStyle.None;
