@@ -22,7 +22,7 @@ namespace RotationalView
         // constructor.
         public ActiveImage(XmlNode activePage, IGetStreamData resources,Fonts fonts)
         {
-            XmlNodeList xmlActiveSections = activePage.ChildNodes;
+            XmlNodeList xmlChildren = activePage.ChildNodes;
             activeSection = new List<ActiveSection>();
             m_fonts = fonts;
 
@@ -42,11 +42,11 @@ namespace RotationalView
             }
 
             // go through all elements and pars the stuff we find.  
-            Bitmap m_imageparts = null;
-            Font m_font = null;
+            Bitmap imageParts = null;
+            Font font = null;
             // Children may appear in any order; later imageparts or font elements replace earlier
             // ones, while every activesection is appended.
-            foreach (XmlNode xmlChild in xmlActiveSections)
+            foreach (XmlNode xmlChild in xmlChildren)
             {
                 if (xmlChild.NodeType != XmlNodeType.Element)
                 {
@@ -62,8 +62,8 @@ namespace RotationalView
 
                     // The text names a resource stream, not a file path; the whole strip is kept
                     // only until each section has cut its pieces from it.
-                    m_imageparts = new Bitmap(resources.OpenStream(xmlChild.InnerText));
-                    if (m_imageparts == null)
+                    imageParts = new Bitmap(resources.OpenStream(xmlChild.InnerText));
+                    if (imageParts == null)
                     {
                         throw new GeneralException("error reading imageparts 'image' from the resources");
                     }
@@ -86,7 +86,7 @@ namespace RotationalView
 
                     // we pass the string and the fontsize here, if we do not do this
                     // we will have an high cpu load due to a memory leak in the code of .net. 
-                    m_font = m_fonts.CreateFont(fontName, fontSize);
+                    font = m_fonts.CreateFont(fontName, fontSize);
                     continue;
                 }
 
@@ -102,18 +102,18 @@ namespace RotationalView
             }
 
             // check if img is correctly set.
-            if (m_imageparts != null)
+            if (imageParts != null)
             {
                 // Both the active and static piece of every section must cut from the strip,
                 // otherwise the page cannot draw that control.
                 foreach (ActiveSection section in activeSection)
                 {
-                    if (section.activeSection.InitSectionPiece(m_imageparts) == false)
+                    if (section.activeSection.InitSectionPiece(imageParts) == false)
                     {
                         throw new GeneralException("Page: " + m_pageId + " ,Failed to initalize a SectionPiece");
                     }
 
-                    if (section.staticSection.InitSectionPiece(m_imageparts) == false)
+                    if (section.staticSection.InitSectionPiece(imageParts) == false)
                     {
                         throw new GeneralException("Page: " + m_pageId + " ,Failed to initalize a SectionPiece");
                     }
@@ -125,12 +125,12 @@ namespace RotationalView
             }
 
             // check of the font is set.
-            if (m_font != null)
+            if (font != null)
             {
                 // Every section on the page shares the one font object created here.
                 foreach (ActiveSection section in activeSection)
                 {
-                    section.font = m_font;
+                    section.font = font;
                 }
             }
             else

@@ -114,7 +114,7 @@ namespace RotationalView
         //constructor
         public ActiveSection(XmlNode activeSection)
         {
-            XmlNodeList xmlActiveSections = activeSection.ChildNodes;
+            XmlNodeList xmlChildren = activeSection.ChildNodes;
 
             if (activeSection.Attributes.Count == 0)
             {
@@ -130,7 +130,7 @@ namespace RotationalView
 
 
             // go through all elements and parse the stuff we find.  
-            foreach (XmlNode xmlChild in xmlActiveSections)
+            foreach (XmlNode xmlChild in xmlChildren)
             {
                 if (xmlChild.NodeType != XmlNodeType.Element)
                 {

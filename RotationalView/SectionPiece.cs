@@ -25,10 +25,10 @@ namespace RotationalView
         {
             int x, y, width, height;
 
-            XmlNodeList xmlActiveSections = sectionPiece.ChildNodes;
+            XmlNodeList xmlChildren = sectionPiece.ChildNodes;
 
             // go through all elements and pars the stuff we find.  
-            foreach (XmlNode xmlChild in xmlActiveSections)
+            foreach (XmlNode xmlChild in xmlChildren)
             {
                 if (xmlChild.NodeType != XmlNodeType.Element)
                 {
