@@ -247,9 +247,7 @@ namespace RotationalView
             // update position for the redraw
             if (inHitTest && m_cellData != null)
             {
-                Point location = m_cellData.Location;
-
-                if (location.X != m_commandRect.Left || m_cellData.Location.Y != m_commandRect.Bottom)
+                if (m_cellData.Location.X != m_commandRect.Left || m_cellData.Location.Y != m_commandRect.Bottom)
                 {
                     m_cellData.Location = new Point(m_commandRect.Left, m_commandRect.Bottom);
                     m_cellData.Size = new Size(m_commandRect.Width, m_cellData.Height);
@@ -270,8 +268,7 @@ namespace RotationalView
             {
                 return false;
             }
-            bool stateResult = HitTest(testPoint);
-            State inHitTest = (stateResult == true) ? State.active : State.inactive;
+            State inHitTest = HitTest(testPoint) ? State.active : State.inactive;
             bool redraw = false;
 
             if (inHitTest != m_drawState)

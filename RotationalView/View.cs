@@ -1027,7 +1027,7 @@ namespace RotationalView
             {
                 // Hotspot hit testing uses panel coordinates, so only moves reported by the panel
                 // itself are tested. Moves raised on the outer view only update mouseLastX.
-                if (((((sender as DoubleBufferedPanel) == BmpPanel) && m_currentActiveImage != null)))
+                if (sender == BmpPanel)
                 {
                     int previousActive = 0;
 
@@ -1292,8 +1292,7 @@ namespace RotationalView
             {
                 if (m_activeImage.ContainsKey(m_rotation))
                 {
-                    ActiveImage rImage = m_activeImage[m_rotation];
-                    return rImage;
+                    return m_activeImage[m_rotation];
                 }
             }
             return null;
@@ -1634,8 +1633,7 @@ namespace RotationalView
 
             if (nodeList != null && nodeList.Count > 0)
             {
-                XmlNode whatever = nodeList[0];
-                m_imgPoint = XmlHelpers.ReadPoint(whatever);
+                m_imgPoint = XmlHelpers.ReadPoint(nodeList[0]);
                 result = true;
             }
             return result;
@@ -1805,8 +1803,7 @@ namespace RotationalView
 
                         m_viewButtons[index].page = int.Parse(imageid.Value);
 
-                        FlatButton button = m_viewButtons[index] as FlatButton;
-                        XmlReadButtonSettings(ref button, node, resources);
+                        XmlReadButtonSettings(m_viewButtons[index], node, resources);
 
                         m_viewButtons[index].Click += new EventHandler(Rotation_Button_Click);
 
@@ -1838,8 +1835,7 @@ namespace RotationalView
 
                         m_changeViewButtons[index].Value = viewidAttribute.Value;
 
-                        FlatButton button = m_changeViewButtons[index] as FlatButton;
-                        XmlReadButtonSettings(ref button, node, resources);
+                        XmlReadButtonSettings(m_changeViewButtons[index], node, resources);
 
                         m_changeViewButtons[index].Click += new EventHandler(ViewChange_Button_Click);
 
@@ -1865,7 +1861,7 @@ namespace RotationalView
                     button = new FlatButton();
 
                     XmlNode node = nodeList[0];
-                    XmlReadButtonSettings(ref button, node, resources);
+                    XmlReadButtonSettings(button, node, resources);
                     for (int childNode = 0; childNode < node.ChildNodes.Count; ++childNode)
                     {
                         string name = node.ChildNodes[childNode].Name.ToLower();
@@ -1923,8 +1919,7 @@ namespace RotationalView
                                 {
                                     case "shiftbutton":
                                         FlatButtonShift shiftButton = new FlatButtonShift();
-                                        FlatButton button = shiftButton as FlatButton;
-                                        XmlReadButtonSettings(ref button, shiftStateConfig, resources);
+                                        XmlReadButtonSettings(shiftButton, shiftStateConfig, resources);
 
                                         // Custom event(s).
                                         shiftButton.Click += new EventHandler(ShiftButton_Click);
@@ -1992,7 +1987,7 @@ namespace RotationalView
         //Generic function to Read the buttons as they are all about the same, there might be one
         //that is different in here...
         //</summary>
-        private void XmlReadButtonSettings(ref FlatButton button, XmlNode node, IGetStreamData resources)
+        private void XmlReadButtonSettings(FlatButton button, XmlNode node, IGetStreamData resources)
         {
             string childNodeName;
             Stream iconData;

@@ -113,10 +113,9 @@ namespace RotationalView
 
         public static Point ReadPoint(XmlNode node)
         {
-            Point pt = new Point(
+            return new Point(
              Convert.ToInt32(node.Attributes["x"].Value),
              Convert.ToInt32(node.Attributes["y"].Value));
-          	return pt;
         }
 
         public static Rectangle ReadRectangle(XmlNode node)
@@ -229,7 +228,7 @@ namespace RotationalView
             {
                 for (int i = 2; i < inputString.Length; i++)
                 {
-                    chVal = (int)inputString.ToUpper()[i];
+                    chVal = inputString.ToUpper()[i];
                     if ((chVal > 47)	//is number
                         && (chVal < 58))
                     {
