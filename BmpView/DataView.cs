@@ -147,9 +147,9 @@ namespace BmpView
       {
         // When the body is taller than the client area below the header, a scroll bar is present,
         // and the column is narrowed by its width plus 1.
-        bool hasHorzScrollBar = (this.ClientRectangle.Height - this.DataGrid.MaxHeaderCellHeight - 1) < DataGrid.BodySize.Height;
+        bool hasVertScrollBar = (this.ClientRectangle.Height - this.DataGrid.MaxHeaderCellHeight - 1) < DataGrid.BodySize.Height;
 
-        this.DataGrid.Columns[0].Width = this.Width - (hasHorzScrollBar ? (SystemInformation.VerticalScrollBarWidth + 1) : 0);
+        this.DataGrid.Columns[0].Width = this.Width - (hasVertScrollBar ? (SystemInformation.VerticalScrollBarWidth + 1) : 0);
         this.Invalidate(true);
       }
     }

@@ -24,7 +24,7 @@ namespace BmpView
 
     /// <summary>
     /// Shows the device picture with a highlight for each control, plus a command grid and a
-    /// shift-state combo. Highlights are drawn from bActivePiccy over bStaticPiccy, and the grid
+    /// shift-state combo. Highlights are drawn from bActivePicture over bStaticPicture, and the grid
     /// takes the width left over to the right of the picture.
     /// </summary>
     internal class View : ViewBase, IDeviceView, IProfileView
@@ -88,8 +88,8 @@ namespace BmpView
 
 		private string sName = "Product View";
 		private Icon   iNewIcon = null;
-        private Bitmap bStaticPiccy = null;
-        private Bitmap bActivePiccy = null;
+        private Bitmap bStaticPicture = null;
+        private Bitmap bActivePicture = null;
 
 		private List <ActiveHighlight> lActiveHighlight            = new List <ActiveHighlight>();
 		private List <ActiveHighlight> lActiveHighlightGroupedControls = new List <ActiveHighlight>();
@@ -167,20 +167,20 @@ namespace BmpView
 				}
 
 				// prepare view background pictures
-				string sTmp1 = (smReader.Root.FindChildRecursive (StaticImage.StaticTag) as StaticImage).value;
-				string sTmp2 = (smReader.Root.FindChildRecursive (ActiveImage.StaticTag) as ActiveImage).value;
+				string sStaticImgFile = (smReader.Root.FindChildRecursive (StaticImage.StaticTag) as StaticImage).value;
+				string sActiveImgFile = (smReader.Root.FindChildRecursive (ActiveImage.StaticTag) as ActiveImage).value;
 
-				if (!string.IsNullOrEmpty (sTmp1) && !string.IsNullOrEmpty (sTmp2))
+				if (!string.IsNullOrEmpty (sStaticImgFile) && !string.IsNullOrEmpty (sActiveImgFile))
 				{
-					Stream sStaticImg = resources.OpenStream (sTmp1);
-					Stream sActiveImg = resources.OpenStream (sTmp2);
+					Stream sStaticImg = resources.OpenStream (sStaticImgFile);
+					Stream sActiveImg = resources.OpenStream (sActiveImgFile);
 				
 					this.initPictures (sStaticImg, sActiveImg);
 				}
 
 				// set active control background to transparet color, from the top left corner;
-				Color cTransparent = bActivePiccy.GetPixel (0,0);
-				bActivePiccy.MakeTransparent (cTransparent);
+				Color cTransparent = bActivePicture.GetPixel (0,0);
+				bActivePicture.MakeTransparent (cTransparent);
 
 				//prepare change view buttons
 				ChangeView	chgView     = smReader.Root.FindChildRecursive (ChangeView.StaticTag)    as ChangeView;
@@ -289,12 +289,12 @@ namespace BmpView
 
 				// The grid gets the width left to the right of the static image. It loses the
 				// combo's height only while the combo is visible.
-				CellGrid.Size = new Size( Size.Width - bStaticPiccy.Size.Width , Size.Height - (cbShiftList.Visible ? cbShiftList.Height : 0 ));                
+				CellGrid.Size = new Size( Size.Width - bStaticPicture.Size.Width , Size.Height - (cbShiftList.Visible ? cbShiftList.Height : 0 ));                
 				CellDataControl.ResizeTo(CellGrid.Size);
 				CellGrid.Controls.Add(CellDataControl);
 
                 // Width
-                BmpPanel.Width = bStaticPiccy.Width; 
+                BmpPanel.Width = bStaticPicture.Width; 
                 // Height
                 BmpPanel.Height = ClientRectangle.Height;
 
@@ -304,7 +304,7 @@ namespace BmpView
 				}
 
 				// Runs the layout once by hand, because SizeChanged may already have fired before
-				// bStaticPiccy existed and returned early.
+				// bStaticPicture existed and returned early.
 				this.View_SizeChanged(this, new EventArgs());
 			}
 			catch (ViewConfigFileNotFoundException e)
@@ -432,14 +432,14 @@ namespace BmpView
 		{
 			if (sStaticImg != null)
 			{
-				bStaticPiccy = new Bitmap (sStaticImg);
+				bStaticPicture = new Bitmap (sStaticImg);
 				// have to set size on creation
-				this.ClientSize = new Size (bStaticPiccy.Size.Width , bStaticPiccy.Size.Height);
+				this.ClientSize = new Size (bStaticPicture.Size.Width , bStaticPicture.Size.Height);
 			}
 
 			if (sActiveImg != null)
 			{
-				bActivePiccy = new Bitmap (sActiveImg);
+				bActivePicture = new Bitmap (sActiveImg);
 			}
 		}
 
@@ -457,7 +457,7 @@ namespace BmpView
 					Pressed	buttonPressed	= null;
 					ActivePos	pos			= null;
 
-					foreach (BraveRia.Base child in (ViewButton)ViewNode) 
+					foreach (BraveRia.Base child in ViewNode) 
 					{
 						switch (child.Tag)
 						{
@@ -792,23 +792,23 @@ namespace BmpView
                 }
                 else
                 {
-                    NodeControl hightFirstControl = null;
+                    NodeControl firstHitControl = null;
                     if (clControlList != null)
                     {
                         foreach (NodeControl control in clControlList.Controls)
                         {
                             if(control.Hid == ahFirstHit.Hid)
                             {
-                                hightFirstControl = control;
+                                firstHitControl = control;
                                 break;
                             }
                         }
                     }
 
-                    Cursor Default = Cursors.Default;
-                    if (hightFirstControl == null)
+                    Cursor cursor = Cursors.Default;
+                    if (firstHitControl == null)
                     {
-                        this.Cursor = Default;
+                        this.Cursor = cursor;
                     }
                     else
                     {
@@ -821,11 +821,11 @@ namespace BmpView
 
                             // The cell is looked up by the control's Index in the first column.
                             // The grid's ordering is taken to line up with ControlList indices.
-                            ICell dgCell = CellDataControl.Grid.Columns[0].OrderedCells[hightFirstControl.Index];
+                            ICell dgCell = CellDataControl.Grid.Columns[0].OrderedCells[firstHitControl.Index];
 
                             if (dgCell != null && dgCell.HasCellMenu)
                             {
-                                Default = Cursors.Hand;
+                                cursor = Cursors.Hand;
                             }
 
                             if (!ahFirstHit.Active)
@@ -837,9 +837,9 @@ namespace BmpView
 
                             if (e.Button == MouseButtons.Left || e.Button == MouseButtons.Right)
                             {
-                                ipProfileEvents.ControlSelectionChange.Broadcast(new ControlSelectionChangeArgs(hightFirstControl.Index));
+                                ipProfileEvents.ControlSelectionChange.Broadcast(new ControlSelectionChangeArgs(firstHitControl.Index));
 
-                                CellDataControl.SelectControl(hightFirstControl.Index, 0);
+                                CellDataControl.SelectControl(firstHitControl.Index, 0);
                                 CellDataControl.HighlightControl();
 
                                 // The context menu opens on a right click unless the cell is both
@@ -864,13 +864,13 @@ namespace BmpView
 								return;
 							}
 
-							parentNodeControl = hightFirstControl.Parent as NodeControl;
+							parentNodeControl = firstHitControl.Parent as NodeControl;
 
 							//find top level control
 							while(parentNodeControl != null)
 							{
-								hightFirstControl = hightFirstControl.Parent as NodeControl;
-								parentNodeControl = hightFirstControl.Parent as NodeControl;
+								firstHitControl = firstHitControl.Parent as NodeControl;
+								parentNodeControl = firstHitControl.Parent as NodeControl;
 							}
 
 							//Look at all Active highlights that are grouped controls
@@ -909,7 +909,7 @@ namespace BmpView
 						}
                     }
 
-                    this.Cursor = Default;
+                    this.Cursor = cursor;
                 }
             }
 		}
@@ -940,7 +940,7 @@ namespace BmpView
 			//The pea.ClipRectangle will increase with the 
 			//Invalidate (rect) requests, this limits the 
 			//resize loop to a single loop
-			pea.Graphics.DrawImage (bStaticPiccy, pea.ClipRectangle, pea.ClipRectangle, GraphicsUnit.Pixel);
+			pea.Graphics.DrawImage (bStaticPicture, pea.ClipRectangle, pea.ClipRectangle, GraphicsUnit.Pixel);
 			// Plain highlights are repainted whether active or not. Grouped controls are only
 			// drawn when active, and once inactive they are cleared by the static image drawn just
 			// above.
@@ -959,7 +959,7 @@ namespace BmpView
                     {
                         // The static image is copied to itself at the same rectangle. This wipes
                         // out an earlier active drawing.
-                        graphics.DrawImage(bStaticPiccy, itemActiveHighlight.UpdatePosition, itemActiveHighlight.UpdatePosition, GraphicsUnit.Pixel);
+                        graphics.DrawImage(bStaticPicture, itemActiveHighlight.UpdatePosition, itemActiveHighlight.UpdatePosition, GraphicsUnit.Pixel);
                     }
                 }
             }
@@ -974,7 +974,7 @@ namespace BmpView
                         // Takes the FromPosition area of the active image and draws it at
                         // UpdatePosition. The transparent background lets the static image show
                         // through.
-                        graphics.DrawImage(bActivePiccy, itemActiveHighlight.UpdatePosition, itemActiveHighlight.FromPosition, GraphicsUnit.Pixel);
+                        graphics.DrawImage(bActivePicture, itemActiveHighlight.UpdatePosition, itemActiveHighlight.FromPosition, GraphicsUnit.Pixel);
                     }
                 }
 			}
@@ -1041,12 +1041,12 @@ namespace BmpView
 			int i_ImageWidth;
 
 			//check if called too early
-			if (bStaticPiccy == null)
+			if (bStaticPicture == null)
 			{
 				return;
 			}
 
-			i_ImageWidth = bStaticPiccy.Size.Width;
+			i_ImageWidth = bStaticPicture.Size.Width;
 
             // The grid starts below the combo only while the combo is shown.
             CellGrid.Location = new Point(i_ImageWidth, showingShiftList ? cbShiftList.Height : 0);
@@ -1062,7 +1062,7 @@ namespace BmpView
 
             // The picture is centred vertically. Shifting by one halves the spare height, for
             // example (435 - 218) >> 1 = 108.
-            BmpPanel.Location = new Point(0, (this.Height - bStaticPiccy.Height) >> 1);
+            BmpPanel.Location = new Point(0, (this.Height - bStaticPicture.Height) >> 1);
 		}
 
 		private void CellDataControl_MouseEnterCell ( Object sender, MouseCellEventArgs e )
@@ -1112,10 +1112,10 @@ namespace BmpView
 
 			// Points outside the active image are always a miss, so GetPixel is never called out
 			// of range.
-			if( i_RelativeX >= 0 && i_RelativeY >= 0 && i_RelativeX < bActivePiccy.Width && i_RelativeY < bActivePiccy.Height )
+			if( i_RelativeX >= 0 && i_RelativeY >= 0 && i_RelativeX < bActivePicture.Width && i_RelativeY < bActivePicture.Height )
 			{
-				colorActiveArea = bActivePiccy.GetPixel( i_RelativeX, i_RelativeY );
-				pixelfromNonActiveArea = bActivePiccy.GetPixel(0,0);
+				colorActiveArea = bActivePicture.GetPixel( i_RelativeX, i_RelativeY );
+				pixelfromNonActiveArea = bActivePicture.GetPixel(0,0);
 
 				if (testHighlight.UpdatePosition.Contains(positionX,positionY))
 				{
@@ -1156,10 +1156,10 @@ namespace BmpView
 			}
             // The bitmaps are disposed even when disposing is false, which means this can also run
             // from the finalizer path.
-            if (bStaticPiccy != null)
-                bStaticPiccy.Dispose();
-            if (bActivePiccy != null)
-                bActivePiccy.Dispose();
+            if (bStaticPicture != null)
+                bStaticPicture.Dispose();
+            if (bActivePicture != null)
+                bActivePicture.Dispose();
 			base.Dispose(disposing);
 		}
 

@@ -150,7 +150,7 @@ namespace ProfileEditor.Tests
             Assert.Equal("Untitled - Throttle Quadrant - Profile Editor", form.Text);
             Assert.Equal("Product View", Views[0].ViewName);
             Assert.False(GridPlus.Visible);
-            Assert.Equal(new Size(320, 260), Field<Bitmap>(Picture, "bStaticPiccy").Size);
+            Assert.Equal(new Size(320, 260), Field<Bitmap>(Picture, "bStaticPicture").Size);
             Assert.Equal(Panel.Width, PictureGrid.Parent.Left);
             Assert.Equal(new uint[] { Button1, Button2, Button3, Button4, 0x90005, Button6, 0x10030, Lever2, 0x10032 },
                 PictureGrid.Grid.Columns[0].OrderedCells.Select(c => c.Hid));

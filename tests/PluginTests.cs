@@ -49,7 +49,7 @@ namespace ProfileEditor.Tests
             string skin = new StreamReader(plugin.GetManifestResourceStream(vue)).ReadToEnd();
             using (Bitmap expected = new Bitmap(plugin.GetManifestResourceStream(prefix + "." + Regex.Match(skin, @"\[static=([^\]\s]+)").Groups[1].Value)))
             {
-                Bitmap shown = (Bitmap)view.GetType().GetField("bStaticPiccy", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+                Bitmap shown = (Bitmap)view.GetType().GetField("bStaticPicture", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
                 Assert.Equal(expected.Size, shown.Size);
                 for (int x = 0; x < shown.Width; x += 7)
                     for (int y = 0; y < shown.Height; y += 7)
