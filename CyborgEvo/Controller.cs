@@ -30,12 +30,12 @@ namespace CyborgEvo
             // The skin ID becomes a resource namespace by replacing hyphens, e.g.
             // "c0793304-7a8c-…" gives "CyborgEvo._c0793304_7a8c_…". A null or empty ID uses the
             // default skin.
-            string str = (string.IsNullOrEmpty(skinID) || (skinID == null)) ? "CyborgEvo._7c516467_75ae_4d8e_b52f_18db72b8d751" : ("CyborgEvo._" + skinID.Replace('-', '_'));
+            string str = (string.IsNullOrEmpty(skinID) || (skinID == null)) ? Namespace + "." + defaultSkinID : (Namespace + "._" + skinID.Replace('-', '_'));
             ViewInterface interface2 = new ViewInterface(Assembly.GetExecutingAssembly(), str);
             // A variant with no embedded view resource falls back to the default skin.
             if (!interface2.IsValidResource)
             {
-                str = "CyborgEvo._7c516467_75ae_4d8e_b52f_18db72b8d751";
+                str = Namespace + "." + defaultSkinID;
             }
             views.Clear();
             IProfileView item = Zalvazo.Helpers.ViewHelpers.GetInitializedView("BmpView.dll", str, null, str + ".AV8R.ico");
@@ -78,17 +78,17 @@ namespace CyborgEvo
         {
             // The base image is returned unchanged when no embedded PNG stream is found.
             Bitmap bitmap = base.GetImage1(skinID);
-            string str = "CyborgEvo._7c516467_75ae_4d8e_b52f_18db72b8d751";
+            string str = Namespace + "." + defaultSkinID;
             Stream stream;
             string str2 = skinID.ToLower();
             switch (str2)
             {
                 case "c0793304-7a8c-47d1-8ee2-975fff656c2f":
-                    str = "CyborgEvo._" + str2.Replace('-', '_');
+                    str = Namespace + "._" + str2.Replace('-', '_');
                     stream = Zalvazo.Helpers.GeneralHelpers.OpenAssemblyStream(str + ".evo_Force_main.png", Assembly.GetExecutingAssembly());
                     break;
                 case "fdb18f33-adc1-4f25-bb3a-7469f0cf5536":
-                    str = "CyborgEvo._" + str2.Replace('-', '_');
+                    str = Namespace + "._" + str2.Replace('-', '_');
                     stream = Zalvazo.Helpers.GeneralHelpers.OpenAssemblyStream(str + ".evo_Wireless_main.png", Assembly.GetExecutingAssembly());
                     break;
                 default:

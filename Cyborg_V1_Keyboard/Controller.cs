@@ -112,7 +112,7 @@ namespace Cyborg_V1_Keyboard
 
             // The base image is kept when the PNG resource cannot be opened.
             Bitmap image = base.GetImage1(skinID);
-            string resourceNamespace = Namespace + "._bbdf3ded_f37c_4f35_b782_e532044f3129";
+            string resourceNamespace = Namespace + "." + defaultSkinID;
             Stream imageStream;
             switch (skinID)
             {

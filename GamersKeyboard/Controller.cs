@@ -50,13 +50,13 @@ namespace GamersKeyboard
             // A null or empty skin ID selects the default skin.
             if ((skinID == string.Empty) || (skinID == null))
             {
-                skinName = "GamersKeyboard._9a81c564_ed3f_41e0_b03e_5af8a9eb1148";
+                skinName = Namespace + "." + defaultSkinID;
             }
             else
             {
                 // Dashes become underscores so the ID matches the resource prefix, e.g. "ab-cd"
                 // gives "GamersKeyboard._ab_cd".
-                skinName = "GamersKeyboard._" + skinID.Replace('-', '_'); 
+                skinName = Namespace + "._" + skinID.Replace('-', '_'); 
             }
 
             var hardwareImage = new ViewInterface(Assembly.GetExecutingAssembly(), skinName);
@@ -64,7 +64,7 @@ namespace GamersKeyboard
             // so a missing skin never leaves the picture view without an image.
             if (hardwareImage.IsValidResource == false)
             {
-                skinName = "GamersKeyboard._9a81c564_ed3f_41e0_b03e_5af8a9eb1148"; // fall to default in case of a false skin
+                skinName = Namespace + "." + defaultSkinID; // fall to default in case of a false skin
             }
 
             // Use this to add more than one view

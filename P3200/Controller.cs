@@ -31,7 +31,7 @@ namespace P3200
             ReadOnlyCollection<IProfileView> viewReadOnlyCollection = 
                         new ReadOnlyCollection<IProfileView>(viewCollection);
 
-            string resourceID = "P3200._3559c312_9eb1_45f6_ba90_c1edede64dfd";
+            string resourceID = Namespace + "." + defaultSkinID;
             // A null or empty skin ID keeps the default skin's resource name.
             if (skinID != string.Empty && skinID != null)
             {

@@ -30,20 +30,20 @@ namespace P990_P2900
       // A null or empty skin ID selects the default skin.
       if ((skinID == String.Empty) || (skinID == null))
       {
-        ResourceID = "P990_P2900._5159d4ce_d926_4a60_8b1a_92ba10e1a045";
+        ResourceID = Namespace + "." + defaultSkinID;
       }
       else
       {
         // Hyphens become underscores to match the resource names, so skin "a-b" is looked up as
         // "P990_P2900._a_b".
-        ResourceID = "P990_P2900._" + skinID.Replace('-', '_');
+        ResourceID = Namespace + "._" + skinID.Replace('-', '_');
       }
       // Check if the specified view actually exists: otherwise fail over to the default
       ViewInterface TestView = new ViewInterface(Assembly.GetExecutingAssembly(), ResourceID);
       // An unknown skin falls back to the default skin's resources.
       if (!TestView.IsValidResource)
       {
-        ResourceID = "P990_P2900._5159d4ce_d926_4a60_8b1a_92ba10e1a045";
+        ResourceID = Namespace + "." + defaultSkinID;
       }
       theList.Clear();
 

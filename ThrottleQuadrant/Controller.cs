@@ -49,7 +49,7 @@ namespace ThrottleQuadrant
             {
                 // Hyphens become underscores and an underscore is prefixed, e.g. "2b9d5817-37df-…"
                 // gives "ThrottleQuadrant._2b9d5817_37df_…".
-                resourceSkinName = "ThrottleQuadrant." + "_" + skinID.Replace('-', '_');
+                resourceSkinName = Namespace + "._" + skinID.Replace('-', '_');
             }
             ViewInterface skin = new ViewInterface(Assembly.GetExecutingAssembly(), resourceSkinName);
 

@@ -43,12 +43,12 @@ namespace X52 {
 
 			// filenames cannot have '-' in them for non-CLR resources to be extracted or imported into the view
 			// so we need to set the namespace just incase that's neccessary
-			string nameSpace = "X52";
+			string nameSpace = Namespace;
 			// Null or empty falls back to the default skin. The null test comes second, but the
 			// empty test already copes with null.
 			if (skinID == string.Empty || skinID == null)
 			{
-				nameSpace += "._e81d998b_c604_4d71_be97_35ca01439c7e"; 
+				nameSpace += "." + defaultSkinID;
 			}
 			else
 			{
@@ -63,7 +63,7 @@ namespace X52 {
 			if (!viFinder.IsValidResource)
 			{
 				// fall back to the default skin
-				nameSpace = "X52._e81d998b_c604_4d71_be97_35ca01439c7e";
+				nameSpace = Namespace + "." + defaultSkinID;
 			}
 			
 			views.Clear();

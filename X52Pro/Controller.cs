@@ -22,7 +22,7 @@ namespace X52Pro
         [CLSCompliant(false)]
         public ReadOnlyCollection<IProfileView> Views()
         {
-            return this.Views("_75bb6cc8_fb40_4be1_bf2b_4b10397a98a8");
+            return this.Views(defaultSkinID);
         }
 
         [CLSCompliant(false)]
@@ -32,19 +32,19 @@ namespace X52Pro
             // The returned wrapper is a live read-only view over the list, so items added below
             // still appear in it.
             ReadOnlyCollection<IProfileView> returnValue = new ReadOnlyCollection<IProfileView>(views);
-            string resourceRootToLoad = "X52Pro._75bb6cc8_fb40_4be1_bf2b_4b10397a98a8";
+            string resourceRootToLoad = Namespace + "." + defaultSkinID;
             if (((skinID != string.Empty) && (skinID != null)))
             {
                 // Dashes become underscores so a GUID-style skin ID matches the embedded resource
                 // root naming, prefixed like the default.
-                resourceRootToLoad = ("X52Pro._" + skinID.Replace('-', '_'));
+                resourceRootToLoad = Namespace + "._" + skinID.Replace('-', '_');
             }
             ViewInterface interface2 = new ViewInterface(Assembly.GetExecutingAssembly(), resourceRootToLoad);
             // A skin whose resources are not embedded falls back to the default root rather than
             // yielding an empty picture view.
             if (!(interface2.IsValidResource))
             {
-                resourceRootToLoad = "X52Pro._75bb6cc8_fb40_4be1_bf2b_4b10397a98a8";
+                resourceRootToLoad = Namespace + "." + defaultSkinID;
             }
             views.Clear();
             IProfileView item = ViewHelpers.GetInitializedView("BmpView.dll", resourceRootToLoad, null, (resourceRootToLoad + ".X52Pro.ico"));
