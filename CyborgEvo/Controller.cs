@@ -31,9 +31,9 @@ namespace CyborgEvo
             // "c0793304-7a8c-…" gives "CyborgEvo._c0793304_7a8c_…". A null or empty ID uses the
             // default skin.
             string str = (string.IsNullOrEmpty(skinID) || (skinID == null)) ? Namespace + "." + defaultSkinID : (Namespace + "._" + skinID.Replace('-', '_'));
-            ViewInterface interface2 = new ViewInterface(Assembly.GetExecutingAssembly(), str);
+            ViewInterface viewInterface = new ViewInterface(Assembly.GetExecutingAssembly(), str);
             // A variant with no embedded view resource falls back to the default skin.
-            if (!interface2.IsValidResource)
+            if (!viewInterface.IsValidResource)
             {
                 str = Namespace + "." + defaultSkinID;
             }

@@ -44,9 +44,9 @@ namespace Cyborg_V3_Pad
             // starts with an underscore, so no "_" is inserted for it.
             if (skinID == String.Empty || skinID == null) resourceString = Namespace + "." + defaultSkinID;
             else resourceString = Namespace + "._" + skinID.Replace('-', '_');
-            ViewInterface io = new ViewInterface(Assembly.GetExecutingAssembly(), resourceString);
+            ViewInterface viewInterface = new ViewInterface(Assembly.GetExecutingAssembly(), resourceString);
             // If no resource matches the requested skin, the default skin image is used instead.
-            if (!io.IsValidResource) resourceString = Namespace + "." + defaultSkinID;
+            if (!viewInterface.IsValidResource) resourceString = Namespace + "." + defaultSkinID;
             views.Clear();
             IProfileView v;
 

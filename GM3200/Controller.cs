@@ -58,10 +58,10 @@ namespace GM3200
             
             // This is built only to test whether resources exist under fNamespace; it is not added
             // as a view.
-            ViewInterface vFront = new ViewInterface(Assembly.GetExecutingAssembly(), fNamespace);
+            ViewInterface viewInterface = new ViewInterface(Assembly.GetExecutingAssembly(), fNamespace);
 
             //if this skin isn't found then load the default skin
-            if (!vFront.IsValidResource)
+            if (!viewInterface.IsValidResource)
             {
                 // The fallback replaces an unknown skin with the default one rather than returning
                 // no views.

@@ -59,10 +59,10 @@ namespace GamersKeyboard
                 skinName = Namespace + "._" + skinID.Replace('-', '_'); 
             }
 
-            var hardwareImage = new ViewInterface(Assembly.GetExecutingAssembly(), skinName);
+            var viewInterface = new ViewInterface(Assembly.GetExecutingAssembly(), skinName);
             // If no resource exists under the chosen skin name, the default skin is used instead,
             // so a missing skin never leaves the picture view without an image.
-            if (hardwareImage.IsValidResource == false)
+            if (viewInterface.IsValidResource == false)
             {
                 skinName = Namespace + "." + defaultSkinID; // fall to default in case of a false skin
             }

@@ -35,7 +35,7 @@ namespace GamingMouse
       // the returned collection.
       ReadOnlyCollection<IProfileView> collection = new ReadOnlyCollection<IProfileView>(views); 
       string skinNamespace; 
-      ViewInterface defaultSkin;
+      ViewInterface viewInterface;
 
       // A null or empty ID selects the default skin; otherwise hyphens become underscores and a
       // leading underscore is added to form a namespace segment.
@@ -46,9 +46,9 @@ namespace GamingMouse
 
       // The requested skin is probed first; if its resources are absent, the default skin
       // namespace is used instead.
-      defaultSkin = new ViewInterface(Assembly.GetExecutingAssembly(), skinNamespace);
+      viewInterface = new ViewInterface(Assembly.GetExecutingAssembly(), skinNamespace);
 
-      if (!defaultSkin.IsValidResource) 
+      if (!viewInterface.IsValidResource) 
         skinNamespace = Namespace + "." + defaultSkinID;
 
       // clear the list of views

@@ -60,9 +60,9 @@ namespace OfficeLaserMouse_M100V
                 viewResource = Namespace + "._" + skinID.Replace('-', '_');
             }
 
-            ViewInterface Util = new ViewInterface(Assembly.GetExecutingAssembly(), viewResource);
+            ViewInterface viewInterface = new ViewInterface(Assembly.GetExecutingAssembly(), viewResource);
             // An unknown skin falls back to the default skin instead of returning no skin view.
-            if (!Util.IsValidResource)
+            if (!viewInterface.IsValidResource)
             {
                 viewResource = Namespace + "." + defaultSkinID;
             }

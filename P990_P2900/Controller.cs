@@ -39,9 +39,9 @@ namespace P990_P2900
         ResourceID = Namespace + "._" + skinID.Replace('-', '_');
       }
       // Check if the specified view actually exists: otherwise fail over to the default
-      ViewInterface TestView = new ViewInterface(Assembly.GetExecutingAssembly(), ResourceID);
+      ViewInterface viewInterface = new ViewInterface(Assembly.GetExecutingAssembly(), ResourceID);
       // An unknown skin falls back to the default skin's resources.
-      if (!TestView.IsValidResource)
+      if (!viewInterface.IsValidResource)
       {
         ResourceID = Namespace + "." + defaultSkinID;
       }

@@ -39,10 +39,10 @@ namespace X52Pro
                 // root naming, prefixed like the default.
                 resourceRootToLoad = Namespace + "._" + skinID.Replace('-', '_');
             }
-            ViewInterface interface2 = new ViewInterface(Assembly.GetExecutingAssembly(), resourceRootToLoad);
+            ViewInterface viewInterface = new ViewInterface(Assembly.GetExecutingAssembly(), resourceRootToLoad);
             // A skin whose resources are not embedded falls back to the default root rather than
             // yielding an empty picture view.
-            if (!(interface2.IsValidResource))
+            if (!(viewInterface.IsValidResource))
             {
                 resourceRootToLoad = Namespace + "." + defaultSkinID;
             }
