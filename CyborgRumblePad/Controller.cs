@@ -16,23 +16,23 @@ namespace CyborgRumblePad
 			// returning it after filling is what makes the result non-empty.
 			System.Collections.ObjectModel.ReadOnlyCollection<Zalvazo.Interfaces.IProfileView> roviews = new System.Collections.ObjectModel.ReadOnlyCollection<Zalvazo.Interfaces.IProfileView>(views);
 
-			string mask;
+			string resourceName;
 			if (null == skinID || string.Empty == skinID)
 			{
-				mask = Namespace + '.' + defaultSkinID;
+				resourceName = Namespace + '.' + defaultSkinID;
 			}
 			else
 			{
 				// Hyphens become underscores and a leading underscore is added, since resource
 				// names follow namespace rules; "ab-cd" becomes "CyborgRumblePad._ab_cd".
-				mask = Namespace + '.' + '_' + skinID.Replace('-', '_');
+				resourceName = Namespace + '.' + '_' + skinID.Replace('-', '_');
 			}
 
 			// If the resources for the requested skin cannot be found this defaults the skin to the one of this device
-			Zalvazo.Interfaces.ViewInterface vi = new Zalvazo.Interfaces.ViewInterface(System.Reflection.Assembly.GetExecutingAssembly(), mask);
+			Zalvazo.Interfaces.ViewInterface vi = new Zalvazo.Interfaces.ViewInterface(System.Reflection.Assembly.GetExecutingAssembly(), resourceName);
 			if (!vi.IsValidResource)
 			{
-				mask = Namespace + '.' + defaultSkinID;
+				resourceName = Namespace + '.' + defaultSkinID;
 			}
 
 			// The list is empty here; Clear has no effect on the result.
@@ -40,9 +40,9 @@ namespace CyborgRumblePad
 
 			Zalvazo.Interfaces.IProfileView view = Zalvazo.Views.ViewHelpers.GetInitializedView(
 				"BmpView.dll",
-				mask,
+				resourceName,
 				null,
-				mask + ".cypad.ico");
+				resourceName + ".cypad.ico");
 			if (view != null)
 			{
 				view.BackColor = System.Drawing.Color.Black;

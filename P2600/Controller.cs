@@ -25,26 +25,26 @@ namespace P2600
             // The wrapper shares ViewList rather than copying it, so views added below still
             // appear in what is returned.
             System.Collections.ObjectModel.ReadOnlyCollection<IProfileView> view = new System.Collections.ObjectModel.ReadOnlyCollection<IProfileView>(ViewList);
-            string newSkinID;
+            string resourceName;
             if (skinID == string.Empty || skinID == null)
             {
-                newSkinID = Namespace + "." + defaultSkinID;
+                resourceName = Namespace + "." + defaultSkinID;
             }
             else
             {
                 // Dashes become underscores after a leading one, so "ab-cd" gives "P2600._ab_cd",
                 // matching the default skin's form.
-                newSkinID = Namespace + "._" + skinID.Replace('-', '_');
+                resourceName = Namespace + "._" + skinID.Replace('-', '_');
             }
-            ViewInterface vi = new ViewInterface(Assembly.GetExecutingAssembly(), newSkinID);
+            ViewInterface vi = new ViewInterface(Assembly.GetExecutingAssembly(), resourceName);
             // A skin with no matching resource falls back to the default.
             if (!vi.IsValidResource)
             {
-                newSkinID = Namespace + "." + defaultSkinID;
+                resourceName = Namespace + "." + defaultSkinID;
             }
             //  Profile Edit Support
             ViewList.Clear();
-            IProfileView fvv = ViewHelpers.GetInitializedView("BmpView.dll", newSkinID, null, newSkinID + ".pad.ico");
+            IProfileView fvv = ViewHelpers.GetInitializedView("BmpView.dll", resourceName, null, resourceName + ".pad.ico");
 
             // Views that fail to load are skipped; the picture view precedes the grid.
             if (fvv != null)

@@ -28,26 +28,26 @@ namespace ProFlightYokeSystem
 			ReadOnlyCollection<IProfileView> readOnlyViews = new ReadOnlyCollection<IProfileView>(views);
 
 			// skinID needs to be proceded by _ since its a guid with dashes
-			string skinID;
+			string resourceName;
 			if (String.IsNullOrEmpty(skinId))
 			{
-				skinID = Namespace + "." + defaultSkinID;
+				resourceName = Namespace + "." + defaultSkinID;
 			}
 			else
 			{
 				// A dashed guid like "a-b" becomes "._a_b", matching the resource name prefix.
-				skinID = Namespace + "._" + skinId.Replace('-', '_');
+				resourceName = Namespace + "._" + skinId.Replace('-', '_');
 			}
-			ViewInterface skin = new ViewInterface(Assembly.GetExecutingAssembly(), skinID);
+			ViewInterface skin = new ViewInterface(Assembly.GetExecutingAssembly(), resourceName);
 			// A missing skin falls back to the default skin rather than failing.
 			if (!skin.IsValidResource)
 			{
-				skinID = Namespace + "." + defaultSkinID;
+				resourceName = Namespace + "." + defaultSkinID;
 			}
 
 			views.Clear();
 
-			IProfileView view = ViewHelpers.GetInitializedView("BmpView.dll", skinID, null/* initial*/, $"{skinID}.YokeFront.ico");
+			IProfileView view = ViewHelpers.GetInitializedView("BmpView.dll", resourceName, null/* initial*/, $"{resourceName}.YokeFront.ico");
 
 			if (view != null)
 			{

@@ -43,27 +43,27 @@ namespace X52 {
 
 			// filenames cannot have '-' in them for non-CLR resources to be extracted or imported into the view
 			// so we need to set the namespace just incase that's neccessary
-			string nameSpace = Namespace;
+			string resourceName = Namespace;
 			// Null or empty falls back to the default skin. The null test comes second, but the
 			// empty test already copes with null.
 			if (skinID == string.Empty || skinID == null)
 			{
-				nameSpace += "." + defaultSkinID;
+				resourceName += "." + defaultSkinID;
 			}
 			else
 			{
 				// Only '-' is replaced. "1a-2b" becomes "X52._1a_2b".
-				nameSpace += "._" + skinID.Replace('-', '_');
+				resourceName += "._" + skinID.Replace('-', '_');
 			}
 			
 			// check for valid resource viewinterface
-			ViewInterface viFinder = new ViewInterface(Assembly.GetExecutingAssembly(), nameSpace);
+			ViewInterface viFinder = new ViewInterface(Assembly.GetExecutingAssembly(), resourceName);
 			// Any skin without valid resources falls back to the default skin rather than
 			// returning no views.
 			if (!viFinder.IsValidResource)
 			{
 				// fall back to the default skin
-				nameSpace = Namespace + "." + defaultSkinID;
+				resourceName = Namespace + "." + defaultSkinID;
 			}
 			
 			views.Clear();
@@ -71,9 +71,9 @@ namespace X52 {
 			IProfileView view;
 			
 			view = Zalvazo.Views.ViewHelpers.GetInitializedView("BmpView.dll",
-			                                                   nameSpace,
+			                                                   resourceName,
 			                                                   null,
-			                                                   nameSpace + ".x52.ico");
+			                                                   resourceName + ".x52.ico");
 			if (view != null)
 			{
 				// set the default backcolour
