@@ -26,19 +26,19 @@ namespace CyborgEvo
             List<IProfileView> views = new List<IProfileView>();
             // The read-only wrapper is a live view over views, so the items added below show up in
             // the returned collection.
-            ReadOnlyCollection<IProfileView> views2 = new ReadOnlyCollection<IProfileView>(views);
+            ReadOnlyCollection<IProfileView> readOnlyViews = new ReadOnlyCollection<IProfileView>(views);
             // The skin ID becomes a resource namespace by replacing hyphens, e.g.
             // "c0793304-7a8c-…" gives "CyborgEvo._c0793304_7a8c_…". A null or empty ID uses the
             // default skin.
-            string str = (string.IsNullOrEmpty(skinID) || (skinID == null)) ? Namespace + "." + defaultSkinID : (Namespace + "._" + skinID.Replace('-', '_'));
-            ViewInterface viewInterface = new ViewInterface(Assembly.GetExecutingAssembly(), str);
+            string resourceName = string.IsNullOrEmpty(skinID) ? Namespace + "." + defaultSkinID : Namespace + "._" + skinID.Replace('-', '_');
+            ViewInterface viewInterface = new ViewInterface(Assembly.GetExecutingAssembly(), resourceName);
             // A variant with no embedded view resource falls back to the default skin.
             if (!viewInterface.IsValidResource)
             {
-                str = Namespace + "." + defaultSkinID;
+                resourceName = Namespace + "." + defaultSkinID;
             }
             views.Clear();
-            IProfileView item = Zalvazo.Helpers.ViewHelpers.GetInitializedView("BmpView.dll", str, null, str + ".AV8R.ico");
+            IProfileView item = Zalvazo.Helpers.ViewHelpers.GetInitializedView("BmpView.dll", resourceName, null, resourceName + ".AV8R.ico");
             if (item != null)
             {
                 item.BackColor = Color.Black;
@@ -50,49 +50,49 @@ namespace CyborgEvo
             {
                 views.Add(item);
             }
-            return views2;
+            return readOnlyViews;
         }
 
         public override string GetName(string skinID)
         {
-            string str = string.Empty;
+            string name = string.Empty;
             // Matching ignores case, and any unknown ID gets the generic name. skinID must not be
             // null.
             string key = skinID.ToLower();
             switch (key)
             {
                 case "c0793304-7a8c-47d1-8ee2-975fff656c2f":
-                    str = "Cyborg Evo Force";
+                    name = "Cyborg Evo Force";
                     break;
                 case "fdb18f33-adc1-4f25-bb3a-7469f0cf5536":
-                    str = "Cyborg Evo Wireless";
+                    name = "Cyborg Evo Wireless";
                     break;
                 default:
-                    str = "Cyborg Evo";
+                    name = "Cyborg Evo";
                     break;
             }
-            return str;
+            return name;
         }
 
         public override Bitmap GetImage1(string skinID)
         {
             // The base image is returned unchanged when no embedded PNG stream is found.
             Bitmap bitmap = base.GetImage1(skinID);
-            string str = Namespace + "." + defaultSkinID;
+            string resourceNamespace = Namespace + "." + defaultSkinID;
             Stream stream;
-            string str2 = skinID.ToLower();
-            switch (str2)
+            string key = skinID.ToLower();
+            switch (key)
             {
                 case "c0793304-7a8c-47d1-8ee2-975fff656c2f":
-                    str = Namespace + "._" + str2.Replace('-', '_');
-                    stream = Zalvazo.Helpers.GeneralHelpers.OpenAssemblyStream(str + ".evo_Force_main.png", Assembly.GetExecutingAssembly());
+                    resourceNamespace = Namespace + "._" + key.Replace('-', '_');
+                    stream = Zalvazo.Helpers.GeneralHelpers.OpenAssemblyStream(resourceNamespace + ".evo_Force_main.png", Assembly.GetExecutingAssembly());
                     break;
                 case "fdb18f33-adc1-4f25-bb3a-7469f0cf5536":
-                    str = Namespace + "._" + str2.Replace('-', '_');
-                    stream = Zalvazo.Helpers.GeneralHelpers.OpenAssemblyStream(str + ".evo_Wireless_main.png", Assembly.GetExecutingAssembly());
+                    resourceNamespace = Namespace + "._" + key.Replace('-', '_');
+                    stream = Zalvazo.Helpers.GeneralHelpers.OpenAssemblyStream(resourceNamespace + ".evo_Wireless_main.png", Assembly.GetExecutingAssembly());
                     break;
                 default:
-                    stream = Zalvazo.Helpers.GeneralHelpers.OpenAssemblyStream(str + ".evo.png", Assembly.GetExecutingAssembly());
+                    stream = Zalvazo.Helpers.GeneralHelpers.OpenAssemblyStream(resourceNamespace + ".evo.png", Assembly.GetExecutingAssembly());
                     break;
             }
             if (stream != null)
