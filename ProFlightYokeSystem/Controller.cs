@@ -52,7 +52,7 @@ namespace ProFlightYokeSystem
 			if (view != null)
 			{
 				view.BackColor = Color.FromArgb(2, 4, 27);
-				views.Add((IProfileView)view);
+				views.Add(view);
 			}
 
 			// The grid view takes no skin or icon, so it is added the same way for every skin.

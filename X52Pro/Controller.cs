@@ -14,11 +14,9 @@ namespace X52Pro
     /// </summary>
     public class Controller : IProfileDevice
     {
-        // Fields
         private const string defaultSkinID = "_75bb6cc8_fb40_4be1_bf2b_4b10397a98a8";
         private const string Namespace = "X52Pro";
 
-        // Methods
         [CLSCompliant(false)]
         public ReadOnlyCollection<IProfileView> Views()
         {
@@ -33,7 +31,7 @@ namespace X52Pro
             // still appear in it.
             ReadOnlyCollection<IProfileView> returnValue = new ReadOnlyCollection<IProfileView>(views);
             string resourceRootToLoad = Namespace + "." + defaultSkinID;
-            if (((skinID != string.Empty) && (skinID != null)))
+            if (skinID != string.Empty && skinID != null)
             {
                 // Dashes become underscores so a GUID-style skin ID matches the embedded resource
                 // root naming, prefixed like the default.
@@ -42,21 +40,21 @@ namespace X52Pro
             ViewInterface viewInterface = new ViewInterface(Assembly.GetExecutingAssembly(), resourceRootToLoad);
             // A skin whose resources are not embedded falls back to the default root rather than
             // yielding an empty picture view.
-            if (!(viewInterface.IsValidResource))
+            if (!viewInterface.IsValidResource)
             {
                 resourceRootToLoad = Namespace + "." + defaultSkinID;
             }
             views.Clear();
-            IProfileView item = ViewHelpers.GetInitializedView("BmpView.dll", resourceRootToLoad, null, (resourceRootToLoad + ".X52Pro.ico"));
+            IProfileView item = ViewHelpers.GetInitializedView("BmpView.dll", resourceRootToLoad, null, resourceRootToLoad + ".X52Pro.ico");
             // Either view may fail to load; it is then left out, so the collection can hold one,
             // two or no views.
-            if ((item != null))
+            if (item != null)
             {
-                item.BackColor = Color.FromArgb(2, 4, 0x1b);
+                item.BackColor = Color.FromArgb(2, 4, 27);
                 views.Add(item);
             }
             item = ViewHelpers.GetInitializedView("GridPlusView.dll", null, null, null);
-            if ((item != null))
+            if (item != null)
             {
                 views.Add(item);
             }
