@@ -57,20 +57,20 @@ namespace CyborgMouse
             // Each call fills a list of its own, so collections returned earlier keep their views.
             List<IProfileView> lViews = new List<IProfileView>();
 
-            IProfileView head = ViewHelpers.GetInitializedView("BmpView.dll", skinResource, null, skinResource + ".cyborg_mouse.ico");
+            IProfileView bmpView = ViewHelpers.GetInitializedView("BmpView.dll", skinResource, null, skinResource + ".cyborg_mouse.ico");
 
             // A view that fails to load is left out, so the result may hold zero, one or two
             // views.
-            if (head != null)
+            if (bmpView != null)
             {
-                head.BackColor = Color.Black;
-                lViews.Add(head);
+                bmpView.BackColor = Color.Black;
+                lViews.Add(bmpView);
             }
 
-            IProfileView overlay = ViewHelpers.GetInitializedView("GridPlusView.dll", null, null, null);
+            IProfileView gridView = ViewHelpers.GetInitializedView("GridPlusView.dll", null, null, null);
 
-            if (overlay != null)
-                lViews.Add(overlay);
+            if (gridView != null)
+                lViews.Add(gridView);
 
             return new ReadOnlyCollection<IProfileView>(lViews);
         }

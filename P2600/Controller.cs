@@ -24,7 +24,7 @@ namespace P2600
             List<IProfileView> ViewList = new List<IProfileView>();
             // The wrapper shares ViewList rather than copying it, so views added below still
             // appear in what is returned.
-            System.Collections.ObjectModel.ReadOnlyCollection<IProfileView> view = new System.Collections.ObjectModel.ReadOnlyCollection<IProfileView>(ViewList);
+            System.Collections.ObjectModel.ReadOnlyCollection<IProfileView> readOnlyViews = new System.Collections.ObjectModel.ReadOnlyCollection<IProfileView>(ViewList);
             string resourceName;
             if (skinID == string.Empty || skinID == null)
             {
@@ -44,13 +44,13 @@ namespace P2600
             }
             //  Profile Edit Support
             ViewList.Clear();
-            IProfileView fvv = ViewHelpers.GetInitializedView("BmpView.dll", resourceName, null, resourceName + ".pad.ico");
+            IProfileView bmpView = ViewHelpers.GetInitializedView("BmpView.dll", resourceName, null, resourceName + ".pad.ico");
 
             // Views that fail to load are skipped; the picture view precedes the grid.
-            if (fvv != null)
+            if (bmpView != null)
             {
-                fvv.BackColor = System.Drawing.Color.White;
-                ViewList.Add(fvv);
+                bmpView.BackColor = System.Drawing.Color.White;
+                ViewList.Add(bmpView);
             }
 
             IProfileView gpv;
@@ -60,7 +60,7 @@ namespace P2600
                 ViewList.Add(gpv);
             }
 
-            return view;
+            return readOnlyViews;
         }
     }
 }
