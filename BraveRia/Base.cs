@@ -396,7 +396,7 @@ namespace BraveRia
             // Only direct children that pass the selector are processed. The collection is built
             // first, so processChild may change the tree without breaking the walk over the
             // selected children.
-            Collection<Base> collection = new Collection<Base>((IList<Base>)new List<Base>());
+            Collection<Base> collection = new Collection<Base>(new List<Base>());
             SelectChildren(selectChild, collection);
             if (collection != null)
             {
@@ -411,7 +411,7 @@ namespace BraveRia
         // current node (iterative)
         public void ProcessChildren(string path, ChildSelector selectChild, ProcessChild processChild)
         {
-            Collection<Base> collection = new Collection<Base>((IList<Base>)new List<Base>());
+            Collection<Base> collection = new Collection<Base>(new List<Base>());
             // The selection is gathered before any processing. processChild is not checked for
             // null here.
             SelectChildren(path, selectChild, collection);
@@ -473,7 +473,7 @@ namespace BraveRia
             {
                 list.Add(ss);
             }
-            return new Collection<string>((IList<string>)list);
+            return new Collection<string>(list);
         }
 
         // Inserts the current node into the tree just prior to the supplied node.
