@@ -18,13 +18,13 @@ namespace BraveRia
         private char prech;
         private char preprech;
         private IElementHandler elementHandler;
-        private Dictionary<string, string> attributes = new Dictionary<string, string>(new Compo());
+        private Dictionary<string, string> attributes = new Dictionary<string, string>(new KeyComparer());
 
 
         //---------------------------------------------------------------------
         // string comparer used for the attribute keys
         //
-        private class Compo : IEqualityComparer<string>
+        private class KeyComparer : IEqualityComparer<string>
         {
             public bool Equals(string x, string y) { return (0 == String.Compare(x, y, false)); }
             public int GetHashCode(string obj) { return (obj.GetHashCode()); }
@@ -52,7 +52,7 @@ namespace BraveRia
         /// </summary>
         private void Error(string errorString)
         {
-            ch = (char)'\0';
+            ch = '\0';
             token = Read_Pr0.EnumTokens.EOI;
             if (m_errorString == null)
                 m_errorString = errorString;
