@@ -265,7 +265,7 @@ namespace BraveRia.TreeBuilder
             if (pp.XmlAttributes != null)
             {
                 PersistAttributes xmlPersister = new PersistAttributes(pp.XmlAttributes, true);
-                if (!pp.Node.PersistNode(xmlPersister, (IMsgSink)pp.MsgList))
+                if (!pp.Node.PersistNode(xmlPersister, pp.MsgList))
                     ret = false;
             }
             return ret;
