@@ -60,7 +60,7 @@ public class StrictTreebuilder : IElementHandler
 		}
 		// Creator receives the current node as parent; pp.Node is set here so the validator's
 		// StartElement check sees the new node.
-		m_cur = pp.Node = (Base) m_creator.Create(tag, m_cur);
+		m_cur = pp.Node = m_creator.Create(tag, m_cur);
 		
 		if (this.m_cur == null)
 		{
