@@ -43,8 +43,8 @@ namespace BraveRia
             Console.Write("\n");
         }
         /// <summary>
-        /// Unlike Prepend and Obey, this passes parent to the Comment constructor instead of
-        /// inserting before a node.
+        /// Unlike Prepend and PrependPerNode, this passes parent to the Comment constructor instead
+        /// of inserting before a node.
         /// </summary>
         static void Annotate(Base parent, IMsgList msgList)
         {
@@ -57,7 +57,7 @@ namespace BraveRia
                 {
                     foreach (MsgListItem mli in msgList.Errors)
                     {
-                        Comment cmt = new Comment(parent, mli.Msg);
+                        new Comment(parent, mli.Msg);
                     }
                 }
                 else if (msgCount > 0)
@@ -72,7 +72,7 @@ namespace BraveRia
                         sb.AppendLine(mli.Msg);
                     }
 
-                    Comment cmt = new Comment(parent, sb.ToString());
+                    new Comment(parent, sb.ToString());
                 }
             }
         }
@@ -117,7 +117,7 @@ namespace BraveRia
             }
         }
         // insert the msglist messages before other nodes
-        static void Obey(Base node, IMsgList msgList)
+        static void PrependPerNode(Base node, IMsgList msgList)
         {
             if (null != msgList)
             {
@@ -252,9 +252,9 @@ namespace BraveRia
 
             // The log label drops the "Schema" prefix, matching the start-element handler.
             Dump("OnInvalidEndElement", pp.MsgList);
-            // End-element errors may each name their own node, so Obey places every message beside
-            // its own node instead of all before pp.Node.
-            Obey(pp.Node, pp.MsgList);
+            // End-element errors may each name their own node, so PrependPerNode places every
+            // message beside its own node instead of all before pp.Node.
+            PrependPerNode(pp.Node, pp.MsgList);
         }
 
         /// <summary>
