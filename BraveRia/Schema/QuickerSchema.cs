@@ -32,8 +32,7 @@ namespace BraveRia.Schema {
         public Base Create(string tag, Base parent) {
             Base b = null;
             if (m_createHandlers.ContainsKey(tag)) {
-                CreateHandler dlg = m_createHandlers[tag];
-                b = dlg(parent);
+                b = m_createHandlers[tag](parent);
             }
             return b;
         }
