@@ -66,8 +66,7 @@ namespace RalroRo
 			using( FileStream fs = File.Open( path , FileMode.Create ) )
 			{
 				StreamWriter sw = new StreamWriter(fs,m_encoding);
-				PrettyPrint x = new PrettyPrint();
-				x.Write(sw , m_root );
+				new PrettyPrint().Write(sw , m_root );
 			}
 			return true;
 		}
