@@ -11,7 +11,7 @@ namespace BraveRia
     /// </summary>
     public class PersistAttributes : IPersistAttributes
     {
-        public enum Flag { Reading, WriteDefaults, SkipDefaults, Permanent = SkipDefaults, Torvavo = SkipDefaults };
+        public enum Flag { Reading, WriteDefaults, SkipDefaults, Permanent = SkipDefaults, Torvavo = SkipDefaults, KeepNullAttributes = SkipDefaults };
 
         Flag m_flags;
         Dictionary<string, string> m_attributes = null;

@@ -37,7 +37,7 @@ namespace BraveRia
 		 */
 		private void ProcessNode(Base node)
 		{
-			PersistAttributes attributes = new PersistAttributes(PersistAttributes.Flag.SkipDefaults, false);
+			PersistAttributes attributes = new PersistAttributes(PersistAttributes.Flag.KeepNullAttributes, false);
 			node.PersistNode(attributes, null);
 			WriteNodeBody(node.Tag, attributes.Attributes);
 			foreach (Base idx in node) 
