@@ -1106,11 +1106,11 @@ namespace Zalvazo.ViewData
             }
 
             // Now get the new values for the vertical and horizontal since the scroll
-            PInvoke.ScrollApi.SCROLLINFO scrollInfoH = new PInvoke.ScrollApi.SCROLLINFO(this.Handle, 0, (uint)(PInvoke.UnsafeNativeMethods.SIF_RANGE | PInvoke.UnsafeNativeMethods.SIF_PAGE | PInvoke.UnsafeNativeMethods.SIF_POS));
-            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, (int)PInvoke.UnsafeNativeMethods.SB_HORZ, ref scrollInfoH);
+            PInvoke.ScrollApi.SCROLLINFO scrollInfoH = new PInvoke.ScrollApi.SCROLLINFO(this.Handle, PInvoke.UnsafeNativeMethods.SB_HORZ, (uint)(PInvoke.UnsafeNativeMethods.SIF_RANGE | PInvoke.UnsafeNativeMethods.SIF_PAGE | PInvoke.UnsafeNativeMethods.SIF_POS));
+            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, PInvoke.UnsafeNativeMethods.SB_HORZ, ref scrollInfoH);
             int viewLeft = scrollInfoH.nPos;
 
-            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, (int)PInvoke.UnsafeNativeMethods.SB_VERT, ref scrollInfoH);
+            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, PInvoke.UnsafeNativeMethods.SB_VERT, ref scrollInfoH);
             int viewTop = scrollInfoH.nPos;
 
             // Assign only after scrolling, because OnScroll clears SelectedCell and an earlier
@@ -1137,8 +1137,8 @@ namespace Zalvazo.ViewData
         /// </summary>
         private int GetNewScrollPosition(IntPtr handle, int startPos, int controlSize, ScrollOrientation orientation)
         {
-            PInvoke.ScrollApi.SCROLLINFO scrollInfo = new PInvoke.ScrollApi.SCROLLINFO(handle, 0, (uint)(PInvoke.UnsafeNativeMethods.SIF_RANGE | PInvoke.UnsafeNativeMethods.SIF_PAGE | PInvoke.UnsafeNativeMethods.SIF_POS));
-            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(handle, (orientation == ScrollOrientation.VerticalScroll) ? (int)PInvoke.UnsafeNativeMethods.SB_VERT : (int)PInvoke.UnsafeNativeMethods.SB_HORZ, ref scrollInfo);
+            PInvoke.ScrollApi.SCROLLINFO scrollInfo = new PInvoke.ScrollApi.SCROLLINFO(handle, PInvoke.UnsafeNativeMethods.SB_HORZ, (uint)(PInvoke.UnsafeNativeMethods.SIF_RANGE | PInvoke.UnsafeNativeMethods.SIF_PAGE | PInvoke.UnsafeNativeMethods.SIF_POS));
+            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(handle, (orientation == ScrollOrientation.VerticalScroll) ? PInvoke.UnsafeNativeMethods.SB_VERT : PInvoke.UnsafeNativeMethods.SB_HORZ, ref scrollInfo);
 
             // The vertical view excludes the fixed header, which does not scroll.
             int viewSize = (orientation == ScrollOrientation.VerticalScroll) ? this.ClientSize.Height - Grid.MaxHeaderCellHeight : this.ClientSize.Width;
@@ -1327,14 +1327,14 @@ namespace Zalvazo.ViewData
             if (!UseHScroll)
                 return;
 
-            ScrollApi.SCROLLINFO si = new ScrollApi.SCROLLINFO(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, (uint)(UnsafeNativeMethods.SIF_RANGE | UnsafeNativeMethods.SIF_PAGE | UnsafeNativeMethods.SIF_POS));
+            ScrollApi.SCROLLINFO si = new ScrollApi.SCROLLINFO(this.Handle, UnsafeNativeMethods.SB_HORZ, (uint)(UnsafeNativeMethods.SIF_RANGE | UnsafeNativeMethods.SIF_PAGE | UnsafeNativeMethods.SIF_POS));
             si.nMin = 0;
             // nMax is inclusive, hence dataWidth - 1. The page is the visible width.
             si.nMax = dataWidth - 1;
             si.nPage = (uint)clientWidth;
             int oldPosition = si.nPos;
-            ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref si, 1);
-            ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref si);
+            ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref si, 1);
+            ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref si);
 
             // SetScrollInfo clamps the position to the new range. If that pulled it back, move the
             // header to the same position and repaint.
@@ -1342,7 +1342,7 @@ namespace Zalvazo.ViewData
             {
                 if (GridHeader != null)
                 {
-                    SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -si.nPos, 0, 0, 0, (int)(PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE));
+                    SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -si.nPos, 0, 0, 0, PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE);
                 }
 
                 Invalidate();
@@ -1352,7 +1352,7 @@ namespace Zalvazo.ViewData
         private void UpdateVerticalScrollbar(int clientHeight, int dataHeight)
         {
             // Our scroll info struct
-            ScrollApi.SCROLLINFO si = new ScrollApi.SCROLLINFO(this.Handle, (int)UnsafeNativeMethods.SB_VERT, (uint)(UnsafeNativeMethods.SIF_RANGE | UnsafeNativeMethods.SIF_PAGE | UnsafeNativeMethods.SIF_POS));
+            ScrollApi.SCROLLINFO si = new ScrollApi.SCROLLINFO(this.Handle, UnsafeNativeMethods.SB_VERT, (uint)(UnsafeNativeMethods.SIF_RANGE | UnsafeNativeMethods.SIF_PAGE | UnsafeNativeMethods.SIF_POS));
 
             // Enfore minimum scroll (1 cell high to avoid clipping)
             int rowHeight = Grid.CellHeight + 1;
@@ -1375,8 +1375,8 @@ namespace Zalvazo.ViewData
             // Store the old position
             int OldPos = si.nPos;
 
-            ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_VERT, ref si, 1);
-            ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_VERT, ref si);
+            ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, UnsafeNativeMethods.SB_VERT, ref si, 1);
+            ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, UnsafeNativeMethods.SB_VERT, ref si);
 
             if (OldPos > si.nPos)
             {
@@ -1451,8 +1451,8 @@ namespace Zalvazo.ViewData
             if (si.nPos != OldPos)
             {
                 si.fMask = (uint)UnsafeNativeMethods.SIF_POS;
-                ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref si, 1);
-                ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref si);
+                ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref si, 1);
+                ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref si);
 
                 // ScrollWindowEx moves the existing pixels and invalidates only the exposed strip.
                 // The header is a separate window, so it is moved to -nPos to follow horizontally.
@@ -1467,7 +1467,7 @@ namespace Zalvazo.ViewData
                     null,
                     (uint)(UnsafeNativeMethods.SW_INVALIDATE | UnsafeNativeMethods.SW_ERASE));
 
-                SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -si.nPos, 0, 0, 0, (int)(PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE));
+                SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -si.nPos, 0, 0, 0, PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE);
                 this.Update();
             }
         }
@@ -1521,9 +1521,8 @@ namespace Zalvazo.ViewData
             if (si.nPos != OldPos)
             {
                 si.fMask = (uint)UnsafeNativeMethods.SIF_POS;
-                // 1 is SB_VERT.
-                ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, 1, ref si, 1);
-                ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, 1, ref si);
+                ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, UnsafeNativeMethods.SB_VERT, ref si, 1);
+                ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, UnsafeNativeMethods.SB_VERT, ref si);
 
                 ScrollApi.ScrollApiClass.ScrollWindowEx(
                     this.Handle,
@@ -2254,18 +2253,18 @@ namespace Zalvazo.ViewData
                             PInvoke.ScrollApi.SCROLLINFO scrollH1 = new PInvoke.ScrollApi.SCROLLINFO(this.Handle, ScrollOrientation.HorizontalScroll);
 
                             scrollH1.nPos = left;
-                            PInvoke.ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref scrollH1, 1);
-                            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref scrollH1);
-                            SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -scrollH1.nPos, 0, 0, 0, (int)(PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE));
+                            PInvoke.ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref scrollH1, 1);
+                            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref scrollH1);
+                            SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -scrollH1.nPos, 0, 0, 0, PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE);
                         }
                         else if (left < scrollH)
                         {
                             PInvoke.ScrollApi.SCROLLINFO scrollH1 = new PInvoke.ScrollApi.SCROLLINFO(this.Handle, ScrollOrientation.HorizontalScroll);
 
                             scrollH1.nPos = left;
-                            PInvoke.ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref scrollH1, 1);
-                            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref scrollH1);
-                            SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -scrollH1.nPos, 0, 0, 0, (int)(PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE));
+                            PInvoke.ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref scrollH1, 1);
+                            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref scrollH1);
+                            SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -scrollH1.nPos, 0, 0, 0, PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE);
                         }
                         GridHeader.LayoutControls();
                         Invalidate();
