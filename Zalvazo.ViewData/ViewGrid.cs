@@ -248,7 +248,6 @@ namespace Zalvazo.ViewData
                     HitTestCells tmp = m_hitTestCellsCur;
                     m_hitTestCellsCur = m_hitTestCellsPrev;
                     m_hitTestCellsPrev = tmp;
-                    tmp = null;
                     m_hitTestCellsCur.Cell = null;
                 }
             }
@@ -1862,7 +1861,7 @@ namespace Zalvazo.ViewData
 
                         if (pt.Y < cellTop)
                         {
-                            ICell cell = (ICell)column.Cells[row];
+                            ICell cell = column.Cells[row];
                             // A disabled cell, or a point outside the cell's active areas, leaves
                             // the result NOTHING while still claiming the column.
                             if (cell.Disabled || !hitRecord.HitTestCell(pt.X, pt.Y, this, scrollH, scrollV, cell, left, top, column.Width, cellheight))
@@ -2002,18 +2001,18 @@ namespace Zalvazo.ViewData
             // HitTest runs PrepareToHit, so both records exist here. A change of cell, or of token
             // within the same cell, counts as leaving the old one and entering the new.
             ICell thecell = m_setcursorHitRecord.HitTestCellsCur.Cell;
-            ICell currcell = m_setcursorHitRecord.HitTestCellsPrev.Cell;
+            ICell prevcell = m_setcursorHitRecord.HitTestCellsPrev.Cell;
 
             int thetoken = m_setcursorHitRecord.HitTestCellsCur.Token;
-            int currtoken = m_setcursorHitRecord.HitTestCellsPrev.Token;
+            int prevtoken = m_setcursorHitRecord.HitTestCellsPrev.Token;
 
-            if (!Object.ReferenceEquals(thecell, currcell) || thetoken != currtoken)
+            if (!Object.ReferenceEquals(thecell, prevcell) || thetoken != prevtoken)
             {
                 int scrollPosH = PInvoke.ScrollApi.ScrollApiClass.HScrollPos(this.Handle);
                 int scrollPosV = PInvoke.ScrollApi.ScrollApiClass.VScrollPos(this.Handle);
-                if (currcell != null)
+                if (prevcell != null)
                 {
-                    PR("Leaving - " + currcell.Hid.ToString("x"));
+                    PR("Leaving - " + prevcell.Hid.ToString("x"));
                     // The stored rectangle is valid only at the scroll position it was taken at.
                     // After scrolling, the repaint is skipped but the leave event still fires.
                     if (scrollPosH == m_setcursorHitRecord.HitTestCellsPrev.ScrollH && scrollPosV == m_setcursorHitRecord.HitTestCellsPrev.ScrollV)
@@ -2028,13 +2027,13 @@ namespace Zalvazo.ViewData
                                 rectangle.Offset(scrollPosH, 0);
                             }
 
-                            currcell.HotTrack(gr, rectangle, currtoken, false);
+                            prevcell.HotTrack(gr, rectangle, prevtoken, false);
                         }
                     }
 
                     if (MouseLeaveCell != null)
                     {
-                        MouseLeaveCell(this, new MouseCellEventArgs(currcell, m_setcursorHitRecord.HitTestCellsPrev.CellRectangle));
+                        MouseLeaveCell(this, new MouseCellEventArgs(prevcell, m_setcursorHitRecord.HitTestCellsPrev.CellRectangle));
                     }
                 }
 
@@ -2197,11 +2196,8 @@ namespace Zalvazo.ViewData
             // scrollbars.
             if (m_mouseclickHitRecord.HitResult == HitRecord.WhatHit.COLUMNDIVIDER)
             {
-                Graphics gr = this.CreateGraphics();
                 Size clientSize = new Size(ClientRectangle.Width, this.ClientRectangle.Height - DataGrid.MaxHeaderCellHeight - 1);
                 Size dataSize = DataGrid.BodySize;
-
-                gr.Dispose();
 
                 resizingColumn = false;
 
