@@ -480,7 +480,7 @@ namespace Zalvazo.ViewData {
 
             // Fixes Z-Order issues in cells ending offscreen - drawing over the horizontal
             // scrollbar
-            rectangle.Height = Height - 1; // Fixes Z-Order issues in cells ending offscreen - drawing over the horizontal scrollbar
+            rectangle.Height = Height - 1;
  
             if (assignmentControl == null) {
                 assignmentControl = CellControl;
@@ -721,7 +721,7 @@ namespace Zalvazo.ViewData {
 				{
 				   // The live HID value is scaled to percent, the same units as Band.Value. For
 				   // example 512 of 1024 gives 50.
-				   axisvalue = (int)((float)HidControl.Value / (float)HidControl.Max * ((float)100));
+				   axisvalue = (int)((float)HidControl.Value / HidControl.Max * 100);
 				}
             
 				// Bands are scanned in order and the first one whose upper value is at or above
@@ -958,7 +958,6 @@ namespace Zalvazo.ViewData {
                 Parent = parent;
 
                 positionX -= 10;
-				positionY = positionY;
 				
 				bool bUnprogrammed	= (CellControl.RoleType == BraveRia.Schema.SD.PersistRole.EnumRoleType.Unprogrammed);
 				bool bFallback		= (CellControl.RoleType == BraveRia.Schema.SD.PersistRole.EnumRoleType.NoRole);
@@ -1320,7 +1319,7 @@ namespace Zalvazo.ViewData {
                 mouseY = MouseY.CreateNode(CellControl);
                 // Starts at the middle of the node's Min to Max range. For example Min 1 and Max
                 // 30 gives 15.
-                mouseY.Sensitivity = mouseY.Sensitivity = (uint)((float)(mouseY.Max - mouseY.Min) / 2) + mouseY.Min;
+                mouseY.Sensitivity = (uint)((float)(mouseY.Max - mouseY.Min) / 2) + mouseY.Min;
             }
             Notifications.CallDataChanged(mouseY);
             Parent.Invalidate();
@@ -1331,7 +1330,7 @@ namespace Zalvazo.ViewData {
             MouseX mouseX = CellControl.FindChild(MouseX.StaticTag) as MouseX;
             if (mouseX == null) {
                 mouseX = MouseX.CreateNode(CellControl);
-                mouseX.Sensitivity = mouseX.Sensitivity = (uint)((float)(mouseX.Max - mouseX.Min) / 2) + mouseX.Min;
+                mouseX.Sensitivity = (uint)((float)(mouseX.Max - mouseX.Min) / 2) + mouseX.Min;
             }
             Notifications.CallDataChanged(mouseX);
             Parent.Invalidate();
