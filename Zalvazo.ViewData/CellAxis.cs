@@ -178,7 +178,7 @@ namespace Zalvazo.ViewData {
                 case BraveRia.Schema.SD.PersistRole.EnumRoleType.Bands: {
 						Bands bands = CellControl.FindChild(Bands.StaticTag) as Bands;
 						ControlAxis axisControl = assignmentControl as ControlAxis;
-						int cursor = ((int)CellRegion.Data);
+						int token = ((int)CellRegion.Data);
 
 						// Finds the band under the cursor. Clicked and DisplayBandMenu use it
 						// later.
@@ -193,7 +193,7 @@ namespace Zalvazo.ViewData {
 							{
 								if(search == BandData)
 								{
-									cursor = ((int)CellRegion.Data);
+									token = ((int)CellRegion.Data);
 									break;
 								}
 							}
@@ -203,7 +203,7 @@ namespace Zalvazo.ViewData {
 								BandsRectangle(rectangle),
 								this,
 								rectangle,
-								cursor,
+								token,
 								CellControl.RoleType == PersistRole.EnumRoleType.NoRole ? Cursors.Arrow : Cursors.Hand))
 						{
 							return true;
