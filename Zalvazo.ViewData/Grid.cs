@@ -210,7 +210,7 @@ namespace Zalvazo.ViewData
         {
             // A Hid of 0 shows every control; any other value keeps only the control with that
             // Hid.
-            AddColumn((uint)0, shift, profile, commandList, controlList, shiftList, notifications);
+            AddColumn(0, shift, profile, commandList, controlList, shiftList, notifications);
         }
 
         public void AddColumn(uint cellHid, Shift shift, Profile profile, CommandList commandList, ControlList controlList, ShiftList shiftList, Notifications notifications)
@@ -222,9 +222,8 @@ namespace Zalvazo.ViewData
                 column.Width = InitialColumnWidth;
 
                 // add shift header cell
-                HeaderCell shiftheader = new HeaderCell();
-                column.Header = shiftheader;
-                ((CellBase)column.Header).SetReferences(profile, controlList, commandList, shiftList, shift, null, null, notifications);
+                column.Header = new HeaderCell();
+                column.Header.SetReferences(profile, controlList, commandList, shiftList, shift, null, null, notifications);
                 // The header is set before ShiftState and cells, and ShiftState must come before
                 // AddCell so the ordered slots exist.
                 column.ShiftState = shift;
@@ -346,7 +345,7 @@ namespace Zalvazo.ViewData
         {
             CellMiniStick ministickcell = new CellMiniStick();
             CellControlCollectionHeader ministickheadercell = new CellControlCollectionHeader();
-            ((CellBase)ministickheadercell).SetReferences(profile, controllist, commandList, shiftList, shift, ((ControlMiniStick)ministick).Template, null, Notifications);
+            ministickheadercell.SetReferences(profile, controllist, commandList, shiftList, shift, ministick.Template, null, Notifications);
             ministickcell.SetReferences(profile, controllist, commandList, shiftList, shift, ministick.Template, null, Notifications);
             ministickcell.SetHeaderCell(ministickheadercell);
             foreach (Base b in ministick)
@@ -409,7 +408,7 @@ namespace Zalvazo.ViewData
                 {
                     CellButton sliderButtonCell = new CellButton();
                     sliderButtonCell.Data = sliderButton;
-                    sliderButtonCell.SetReferences(profile, controllist, commandList, shiftList, shift, ((NodeControl)sliderButton).Template, sliderButton, Notifications);
+                    sliderButtonCell.SetReferences(profile, controllist, commandList, shiftList, shift, sliderButton.Template, sliderButton, Notifications);
                     column.AddCell(sliderButtonCell);
                 }
             }
