@@ -47,7 +47,7 @@ namespace Zalvazo.ViewData
                     // afterwards, so the collection ForEach walks is not changed while it is being
                     // walked.
                     List<Base> list = new List<Base>();
-                    Action<Base> move = (child) =>
+                    Action<Base> collect = (child) =>
                     {
                         ActionBlock actionBlock = child as ActionBlock;
                         if (actionBlock != null)
@@ -56,17 +56,17 @@ namespace Zalvazo.ViewData
                         }
                     };
                     Action<Base> remove = (child) => { child.Parent = null; };
-                    Action<Base> insertAfter = (child) => { child.Parent = m_currentCommand; };
+                    Action<Base> moveUnder = (child) => { child.Parent = m_currentCommand; };
 
-                    ((Base)m_currentCommand).ForEach(move);
+                    m_currentCommand.ForEach(collect);
                     list.ForEach(remove);
                     // The list is reused for the edited command's blocks, so the removed blocks
                     // must not stay in it.
                     list.Clear();
-                    ((Base)action).ForEach(move);
+                    action.ForEach(collect);
                     // The edited blocks move under the existing command, which keeps its Guid and
                     // parent, so references to it stay valid.
-                    list.ForEach(insertAfter);
+                    list.ForEach(moveUnder);
 
                     m_currentCommand.Name = action.Name;
                     action = m_currentCommand;
@@ -78,8 +78,7 @@ namespace Zalvazo.ViewData
                     if (String.IsNullOrEmpty(action.Name))
                     {
                         StringBuilder commandName = new StringBuilder();
-                        Base ancestor = m_shift.FindAncestor(Controller.StaticTag);
-                        Controller controller = ancestor as Controller;
+                        Controller controller = m_shift.FindAncestor(Controller.StaticTag) as Controller;
                         if (controller != null)
                         {
                             commandName.Append(controller.ToString());
@@ -92,7 +91,7 @@ namespace Zalvazo.ViewData
                     }
                     // A new command always gets a fresh Guid before it joins the command list.
                     action.Guid = Guid.NewGuid();
-                    ((Base)action).Parent = m_commandlist;
+                    action.Parent = m_commandlist;
                 }
 
                 if (m_shift != null)
