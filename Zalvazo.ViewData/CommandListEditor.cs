@@ -28,7 +28,7 @@ namespace Zalvazo.ViewData
         }
 
         /// <summary>
-        /// Get's the single instance of the profile editor
+        /// Gets the single instance of the command list editor
         /// </summary>
         public static CommandListEditor Instance
         {
@@ -137,7 +137,7 @@ namespace Zalvazo.ViewData
                         }
 
                         // make sure this isn't a duplicate of another command in the list
-                        bool found = true;
+                        bool unique = true;
                         foreach (System.Windows.Forms.ToolStripMenuItem item in list)
                         {
                             BraveRia.Schema.SD.Command dupeCommand = item.Tag as BraveRia.Schema.SD.Command;
@@ -145,12 +145,12 @@ namespace Zalvazo.ViewData
                             // cast is not expected to yield null here.
                             if (dupeCommand.Guid == command.Guid)
                             {
-                                found = false;
+                                unique = false;
                                 break;
                             }
                         }
 
-                        if (found)
+                        if (unique)
                         {
                             // Not a duplicate, add it
                             System.Windows.Forms.ToolStripMenuItem item = new System.Windows.Forms.ToolStripMenuItem();
