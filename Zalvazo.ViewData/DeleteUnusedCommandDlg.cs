@@ -16,7 +16,7 @@ namespace Zalvazo.ViewData
     {
         private Notifications Notifications;
         private Dictionary<System.Guid, int> m_usedCommands = new Dictionary<Guid, int>();
-        private List<ListViewItem> m_delmes = new List<ListViewItem>();
+        private List<ListViewItem> m_deletes = new List<ListViewItem>();
 
         private Profile m_profile;
         private CommandList m_commandlist;
@@ -25,7 +25,7 @@ namespace Zalvazo.ViewData
         /// Running counter used only as the dictionary value; membership of the Guid key is what
         /// matters.
         /// </summary>
-        private int m_int;
+        private int m_counter;
 
         public DeleteUnusedCommandDlg(Profile profile, CommandList commandlist, Notifications Notify)
         {
@@ -100,15 +100,15 @@ namespace Zalvazo.ViewData
                     BraveRia.Schema.SD.Command command = selectedItem.Tag as BraveRia.Schema.SD.Command;
                     if (command != null)
                     {
-                        // m_delmes grows across clicks and is never cleared, so items removed
+                        // m_deletes grows across clicks and is never cleared, so items removed
                         // earlier are only removed again, which does no harm, and everything
                         // queued is deleted on OK.
-                        m_delmes.Add(selectedItem);
+                        m_deletes.Add(selectedItem);
                     }
                 }
                 // Removal happens in a second pass because changing ListView.Items while
                 // enumerating SelectedItems would invalidate the enumeration.
-                foreach (ListViewItem removeItem in m_delmes)
+                foreach (ListViewItem removeItem in m_deletes)
                 {
                     ListView.Items.Remove(removeItem);
                 }
@@ -122,12 +122,12 @@ namespace Zalvazo.ViewData
                 BraveRia.Schema.SD.Command command = allItem.Tag as BraveRia.Schema.SD.Command;
                 if (command != null)
                 {
-                    m_delmes.Add(allItem);
+                    m_deletes.Add(allItem);
                 }
             }
 
             // Removal waits until the collection is no longer being enumerated.
-            foreach (ListViewItem removeItem in m_delmes)
+            foreach (ListViewItem removeItem in m_deletes)
             {
                 ListView.Items.Remove(removeItem);
             }
@@ -136,7 +136,7 @@ namespace Zalvazo.ViewData
         private void ButtonOk_Click(object sender, EventArgs e)
         {
             // Remove all items in the m_deletes list from the command list...
-            foreach (ListViewItem command in m_delmes)
+            foreach (ListViewItem command in m_deletes)
             {
                 BraveRia.Schema.SD.Command deletingCommand = command.Tag as BraveRia.Schema.SD.Command;
                 if (deletingCommand != null)
@@ -208,7 +208,7 @@ namespace Zalvazo.ViewData
                     {
                         if (!m_usedCommands.ContainsKey(cmd.Command))
                         {
-                            m_usedCommands.Add(cmd.Command, m_int++);
+                            m_usedCommands.Add(cmd.Command, m_counter++);
                         }
                     }
                 }
@@ -232,14 +232,14 @@ namespace Zalvazo.ViewData
                     {
                         if (!m_usedCommands.ContainsKey(directional.Up))
                         {
-                            m_usedCommands.Add(directional.Up, m_int++);
+                            m_usedCommands.Add(directional.Up, m_counter++);
                         }
                     }
                     if (directional.Down != Guid.Empty)
                     {
                         if (!m_usedCommands.ContainsKey(directional.Down))
                         {
-                            m_usedCommands.Add(directional.Down, m_int++);
+                            m_usedCommands.Add(directional.Down, m_counter++);
                         }
                     }
                 }
@@ -267,7 +267,7 @@ namespace Zalvazo.ViewData
             {
                 if (!m_usedCommands.ContainsKey(band.Command))
                 {
-                    m_usedCommands.Add(band.Command, m_int++);
+                    m_usedCommands.Add(band.Command, m_counter++);
                 }
             }
             return EnumNodesState.Continue;
