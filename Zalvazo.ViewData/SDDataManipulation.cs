@@ -291,9 +291,9 @@ namespace Zalvazo.ViewData
 
             List<UInt32> buttonList = new List<UInt32>();
 
-            foreach (Base childDesktop in shiftList)
+            foreach (Base child in shiftList)
             {
-                Shift shift = childDesktop as Shift;
+                Shift shift = child as Shift;
                 if (shift != null)
                 {
                     // Only the first ButtonCombo found under each shift is read.
