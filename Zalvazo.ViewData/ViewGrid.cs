@@ -1385,22 +1385,22 @@ namespace Zalvazo.ViewData
 
         private void UpdateScrollbarMetrics()
         {
-            Size m_rSize;
-            Size m_bodySize;
+            Size clientSize;
+            Size dataSize;
 
             // The body area is the client height less the header and its one-pixel separator, and
             // less the horizontal bar when it is shown.
-            m_rSize = new Size(ClientRectangle.Width, this.ClientRectangle.Height - DataGrid.MaxHeaderCellHeight - 1);
+            clientSize = new Size(ClientRectangle.Width, this.ClientRectangle.Height - DataGrid.MaxHeaderCellHeight - 1);
 
             if (HScroll)
             {
-                m_rSize = new Size(m_rSize.Width, m_rSize.Height - SystemInformation.HorizontalScrollBarHeight);
+                clientSize = new Size(clientSize.Width, clientSize.Height - SystemInformation.HorizontalScrollBarHeight);
             }
 
-            m_bodySize = DataGrid.BodySize;
+            dataSize = DataGrid.BodySize;
 
-            UpdateVerticalScrollbar(m_rSize.Height, m_bodySize.Height);
-            UpdateHorizontalScrollbar(m_rSize.Width, m_bodySize.Width);
+            UpdateVerticalScrollbar(clientSize.Height, dataSize.Height);
+            UpdateHorizontalScrollbar(clientSize.Width, dataSize.Width);
         }
 
         void DoResize()
@@ -1706,8 +1706,8 @@ namespace Zalvazo.ViewData
             get 
             {
                 Point pt = this.PointToClient(Cursor.Position);
-                int m_scrollPosH = PInvoke.ScrollApi.ScrollApiClass.HScrollPos(this.Handle);
-                pt.Offset(m_scrollPosH, 0);
+                int scrollPosH = PInvoke.ScrollApi.ScrollApiClass.HScrollPos(this.Handle);
+                pt.Offset(scrollPosH, 0);
                 return pt;
            }
         }
@@ -1717,9 +1717,9 @@ namespace Zalvazo.ViewData
             get 
             {
                 Point pt = this.PointToClient(Cursor.Position);
-                int m_scrollPosH = PInvoke.ScrollApi.ScrollApiClass.HScrollPos(this.Handle);
-                int m_scrollPosV = PInvoke.ScrollApi.ScrollApiClass.VScrollPos(this.Handle);
-                pt.Offset(m_scrollPosH, m_scrollPosV);
+                int scrollPosH = PInvoke.ScrollApi.ScrollApiClass.HScrollPos(this.Handle);
+                int scrollPosV = PInvoke.ScrollApi.ScrollApiClass.VScrollPos(this.Handle);
+                pt.Offset(scrollPosH, scrollPosV);
                 return pt;
             }
         }
