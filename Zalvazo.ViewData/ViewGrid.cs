@@ -1453,9 +1453,9 @@ namespace Zalvazo.ViewData
                 ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref si, 1);
                 ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref si);
 
-                // ScrollWindowEx moves the existing pixels and invalidates only the exposed strip.
+                // ScrollWindowEx has the whole client area repainted at the new position.
                 // The header is a separate window, so it is moved to -nPos to follow horizontally.
-                // Update() paints the strip before the next scroll step.
+                // Update() paints it before the next scroll step.
                 ScrollApi.ScrollApiClass.ScrollWindowEx(
                     this.Handle,
                     OldPos - si.nPos,
