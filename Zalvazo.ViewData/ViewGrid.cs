@@ -248,7 +248,6 @@ namespace Zalvazo.ViewData
                     HitTestCells tmp = m_hitTestCellsCur;
                     m_hitTestCellsCur = m_hitTestCellsPrev;
                     m_hitTestCellsPrev = tmp;
-                    tmp = null;
                     m_hitTestCellsCur.Cell = null;
                 }
             }
@@ -1106,11 +1105,11 @@ namespace Zalvazo.ViewData
             }
 
             // Now get the new values for the vertical and horizontal since the scroll
-            PInvoke.ScrollApi.SCROLLINFO scrollInfoH = new PInvoke.ScrollApi.SCROLLINFO(this.Handle, 0, (uint)(PInvoke.UnsafeNativeMethods.SIF_RANGE | PInvoke.UnsafeNativeMethods.SIF_PAGE | PInvoke.UnsafeNativeMethods.SIF_POS));
-            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, (int)PInvoke.UnsafeNativeMethods.SB_HORZ, ref scrollInfoH);
+            PInvoke.ScrollApi.SCROLLINFO scrollInfoH = new PInvoke.ScrollApi.SCROLLINFO(this.Handle, PInvoke.UnsafeNativeMethods.SB_HORZ, (uint)(PInvoke.UnsafeNativeMethods.SIF_RANGE | PInvoke.UnsafeNativeMethods.SIF_PAGE | PInvoke.UnsafeNativeMethods.SIF_POS));
+            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, PInvoke.UnsafeNativeMethods.SB_HORZ, ref scrollInfoH);
             int viewLeft = scrollInfoH.nPos;
 
-            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, (int)PInvoke.UnsafeNativeMethods.SB_VERT, ref scrollInfoH);
+            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, PInvoke.UnsafeNativeMethods.SB_VERT, ref scrollInfoH);
             int viewTop = scrollInfoH.nPos;
 
             // Assign only after scrolling, because OnScroll clears SelectedCell and an earlier
@@ -1137,8 +1136,8 @@ namespace Zalvazo.ViewData
         /// </summary>
         private int GetNewScrollPosition(IntPtr handle, int startPos, int controlSize, ScrollOrientation orientation)
         {
-            PInvoke.ScrollApi.SCROLLINFO scrollInfo = new PInvoke.ScrollApi.SCROLLINFO(handle, 0, (uint)(PInvoke.UnsafeNativeMethods.SIF_RANGE | PInvoke.UnsafeNativeMethods.SIF_PAGE | PInvoke.UnsafeNativeMethods.SIF_POS));
-            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(handle, (orientation == ScrollOrientation.VerticalScroll) ? (int)PInvoke.UnsafeNativeMethods.SB_VERT : (int)PInvoke.UnsafeNativeMethods.SB_HORZ, ref scrollInfo);
+            PInvoke.ScrollApi.SCROLLINFO scrollInfo = new PInvoke.ScrollApi.SCROLLINFO(handle, PInvoke.UnsafeNativeMethods.SB_HORZ, (uint)(PInvoke.UnsafeNativeMethods.SIF_RANGE | PInvoke.UnsafeNativeMethods.SIF_PAGE | PInvoke.UnsafeNativeMethods.SIF_POS));
+            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(handle, (orientation == ScrollOrientation.VerticalScroll) ? PInvoke.UnsafeNativeMethods.SB_VERT : PInvoke.UnsafeNativeMethods.SB_HORZ, ref scrollInfo);
 
             // The vertical view excludes the fixed header, which does not scroll.
             int viewSize = (orientation == ScrollOrientation.VerticalScroll) ? this.ClientSize.Height - Grid.MaxHeaderCellHeight : this.ClientSize.Width;
@@ -1327,14 +1326,14 @@ namespace Zalvazo.ViewData
             if (!UseHScroll)
                 return;
 
-            ScrollApi.SCROLLINFO si = new ScrollApi.SCROLLINFO(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, (uint)(UnsafeNativeMethods.SIF_RANGE | UnsafeNativeMethods.SIF_PAGE | UnsafeNativeMethods.SIF_POS));
+            ScrollApi.SCROLLINFO si = new ScrollApi.SCROLLINFO(this.Handle, UnsafeNativeMethods.SB_HORZ, (uint)(UnsafeNativeMethods.SIF_RANGE | UnsafeNativeMethods.SIF_PAGE | UnsafeNativeMethods.SIF_POS));
             si.nMin = 0;
             // nMax is inclusive, hence dataWidth - 1. The page is the visible width.
             si.nMax = dataWidth - 1;
             si.nPage = (uint)clientWidth;
             int oldPosition = si.nPos;
-            ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref si, 1);
-            ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref si);
+            ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref si, 1);
+            ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref si);
 
             // SetScrollInfo clamps the position to the new range. If that pulled it back, move the
             // header to the same position and repaint.
@@ -1342,7 +1341,7 @@ namespace Zalvazo.ViewData
             {
                 if (GridHeader != null)
                 {
-                    SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -si.nPos, 0, 0, 0, (int)(PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE));
+                    SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -si.nPos, 0, 0, 0, PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE);
                 }
 
                 Invalidate();
@@ -1352,7 +1351,7 @@ namespace Zalvazo.ViewData
         private void UpdateVerticalScrollbar(int clientHeight, int dataHeight)
         {
             // Our scroll info struct
-            ScrollApi.SCROLLINFO si = new ScrollApi.SCROLLINFO(this.Handle, (int)UnsafeNativeMethods.SB_VERT, (uint)(UnsafeNativeMethods.SIF_RANGE | UnsafeNativeMethods.SIF_PAGE | UnsafeNativeMethods.SIF_POS));
+            ScrollApi.SCROLLINFO si = new ScrollApi.SCROLLINFO(this.Handle, UnsafeNativeMethods.SB_VERT, (uint)(UnsafeNativeMethods.SIF_RANGE | UnsafeNativeMethods.SIF_PAGE | UnsafeNativeMethods.SIF_POS));
 
             // Enfore minimum scroll (1 cell high to avoid clipping)
             int rowHeight = Grid.CellHeight + 1;
@@ -1375,8 +1374,8 @@ namespace Zalvazo.ViewData
             // Store the old position
             int OldPos = si.nPos;
 
-            ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_VERT, ref si, 1);
-            ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_VERT, ref si);
+            ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, UnsafeNativeMethods.SB_VERT, ref si, 1);
+            ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, UnsafeNativeMethods.SB_VERT, ref si);
 
             if (OldPos > si.nPos)
             {
@@ -1386,22 +1385,22 @@ namespace Zalvazo.ViewData
 
         private void UpdateScrollbarMetrics()
         {
-            Size m_rSize;
-            Size m_bodySize;
+            Size clientSize;
+            Size dataSize;
 
             // The body area is the client height less the header and its one-pixel separator, and
             // less the horizontal bar when it is shown.
-            m_rSize = new Size(ClientRectangle.Width, this.ClientRectangle.Height - DataGrid.MaxHeaderCellHeight - 1);
+            clientSize = new Size(ClientRectangle.Width, this.ClientRectangle.Height - DataGrid.MaxHeaderCellHeight - 1);
 
             if (HScroll)
             {
-                m_rSize = new Size(m_rSize.Width, m_rSize.Height - SystemInformation.HorizontalScrollBarHeight);
+                clientSize = new Size(clientSize.Width, clientSize.Height - SystemInformation.HorizontalScrollBarHeight);
             }
 
-            m_bodySize = DataGrid.BodySize;
+            dataSize = DataGrid.BodySize;
 
-            UpdateVerticalScrollbar(m_rSize.Height, m_bodySize.Height);
-            UpdateHorizontalScrollbar(m_rSize.Width, m_bodySize.Width);
+            UpdateVerticalScrollbar(clientSize.Height, dataSize.Height);
+            UpdateHorizontalScrollbar(clientSize.Width, dataSize.Width);
         }
 
         void DoResize()
@@ -1451,12 +1450,12 @@ namespace Zalvazo.ViewData
             if (si.nPos != OldPos)
             {
                 si.fMask = (uint)UnsafeNativeMethods.SIF_POS;
-                ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref si, 1);
-                ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref si);
+                ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref si, 1);
+                ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref si);
 
-                // ScrollWindowEx moves the existing pixels and invalidates only the exposed strip.
+                // ScrollWindowEx has the whole client area repainted at the new position.
                 // The header is a separate window, so it is moved to -nPos to follow horizontally.
-                // Update() paints the strip before the next scroll step.
+                // Update() paints it before the next scroll step.
                 ScrollApi.ScrollApiClass.ScrollWindowEx(
                     this.Handle,
                     OldPos - si.nPos,
@@ -1467,7 +1466,7 @@ namespace Zalvazo.ViewData
                     null,
                     (uint)(UnsafeNativeMethods.SW_INVALIDATE | UnsafeNativeMethods.SW_ERASE));
 
-                SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -si.nPos, 0, 0, 0, (int)(PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE));
+                SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -si.nPos, 0, 0, 0, PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE);
                 this.Update();
             }
         }
@@ -1521,9 +1520,8 @@ namespace Zalvazo.ViewData
             if (si.nPos != OldPos)
             {
                 si.fMask = (uint)UnsafeNativeMethods.SIF_POS;
-                // 1 is SB_VERT.
-                ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, 1, ref si, 1);
-                ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, 1, ref si);
+                ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, UnsafeNativeMethods.SB_VERT, ref si, 1);
+                ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, UnsafeNativeMethods.SB_VERT, ref si);
 
                 ScrollApi.ScrollApiClass.ScrollWindowEx(
                     this.Handle,
@@ -1708,8 +1706,8 @@ namespace Zalvazo.ViewData
             get 
             {
                 Point pt = this.PointToClient(Cursor.Position);
-                int m_scrollPosH = PInvoke.ScrollApi.ScrollApiClass.HScrollPos(this.Handle);
-                pt.Offset(m_scrollPosH, 0);
+                int scrollPosH = PInvoke.ScrollApi.ScrollApiClass.HScrollPos(this.Handle);
+                pt.Offset(scrollPosH, 0);
                 return pt;
            }
         }
@@ -1719,9 +1717,9 @@ namespace Zalvazo.ViewData
             get 
             {
                 Point pt = this.PointToClient(Cursor.Position);
-                int m_scrollPosH = PInvoke.ScrollApi.ScrollApiClass.HScrollPos(this.Handle);
-                int m_scrollPosV = PInvoke.ScrollApi.ScrollApiClass.VScrollPos(this.Handle);
-                pt.Offset(m_scrollPosH, m_scrollPosV);
+                int scrollPosH = PInvoke.ScrollApi.ScrollApiClass.HScrollPos(this.Handle);
+                int scrollPosV = PInvoke.ScrollApi.ScrollApiClass.VScrollPos(this.Handle);
+                pt.Offset(scrollPosH, scrollPosV);
                 return pt;
             }
         }
@@ -1863,7 +1861,7 @@ namespace Zalvazo.ViewData
 
                         if (pt.Y < cellTop)
                         {
-                            ICell cell = (ICell)column.Cells[row];
+                            ICell cell = column.Cells[row];
                             // A disabled cell, or a point outside the cell's active areas, leaves
                             // the result NOTHING while still claiming the column.
                             if (cell.Disabled || !hitRecord.HitTestCell(pt.X, pt.Y, this, scrollH, scrollV, cell, left, top, column.Width, cellheight))
@@ -2003,18 +2001,18 @@ namespace Zalvazo.ViewData
             // HitTest runs PrepareToHit, so both records exist here. A change of cell, or of token
             // within the same cell, counts as leaving the old one and entering the new.
             ICell thecell = m_setcursorHitRecord.HitTestCellsCur.Cell;
-            ICell currcell = m_setcursorHitRecord.HitTestCellsPrev.Cell;
+            ICell prevcell = m_setcursorHitRecord.HitTestCellsPrev.Cell;
 
             int thetoken = m_setcursorHitRecord.HitTestCellsCur.Token;
-            int currtoken = m_setcursorHitRecord.HitTestCellsPrev.Token;
+            int prevtoken = m_setcursorHitRecord.HitTestCellsPrev.Token;
 
-            if (!Object.ReferenceEquals(thecell, currcell) || thetoken != currtoken)
+            if (!Object.ReferenceEquals(thecell, prevcell) || thetoken != prevtoken)
             {
                 int scrollPosH = PInvoke.ScrollApi.ScrollApiClass.HScrollPos(this.Handle);
                 int scrollPosV = PInvoke.ScrollApi.ScrollApiClass.VScrollPos(this.Handle);
-                if (currcell != null)
+                if (prevcell != null)
                 {
-                    PR("Leaving - " + currcell.Hid.ToString("x"));
+                    PR("Leaving - " + prevcell.Hid.ToString("x"));
                     // The stored rectangle is valid only at the scroll position it was taken at.
                     // After scrolling, the repaint is skipped but the leave event still fires.
                     if (scrollPosH == m_setcursorHitRecord.HitTestCellsPrev.ScrollH && scrollPosV == m_setcursorHitRecord.HitTestCellsPrev.ScrollV)
@@ -2029,13 +2027,13 @@ namespace Zalvazo.ViewData
                                 rectangle.Offset(scrollPosH, 0);
                             }
 
-                            currcell.HotTrack(gr, rectangle, currtoken, false);
+                            prevcell.HotTrack(gr, rectangle, prevtoken, false);
                         }
                     }
 
                     if (MouseLeaveCell != null)
                     {
-                        MouseLeaveCell(this, new MouseCellEventArgs(currcell, m_setcursorHitRecord.HitTestCellsPrev.CellRectangle));
+                        MouseLeaveCell(this, new MouseCellEventArgs(prevcell, m_setcursorHitRecord.HitTestCellsPrev.CellRectangle));
                     }
                 }
 
@@ -2198,11 +2196,8 @@ namespace Zalvazo.ViewData
             // scrollbars.
             if (m_mouseclickHitRecord.HitResult == HitRecord.WhatHit.COLUMNDIVIDER)
             {
-                Graphics gr = this.CreateGraphics();
                 Size clientSize = new Size(ClientRectangle.Width, this.ClientRectangle.Height - DataGrid.MaxHeaderCellHeight - 1);
                 Size dataSize = DataGrid.BodySize;
-
-                gr.Dispose();
 
                 resizingColumn = false;
 
@@ -2254,18 +2249,18 @@ namespace Zalvazo.ViewData
                             PInvoke.ScrollApi.SCROLLINFO scrollH1 = new PInvoke.ScrollApi.SCROLLINFO(this.Handle, ScrollOrientation.HorizontalScroll);
 
                             scrollH1.nPos = left;
-                            PInvoke.ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref scrollH1, 1);
-                            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref scrollH1);
-                            SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -scrollH1.nPos, 0, 0, 0, (int)(PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE));
+                            PInvoke.ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref scrollH1, 1);
+                            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref scrollH1);
+                            SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -scrollH1.nPos, 0, 0, 0, PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE);
                         }
                         else if (left < scrollH)
                         {
                             PInvoke.ScrollApi.SCROLLINFO scrollH1 = new PInvoke.ScrollApi.SCROLLINFO(this.Handle, ScrollOrientation.HorizontalScroll);
 
                             scrollH1.nPos = left;
-                            PInvoke.ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref scrollH1, 1);
-                            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, (int)UnsafeNativeMethods.SB_HORZ, ref scrollH1);
-                            SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -scrollH1.nPos, 0, 0, 0, (int)(PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE));
+                            PInvoke.ScrollApi.ScrollApiClass.SetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref scrollH1, 1);
+                            PInvoke.ScrollApi.ScrollApiClass.GetScrollInfo(this.Handle, UnsafeNativeMethods.SB_HORZ, ref scrollH1);
+                            SafeNativeMethods.SetWindowPos(GridHeader.Handle, (IntPtr)0, -scrollH1.nPos, 0, 0, 0, PInvoke.UnsafeNativeMethods.SWP_NOSIZE | PInvoke.UnsafeNativeMethods.SWP_NOZORDER | PInvoke.UnsafeNativeMethods.SWP_NOACTIVATE);
                         }
                         GridHeader.LayoutControls();
                         Invalidate();
