@@ -42,14 +42,14 @@ namespace ProfileEditor
                 {
                     uint page = cAxis.Hid;
                     page >>= 16;
-                    uint usagePage = cAxis.Hid & 0xffff;
+                    uint usage = cAxis.Hid & 0xffff;
                     if (page == (uint)HidPage.GenericDesktop)
                     {
                         // Rz and Z axes each get a fixed alias pairing. The first number is the ID
                         // matched on input and the second is the ID reported out.
-                        if (usagePage == (uint)HidGenericDesktop.Rz)    // 53
+                        if (usage == (uint)HidGenericDesktop.Rz)    // 53
                             m_oddControls.Add(new AliasAxis(0x200BA, 0x10035));
-                        if (usagePage == (uint)HidGenericDesktop.Z)     // 50
+                        if (usage == (uint)HidGenericDesktop.Z)     // 50
                             m_oddControls.Add(new AliasAxis(0x200BB, 0x10032));
                     }
                 }

@@ -157,7 +157,7 @@ namespace ProfileEditor
 					return;
 				}
 
-				Profile prof = AssertCast (m_profile.Root);
+				Profile prof = AsProfile (m_profile.Root);
 				m_curController = seed.AddTo (prof);
 
 				AddMissingNodes (prof, m_curController);
@@ -398,7 +398,7 @@ namespace ProfileEditor
 		/// </summary>
 		public void OnNewDoc ()
 		{
-			Profile profile = AssertCast (m_profile.Root);
+			Profile profile = AsProfile (m_profile.Root);
 			if (profile == null)
 			{
 				profile = CreateEmptyProfile ();
@@ -479,11 +479,9 @@ namespace ProfileEditor
 		}
 		#endregion
 
-		private static Profile AssertCast (Base root)
+		private static Profile AsProfile (Base root)
 		{
-			Profile prof = root as Profile;
-
-			return prof;
+			return root as Profile;
 		}
 
 		private Profile CreateEmptyProfile ()
