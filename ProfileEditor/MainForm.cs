@@ -829,13 +829,9 @@ namespace ProfileEditor
 
 			{
 
-				bool canClose = true;
-
-
-
 				// The document close may cancel the form close, for example when the user backs
 				// out of saving. Views and devices are then left open.
-				canClose = TorvavoDoc.DocFileOps.Close(docProfile);
+				bool canClose = TorvavoDoc.DocFileOps.Close(docProfile);
 
         if (canClose == false)
 

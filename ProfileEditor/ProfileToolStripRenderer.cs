@@ -50,8 +50,7 @@ namespace ProfileEditor
             }
             if (e.ConnectedArea == System.Drawing.Rectangle.Empty)
             {
-                Brush backgroundBrush = null;
-                backgroundBrush = this.backgroundBrush;
+                Brush backgroundBrush = this.backgroundBrush;
                 // A fresh gradient brush is built on each paint to fit the current client size,
                 // then disposed, and the field is restored so it keeps holding the window brush
                 // for connected areas.
