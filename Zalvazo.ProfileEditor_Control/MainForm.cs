@@ -337,10 +337,10 @@ namespace Zalvazo.ProfileEditor_Control
         {
             // SW16671 moved this here so the tips only live for the lifetime
             // of the editor.
-            StartupPage aboutDebug = new StartupPage();
-            if (aboutDebug.ShowStartupPage)
+            StartupPage startupPage = new StartupPage();
+            if (startupPage.ShowStartupPage)
             {
-                aboutDebug.Show();
+                startupPage.Show();
             }
         }
         #endregion
@@ -560,8 +560,8 @@ namespace Zalvazo.ProfileEditor_Control
 
         private void displayTipsAtStartToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            StartupPage aboutDebug = new StartupPage();
-            aboutDebug.Show();
+            StartupPage startupPage = new StartupPage();
+            startupPage.Show();
         }
 
         private void Views_Click(object sender, EventArgs e)
@@ -714,8 +714,8 @@ namespace Zalvazo.ProfileEditor_Control
                     // broadcast below carries the remapped id and value.
                     if (QuirkyControls.IsOddControl(hceaArgs.Id))
                     {
-                        HidControl Control = QuirkyControls.GetOddControl(hceaArgs);
-                        hceaArgs = new HidControlEventArgs(Control.Hid, Control.Value, Control);
+                        HidControl oddControl = QuirkyControls.GetOddControl(hceaArgs);
+                        hceaArgs = new HidControlEventArgs(oddControl.Hid, oddControl.Value, oddControl);
                     }
 
                     PR("Hid Device - 0x" + hceaArgs.Id.ToString("x") + " = 0x" + hceaArgs.Value.ToString("x"));
@@ -723,7 +723,7 @@ namespace Zalvazo.ProfileEditor_Control
                     // Now send the control value change to the control selected in the list.
                     bool changeSelected = false;
 
-                    uint value = hceaArgs.Id;
+                    uint id = hceaArgs.Id;
                     // The first reader is used for the button and axis maps; with no readers this
                     // index throws ArgumentOutOfRangeException, which the outer catch logs.
                     HidReadDevice dev = lDeviceReaders[0];
@@ -732,14 +732,14 @@ namespace Zalvazo.ProfileEditor_Control
                     HidControl control = sender as HidControl;
                     if( control != null && dev != null && dev.ControlButtons != null && dev.ControlValues != null)
                     {
-                        if (dev.ControlButtons.ContainsKey(value))
+                        if (dev.ControlButtons.ContainsKey(id))
                         {
                             // This is a control button
                             changeSelected = (control.Value > 0);
 
                         }
 
-                        if (dev.ControlValues.ContainsKey(value))
+                        if (dev.ControlValues.ContainsKey(id))
                         {
                             // this is a control value
                             changeSelected = !(control.Value == (control.Max + 1) / 2);
@@ -747,14 +747,14 @@ namespace Zalvazo.ProfileEditor_Control
                         // The same id twice in a row never re-selects, so holding or wiggling one
                         // control does not keep broadcasting selection changes. The starting value
                         // 0xffffffff keeps the first report from being treated as a repeat.
-                        if (iLastSelected == value)
+                        if (iLastSelected == id)
                         {
                             // Do nothing
                             changeSelected = false;
                         }
                         else
                         {
-                            iLastSelected = value;
+                            iLastSelected = id;
                         }
 
                         if (changeSelected)
@@ -771,7 +771,7 @@ namespace Zalvazo.ProfileEditor_Control
                                 {
                                     // Ignore shift events - memory modifier controls are not currently flagged
                                     // as memory controls to SD as per proper Hid spec
-                                    if (cCurrentControl.Hid == value && ManagerShiftState.IsShiftButton(cCurrentControl.Hid) == false)
+                                    if (cCurrentControl.Hid == id && ManagerShiftState.IsShiftButton(cCurrentControl.Hid) == false)
                                     {
                                         // found a match on node control hid
                                         m_profileEvents.ControlSelectionChange.Broadcast(new ControlSelectionChangeArgs(cCurrentControl.Index));
@@ -853,13 +853,13 @@ namespace Zalvazo.ProfileEditor_Control
                 return;
 
             // An empty Balias means the plugged-in seed cannot be matched, so no reader is opened.
-            Guid temp = HidHandle.GetBalias(PluggedInDevice.LinkName);
-            if (temp == System.Guid.Empty)
+            Guid balias = HidHandle.GetBalias(PluggedInDevice.LinkName);
+            if (balias == System.Guid.Empty)
                 return;
 
             // Only devices whose Balias equals that of the plugged-in seed get a reader, so
             // readers are limited to the current seed's device.
-            if ( temp == HidHandle.GetBalias(LinkName) )
+            if ( balias == HidHandle.GetBalias(LinkName) )
             {
 
                 HidReadDevice hidReaderDev = new HidReadDevice(LinkName, this.SendControlValueChanged);
